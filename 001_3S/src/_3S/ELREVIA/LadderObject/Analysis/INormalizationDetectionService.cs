@@ -1,0 +1,29 @@
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ELREVIA.LadderObject.Identification;
+
+namespace _3S.ELREVIA.LadderObject.Analysis
+{
+	/// <summary>Service interface for detection of normalization issues.</summary>
+	[ReleasedInterface]
+	public interface INormalizationDetectionService
+	{
+		/// <summary>Detects paths that need normalization.</summary>
+		/// <param name="dataModel">The ladder data model.</param>
+		/// <param name="identificationModel">The identification model.</param>
+		/// <returns>An array of ladder paths.</returns>
+		ILadderPath[] DuePaths(LadderDataModel dataModel, IIdentificationModel identificationModel);
+
+		/// <summary>Detects paths that need normalization.</summary>
+		/// <param name="network">The ladder network.</param>
+		/// <param name="identificationModel">The identification model.</param>
+		/// <returns>An array of ladder paths.</returns>
+		ILadderPath[] DuePaths(Network network, IIdentificationModel identificationModel);
+
+		/// <summary>Detects paths that need normalization.</summary>
+		/// <param name="sequence">The ladder sequence.</param>
+		/// <param name="identificationModel">The identification model.</param>
+		/// <returns>An array of ladder paths.</returns>
+		ILadderPath[] DuePaths(Sequence sequence, IIdentificationModel identificationModel);
+	}
+}

@@ -1,0 +1,32 @@
+using _3S.ElreVia.Core.Components;
+
+namespace _3S.ELREVIA.LadderObject
+{
+	/// <summary>Calltype for a block.</summary>
+	public enum CallType
+	{
+		/// <summary>None; block is not a call for a user defined block.</summary>
+		[ReleasedEnumMember]
+		None,
+
+		/// <summary>The block is a program call.</summary>
+		[ReleasedEnumMember]
+		Program,
+
+		/// <summary>The block is a function block instance.</summary>
+		[ReleasedEnumMember]
+		FunctionBlock,
+
+		/// <summary>The block is a function call.</summary>
+		[ReleasedEnumMember]
+		Function,
+
+		/// <summary>The block is an action call.</summary>
+		[ReleasedEnumMember]
+		Action,
+
+		/// <summary>The block is a method call.</summary>
+		[ReleasedEnumMember]
+		Method,
+	}
+}

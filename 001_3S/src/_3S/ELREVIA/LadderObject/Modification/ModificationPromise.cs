@@ -1,0 +1,9 @@
+using _3S.ElreVia.Core.Components;
+namespace _3S.ELREVIA.LadderObject.Modification
+{
+    /// <summary>
+    /// Returns the result only when invoked, so a change can be prepared now and applied later.
+    /// </summary>
+    [ReleasedDelegate]
+    public delegate ModificationResult ModificationPromise();
+}

@@ -1,0 +1,13 @@
+using _3S.ElreVia.Core.Components;
+namespace _3S.ELREVIA.LadderObject.Serialization
+{
+	[ReleasedInterface]
+	public interface ISerializationService
+	{
+		/// <summary>
+		/// Type parameter selects the target type for the text produced by Serialize.
+		/// </summary>
+		T Deserialize<T>(string st);
+		string Serialize(object o);
+	}
+}

@@ -1,0 +1,16 @@
+using _3S.ElreVia.Core.Components;
+namespace _3S.ELREVIA.LadderObject.Visitor
+{
+    /// <summary>
+    /// Member order gives the implicit values 0, 1, 2; inserting a member shifts them.
+    /// </summary>
+    public enum Traversal
+    {
+        [ReleasedEnumMember]
+        Default,
+        [ReleasedEnumMember]
+        Specific,
+        [ReleasedEnumMember]
+        Stop
+    }
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Layout.Collections;
+using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using RenderingAttributes;
+using PELTELOR.ELREVIA.LadderObject.CLayout;
+
+namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
+{
+    /// <summary>
+    /// Builds a jump element from an insertion stack, a jump glyph and the target label text, in
+    /// that order.
+    /// </summary>
+    public sealed class JumpLayoutBuilder : ILayoutBuilder<JumpLayoutBuilder, JumpLayoutBuilder.ISetup, AxisShelfElement>
+    {
+        private readonly ILadderPath _path;
+
+        /// <summary>
+        /// Left null unless assigned, in which case Build records no navigation.
+        /// </summary>
+        internal Dictionary<ILadderPath, PathNavigationItem> _registeredPathNavs;
+
+        private readonly SetupData _setup = new SetupData();
+        
+        public JumpLayoutBuilder()
+        {
+        }
+
+        public JumpLayoutBuilder(ILadderPath path)
+        {
+            _path = path;
+        }
+
+        public JumpLayoutBuilder Setup(Action<ISetup> action)
+        {
+            action(_setup);
+            return this;
+        }
+
+        public AxisShelfElement Build()
+        {
+            var networkPositionPath = _path?.WithPart(LadderPathPart.NetworkPositionElement);
+            var symbolStackPath = _path?.WithPart(LadderPathPart.GlyphAndOperandStack);
+            var symbolPath = _path?.WithPart(LadderPathPart.GlyphElement);
+            // As in the contact-like builder, a null path gives null child paths and elements
+            // without a path.
+            var networkPositionElement = networkPositionPath.BuildPlainPositionElement();
+
+            var insertionStack = LayoutHelper.BuildInsertionStack(
+              networkBlockElement: null,
+              positionElement: networkPositionElement,
+              logicStackPath: symbolStackPath,
+              insertAtCurrentPosition: true,
+              onlineLayout: _setup.IsOnlineLayout);
+
+            var symbolElement = new PlainElement(1, 2, path: symbolPath);
+            symbolElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.JumpGlyph);
+            symbolElement.RenderingAttributes.Add(GraphicalElement.Selectable);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.Negation, _setup.Negated);
+            symbolElement.Hint = "jump symbol";
+
+            var labelPath = _path?.WithPart(LadderPathPart.JumpLabel);
+            // An empty label is replaced by one space so the text element does not render empty; a
+            // null label is passed on as is.
+            var staticTextElement = new StaticTextElement(_setup.Label == string.Empty ? " ": _setup.Label, null, 1f, null, AxisAlignment.Center, null, labelPath);
+            staticTextElement.RenderingAttributes.Add(GraphicalElement.HorizontalTextAlignment, TextElementHorizontalAlignment.Center);
+            staticTextElement.RenderingAttributes.Add(GraphicalElement.Selectable);
+            staticTextElement.Hint = "jump target text";
+
+            // The child order gives the left-to-right order: insertion stack, glyph, label.
+            var axisShelfElement = new AxisShelfElement(new LayoutElementBase[] {insertionStack, symbolElement, staticTextElement}, path: _path);
+            axisShelfElement.Hint = "jump element";
+            RegisterNavigation();
+
+            return axisShelfElement;
+        }
+
+        #region Mounting Dict
+
+        /// <summary>
+        /// Unlike the contact-like builder, the shared layout path is the label, and the glyph's
+        /// parent points to the label rather than to a cursor. Duplicate keys make Add throw.
+        /// </summary>
+        private void RegisterNavigation()
+        {
+            if (_path == null || _registeredPathNavs == null)
+                return;
+
+            var networkStackPath = _path.WithPart(LadderPathPart.NetworkStack);
+            var networkPositionPath = _path.WithPart(LadderPathPart.NetworkPositionElement);
+            var symbolStackPath = _path.WithPart(LadderPathPart.GlyphAndOperandStack);
+            var glyphPath = _path.WithPart(LadderPathPart.GlyphElement);
+            var labelPath = _path.WithPart(LadderPathPart.JumpLabel);
+
+            ILadderPath layoutPath = labelPath;
+            var networkStackNav = new PathNavigationItem(
+                layoutPath,
+                mounted: networkStackPath,
+                leadingItem: null,
+                parent: glyphPath,
+                followingItem: null,
+                enclosing: networkPositionPath);
+
+            var networkPositionNav = new PathNavigationItem(
+                layoutPath,
+                mounted: networkPositionPath,
+                leadingItem: null,
+                parent: glyphPath,
+                followingItem: networkStackPath,
+                enclosing: symbolStackPath);
+
+            var symbolStackNav = new PathNavigationItem(
+                layoutPath,
+                mounted: symbolStackPath,
+                leadingItem: null,
+                parent: glyphPath,
+                followingItem: networkPositionPath,
+                enclosing: null);
+
+            // The glyph leads back to the network position, and the label leads back to the glyph,
+            // so moving backward runs label, glyph, position.
+            var symbolNav = new PathNavigationItem(
+                layoutPath,
+                mounted: glyphPath,
+                leadingItem: networkPositionPath,
+                parent: labelPath,
+                followingItem: null,
+                enclosing: null);
+
+            var labelNav = new PathNavigationItem(
+                layoutPath,
+                mounted: labelPath,
+                leadingItem: glyphPath,
+                parent: null,
+                followingItem: null,
+                enclosing: null);
+            
+            _registeredPathNavs.Add(networkStackPath, networkStackNav);
+            _registeredPathNavs.Add(networkPositionPath, networkPositionNav);
+            _registeredPathNavs.Add(symbolStackPath, symbolStackNav);
+            _registeredPathNavs.Add(glyphPath, symbolNav);
+            _registeredPathNavs.Add(labelPath, labelNav);
+        }
+        #endregion
+        
+        #region SetupData
+        private sealed class SetupData : ISetup
+        {
+            /// <summary>
+            /// Null until WithLabel is called; Build only maps an empty string to a space.
+            /// </summary>
+            public string Label { get; private set; }
+
+            public bool Negated { get; private set; }
+
+            public ISetup WithLabel(string label)
+            {
+                Label = label;
+                return this;
+            }
+
+            public ISetup Negate()
+            {
+                return NegateIf(true);
+            }
+
+            public bool IsOnlineLayout { get; private set; }
+
+            public ISetup NegateIf(bool condition)
+            {
+                if (condition)
+                    Negated = true;
+                return this;
+            }
+
+            public ISetup WithOnlineLayoutIf(bool condition)
+            {
+                if (condition)
+                    IsOnlineLayout = true;
+                return this;
+            }
+        }
+        #endregion
+
+        #region ISetup
+
+        public interface ISetup
+        {
+            ISetup WithLabel(string label);
+
+            ISetup Negate();
+
+            ISetup NegateIf(bool condition);
+            ISetup WithOnlineLayoutIf(bool condition);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,27 @@
+// ReSharper disable once CheckNamespace
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
+{
+    /// <summary>
+    /// Maps an LD coil to a Coil using the variable name and its negation, edge and storage
+    /// modifiers.
+    /// </summary>
+    internal sealed class PoxCoil : PoxItemBase<bodyLDCoil>
+    {
+        public PoxCoil(object coil)
+            : base(
+                coil,
+                c => c.localId,
+                c => c.connectionPointIn,
+                c => c.connectionPointOut)
+        {
+        }
+
+        /// <summary>
+        /// The documentation text, if present, is carried onto the operand.
+        /// </summary>
+        public override ILadderElement CreateElement()
+        {
+            return new Coil(CreateOperand(_inner.variable, _inner.negated, _inner.edge, _inner.storage, _inner.documentation));
+        }
+    }
+}
