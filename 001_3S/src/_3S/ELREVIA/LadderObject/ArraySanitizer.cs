@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>Static utility class to purge null elements from an array.</summary>
 	internal static class ArraySanitizer

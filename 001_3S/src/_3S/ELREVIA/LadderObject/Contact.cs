@@ -1,8 +1,8 @@
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>A contact contains an operand. Detects TRUE states.</summary>
 	[DebuggerDisplay("{ToString(),nq}")]

@@ -1,8 +1,8 @@
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>An input of a block. Has a pin and the actual sequence.</summary>
 	[DebuggerDisplay("{ToString(),nq}")]

@@ -1,9 +1,9 @@
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ELREVIA.LadderObject.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ELREVIA.LadderObject.LanguageModel;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>Immutable modifier (combination of negation || edge || storage).</summary>
 	[DebuggerDisplay("{ToString(),nq}")]

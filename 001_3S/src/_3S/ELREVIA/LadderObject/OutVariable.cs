@@ -1,8 +1,8 @@
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>If power pushes through an out variable, the operand is written.</summary>
 	[DebuggerDisplay("{ToString(),nq}")]

@@ -1,10 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>A sequence is a list of ladder elements (which may include parallel paths).</summary>
 	[DebuggerDisplay("{ToString(),nq}")]

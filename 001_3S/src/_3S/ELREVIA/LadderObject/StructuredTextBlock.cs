@@ -1,9 +1,9 @@
 using System.Diagnostics;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject
+namespace PELTELOR.ELREVIA.LadderObject
 {
 	/// <summary>A structured text block contains a block of ST code.</summary>
 	[DebuggerDisplay("{ToString(),nq}")]

@@ -6,36 +6,36 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Options;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core.Printing;
-using _3S.ElreVia.ToolBox;
-using _3S.ElreVia.OnlineUI;
-using _3S.ElreVia.Breakpoints;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Printing;
+using PELTELOR.ElreVia.ToolBox;
+using PELTELOR.ElreVia.OnlineUI;
+using PELTELOR.ElreVia.Breakpoints;
+using PELTELOR.ElreVia.Utilities;
 
-using _3S.ELREVIA.LadderObject;
-using _3S.ELREVIA.LadderObject.Identification;
-using _3S.ELREVIA.LadderObject.Layout;
-using _3S.ELREVIA.LadderObject.Layout.Elements;
-using _3S.ELREVIA.LadderObject.Layout.Options;
-using _3S.ELREVIA.LadderObject.Modification;
+using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Layout;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.Options;
+using PELTELOR.ELREVIA.LadderObject.Modification;
 
-using _3S.ELREVIA.LadderObjectAP;
+using PELTELOR.ELREVIA.LadderObjectAP;
 
-using _3S.ElreVia.Bookmarks;
+using PELTELOR.ElreVia.Bookmarks;
 
-using _3S.ELREVIA.LadderEditor.Controls;
-using _3S.ELREVIA.LadderEditor.Editing;
-using _3S.ELREVIA.LadderEditor.Editing.Toolbox;
-using _3S.ELREVIA.LadderEditor.Util;
+using PELTELOR.ELREVIA.LadderEditor.Controls;
+using PELTELOR.ELREVIA.LadderEditor.Editing;
+using PELTELOR.ELREVIA.LadderEditor.Editing.Toolbox;
+using PELTELOR.ELREVIA.LadderEditor.Util;
 
-using _3S.ELREVIA.LadderEditor.Printing;
+using PELTELOR.ELREVIA.LadderEditor.Printing;
 
-namespace _3S.ELREVIA.LadderEditor
+namespace PELTELOR.ELREVIA.LadderEditor
 {
     [TypeGuid("{19C56ACD-13BE-4739-830A-F38189818524}")]
     public class LadderEditor : UserControl, ILadderEditor, IEditorView, IView, IEditor, IHasToolBoxItems, ISupportThemes,
@@ -1056,7 +1056,7 @@ namespace _3S.ELREVIA.LadderEditor
             containsNoItemsToDrop = itemsToDrop == null || itemsToDrop.Length == 0;
         }
 
-        public bool ModifyItemByCommand(_3S.ELREVIA.LadderObject.Modification.ModificationCommand command, ILadderPath atPath, bool checkonly)
+        public bool ModifyItemByCommand(PELTELOR.ELREVIA.LadderObject.Modification.ModificationCommand command, ILadderPath atPath, bool checkonly)
         {
             if (IsOnline())
                 return false;

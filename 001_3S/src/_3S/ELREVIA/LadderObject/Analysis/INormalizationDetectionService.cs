@@ -1,8 +1,8 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ELREVIA.LadderObject.Identification;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ELREVIA.LadderObject.Identification;
 
-namespace _3S.ELREVIA.LadderObject.Analysis
+namespace PELTELOR.ELREVIA.LadderObject.Analysis
 {
 	/// <summary>Service interface for detection of normalization issues.</summary>
 	[ReleasedInterface]

@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject.Diff
+namespace PELTELOR.ELREVIA.LadderObject.Diff
 {
 	/// <summary>Diff item interface.</summary>
 	[ReleasedInterface]

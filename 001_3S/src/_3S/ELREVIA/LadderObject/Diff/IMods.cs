@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject.Diff
+namespace PELTELOR.ELREVIA.LadderObject.Diff
 {
 	/// <summary>Interface for the Diff and Merge services.</summary>
 	[ReleasedInterface]

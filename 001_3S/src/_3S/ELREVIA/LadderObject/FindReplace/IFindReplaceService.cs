@@ -1,9 +1,9 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ELREVIA.LadderObject.Identification;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ELREVIA.LadderObject.Identification;
 
-namespace _3S.ELREVIA.LadderObject.FindReplace
+namespace PELTELOR.ELREVIA.LadderObject.FindReplace
 {
 	/// <summary>Service interface for the find and replace service.</summary>
 	[ReleasedInterface]

@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject.Identification
+namespace PELTELOR.ELREVIA.LadderObject.Identification
 {
 	/// <summary>Interface for ladder paths.</summary>
 	[ReleasedInterface]

@@ -1,8 +1,8 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ELREVIA.LadderObject.LanguageModel
+namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 {
 	/// <summary>Simple wrapper class to hold all language model service parameter in one object and reduce the number of parameters.</summary>
 	[ReleasedClass]

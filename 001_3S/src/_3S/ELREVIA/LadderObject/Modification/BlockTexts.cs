@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject.Modification
+namespace PELTELOR.ELREVIA.LadderObject.Modification
 {
 	/// <summary>Immutable container record for all fields of a block in a ladder network.</summary>
 	[ReleasedClass]

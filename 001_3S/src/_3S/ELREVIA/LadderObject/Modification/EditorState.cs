@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ELREVIA.LadderObject.Identification;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ELREVIA.LadderObject.Identification;
 
-namespace _3S.ELREVIA.LadderObject.Modification
+namespace PELTELOR.ELREVIA.LadderObject.Modification
 {
 	/// <summary>Immutable instance containing the state of an editor.</summary>
 	[ReleasedClass]

@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core.Components;
-namespace _3S.ELREVIA.LadderObject.Modification
+using PELTELOR.ElreVia.Core.Components;
+namespace PELTELOR.ELREVIA.LadderObject.Modification
 {
     /// <summary>
     /// Explicit values matter because the members are marked as released; renumbering or reusing a

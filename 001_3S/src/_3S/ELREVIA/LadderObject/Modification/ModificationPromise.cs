@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core.Components;
-namespace _3S.ELREVIA.LadderObject.Modification
+using PELTELOR.ElreVia.Core.Components;
+namespace PELTELOR.ELREVIA.LadderObject.Modification
 {
     /// <summary>
     /// Returns the result only when invoked, so a change can be prepared now and applied later.

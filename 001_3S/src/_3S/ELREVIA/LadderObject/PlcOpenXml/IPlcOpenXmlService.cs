@@ -1,6 +1,6 @@
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Components;
 using System.Xml;
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml
 {
     /// <summary>
     /// Converts between the ladder data model and the standard controller XML exchange format.

@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core.Components;
-namespace _3S.ELREVIA.LadderObject.Serialization
+using PELTELOR.ElreVia.Core.Components;
+namespace PELTELOR.ELREVIA.LadderObject.Serialization
 {
 	[ReleasedInterface]
 	public interface ISerializationService

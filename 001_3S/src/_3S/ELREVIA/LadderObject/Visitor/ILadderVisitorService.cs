@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core.Components;
-namespace _3S.ELREVIA.LadderObject.Visitor
+using PELTELOR.ElreVia.Core.Components;
+namespace PELTELOR.ELREVIA.LadderObject.Visitor
 {
     [ReleasedInterface]
     public interface ILadderVisitorService

@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core.Components;
-namespace _3S.ELREVIA.LadderObject.Visitor
+using PELTELOR.ElreVia.Core.Components;
+namespace PELTELOR.ELREVIA.LadderObject.Visitor
 {
     /// <summary>
     /// Member order gives the implicit values 0, 1, 2; inserting a member shifts them.

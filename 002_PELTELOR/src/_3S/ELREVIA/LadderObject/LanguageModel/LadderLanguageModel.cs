@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
-namespace _3S.ELREVIA.LadderObject.LanguageModel
+namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 {
     /// <summary>
     /// Define an attribute/value pair

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ELREVIA.LadderObject.Util;
-using _3S.ELREVIA.LadderObject.Entity;
-using _3S.ELREVIA.LadderObject.Entity.EntityElements;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Entity;
+using PELTELOR.ELREVIA.LadderObject.Entity.EntityElements;
 
-namespace _3S.ELREVIA.LadderObject.LanguageModel
+namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 {
     /// <summary>
     /// It is a facade for <see cref="ILanguageModelBuilder6" />. The user of this class,

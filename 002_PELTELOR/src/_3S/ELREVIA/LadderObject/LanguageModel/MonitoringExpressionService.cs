@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ELREVIA.LadderObject.Identification;
-using _3S.ELREVIA.LadderObject.Lad;
-using _3S.ELREVIA.LadderObject.Util;
-using _3S.ELREVIA.LadderObject.Visitor;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Lad;
+using PELTELOR.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Visitor;
 
-namespace _3S.ELREVIA.LadderObject.LanguageModel
+namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 {
     /// <summary>
     /// Provides IEC code expressions for each path of a given network.

@@ -1,7 +1,7 @@
-using _3S.ELREVIA.LadderObject.Layout.Elements;
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.Layout
+namespace PELTELOR.ELREVIA.LadderObject.Layout
 {
     /// <summary>
     /// This class describes a path in the layout tree, using references to the layout elements instead of an indexing scheme (like Identification.LadderPath).

@@ -1,18 +1,18 @@
-using _3S.ELREVIA.LadderObject.Diff;
-using _3S.ELREVIA.LadderObject.Identification;
-using _3S.ELREVIA.LadderObject.Layout.Elements;
-using _3S.ELREVIA.LadderObject.Layout.LadderVisitors;
-using _3S.ELREVIA.LadderObject.Layout.LayoutVisitors;
-using _3S.ELREVIA.LadderObject.Layout.ModelNavigation;
-using _3S.ELREVIA.LadderObject.Layout.Options;
-using _3S.ELREVIA.LadderObject.Util;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Helpers;
+using PELTELOR.ELREVIA.LadderObject.Diff;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors;
+using PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors;
+using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
+using PELTELOR.ELREVIA.LadderObject.Layout.Options;
+using PELTELOR.ELREVIA.LadderObject.Util;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Layout
+namespace PELTELOR.ELREVIA.LadderObject.Layout
 {
     /// <summary>
     /// Keeps one PathNavigation per editor id, so the navigation cursors of different editors never

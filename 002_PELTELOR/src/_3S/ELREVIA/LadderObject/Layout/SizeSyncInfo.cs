@@ -1,6 +1,6 @@
-using _3S.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 
-namespace _3S.ELREVIA.LadderObject.Layout
+namespace PELTELOR.ELREVIA.LadderObject.Layout
 {
     /// <summary>
     /// Specification of how the layout algorithm should synchronize the size of the vertical or horizontal extent of two layout elements.

@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
 
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Serialization
+namespace PELTELOR.ELREVIA.LadderObject.Serialization
 {
     /// <summary>
     /// Converter used for serialization/deserialization of a block.

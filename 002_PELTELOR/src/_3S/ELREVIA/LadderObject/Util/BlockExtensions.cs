@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Util
+namespace PELTELOR.ELREVIA.LadderObject.Util
 {
     /// <summary>
     /// Extension methods on <see cref="Block"/> objects.

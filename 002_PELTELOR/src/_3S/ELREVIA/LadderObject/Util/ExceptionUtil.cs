@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Util
+namespace PELTELOR.ELREVIA.LadderObject.Util
 {
     /// <summary>
     /// Utility class for checking exception.

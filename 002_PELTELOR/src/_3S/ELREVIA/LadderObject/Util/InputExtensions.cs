@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Util
+namespace PELTELOR.ELREVIA.LadderObject.Util
 {
     /// <summary>
     /// Extension methods on the <see cref="Input"/> class.

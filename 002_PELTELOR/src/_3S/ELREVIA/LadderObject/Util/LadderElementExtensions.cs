@@ -1,4 +1,4 @@
-namespace _3S.ELREVIA.LadderObject.Util
+namespace PELTELOR.ELREVIA.LadderObject.Util
 {
     /// <summary>
     /// Extension methods on <see cref="ILadderElement"/>.

@@ -1,8 +1,8 @@
 using System;
 
-using _3S.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Identification;
 
-namespace _3S.ELREVIA.LadderObject.Util
+namespace PELTELOR.ELREVIA.LadderObject.Util
 {
     /// <summary>
     /// Extension methods on sequence.

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.Visitor
+namespace PELTELOR.ELREVIA.LadderObject.Visitor
 {
     /// <summary>
     /// Helper class to visit an ladder element.

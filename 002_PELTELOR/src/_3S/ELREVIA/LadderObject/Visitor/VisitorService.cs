@@ -1,6 +1,6 @@
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.Visitor
+namespace PELTELOR.ELREVIA.LadderObject.Visitor
 {
     /// <summary>
     /// The service is both the walker and the visitor handed to each element's Accept, so element

@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ELREVIA.LadderObject.Layout.Options
+namespace PELTELOR.ELREVIA.LadderObject.Layout.Options
 {
 	/// <summary>Object containing options for the layout.</summary>
 	[ReleasedClass]

@@ -2,11 +2,11 @@ using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _3S.ELREVIA.LadderObject.Identification;
-using _3S.ELREVIA.LadderObject.Layout.Elements;
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.Layout.LayoutVisitors
+namespace PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors
 {
     /// <summary>
     /// Walks the whole layout tree and collects the elements whose path, with its part removed,

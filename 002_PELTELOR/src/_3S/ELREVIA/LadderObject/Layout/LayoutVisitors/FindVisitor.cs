@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using System.Linq;
-using _3S.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 
-namespace _3S.ELREVIA.LadderObject.Layout.LayoutVisitors
+namespace PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors
 {
     /// <summary>
     /// Hit test that collects every element containing the given point, from outermost to

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using _3S.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using System.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Layout.LayoutVisitors
+namespace PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors
 {
     /// <summary>
     /// Base class for visitors working on <see cref="LayoutElementBase"/> objects to build their layout or calculating their position, dimensions or other aspects.

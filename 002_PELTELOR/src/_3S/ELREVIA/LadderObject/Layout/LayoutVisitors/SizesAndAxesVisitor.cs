@@ -1,8 +1,8 @@
 using JetBrains.Annotations;
-using _3S.ELREVIA.LadderObject.Layout.Elements;
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.Layout.LayoutVisitors
+namespace PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors
 {
     /// <summary>
     /// Determines sizes and axes of layout elements and explores size and axes dependencies.

@@ -1,6 +1,6 @@
-using _3S.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 
-namespace _3S.ELREVIA.LadderObject.Layout.LayoutVisitors
+namespace PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors
 {
     /// <summary>
     /// Sets offsets for positioned sockets depending on axes

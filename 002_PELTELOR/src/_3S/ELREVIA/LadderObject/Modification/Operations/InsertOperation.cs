@@ -1,12 +1,12 @@
-using _3S.ELREVIA.LadderObject.Identification;
-using _3S.ELREVIA.LadderObject.Modification.Visitors;
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Modification.Visitors;
+using PELTELOR.ELREVIA.LadderObject.Util;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-namespace _3S.ELREVIA.LadderObject.Modification.Operations
+namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
 {
     /// <summary>
     /// Builds insert operations for pasted or dropped rungs and elements. Each public method

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using _3S.ELREVIA.LadderObject.Identification;
-using _3S.ELREVIA.LadderObject.Util;
-using _3S.ELREVIA.LadderObject.Visitor;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Visitor;
 
-namespace _3S.ELREVIA.LadderObject.Modification.Visitors
+namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 {
     public class BranchCloser : ILadderVisitor
     {

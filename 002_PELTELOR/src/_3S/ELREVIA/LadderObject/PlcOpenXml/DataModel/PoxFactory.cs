@@ -3,9 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 {
     /// <summary>
     /// Provides <see cref="PoxLD"/> instances loaded from several sources.

@@ -1,11 +1,11 @@
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Xml;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 {
     /// <summary>
     /// One creator per PLCopen element type keeps this class coupled to every wrapper type.

@@ -1,7 +1,7 @@
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 using System;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 {
     /// <summary>
     /// Represents a 'label' element.

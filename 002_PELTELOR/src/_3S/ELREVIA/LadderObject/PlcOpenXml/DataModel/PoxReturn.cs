@@ -1,6 +1,6 @@
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 {
     /// <summary>
     /// Represents a 'return' element.
@@ -26,7 +26,7 @@ namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
             bool negation = HasNegation(_inner.addData, "return_negation");
 
             // Fully qualified so it is not confused with a keyword or another type named Return.
-            return new _3S.ELREVIA.LadderObject.Return(negation);
+            return new PELTELOR.ELREVIA.LadderObject.Return(negation);
         }
     }
 }

@@ -1,6 +1,6 @@
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 {
     /// <summary>
     /// Represents a 'rightPowerRail' element.

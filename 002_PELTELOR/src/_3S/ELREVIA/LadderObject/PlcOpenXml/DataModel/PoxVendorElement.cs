@@ -1,10 +1,10 @@
-using _3S.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 {
     /// <summary>
     /// Represents a 'vendorElement' element.

@@ -1,13 +1,13 @@
-using _3S.ELREVIA.LadderObject.PlcOpenXml.DataModel;
-using _3S.ELREVIA.LadderObject.Util;
-using _3S.ELREVIA.LadderObject.Visitor;
+using PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel;
+using PELTELOR.ELREVIA.LadderObject.Util;
+using PELTELOR.ELREVIA.LadderObject.Visitor;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Xml;
 
-namespace _3S.ELREVIA.LadderObject.PlcOpenXml.Export
+namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 {
     [SuppressMessage("Major Code Smell", "S1200:Classes should not be coupled to too many other classes (Single Responsibility Principle)", Justification = "Class coupling is acceptable for visitors")]
     internal sealed class ExportVisitor : ILadderVisitor
