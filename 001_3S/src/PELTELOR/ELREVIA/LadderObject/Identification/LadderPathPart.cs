@@ -32,7 +32,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		[ReleasedEnumMember] None = 0,
 
 		/// <summary>
-		/// Each element kind has its own block of ten values. Network parts use 10 to 15.
+		/// The model itself uses 1.
+		/// </summary>
+		[ReleasedEnumMember] Model = 1,
+
+		/// <summary>
+		/// Each element kind has its own block of ten values. Network parts use 10 to 16.
 		/// </summary>
 		[ReleasedEnumMember] NetworkNumber = 10,
 		[ReleasedEnumMember] NetworkTitle = 11,
@@ -40,6 +45,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		[ReleasedEnumMember] NetworkLabel = 13,
 		[ReleasedEnumMember] NetworkSymbolArea = 14,
 		[ReleasedEnumMember] NetworkPowerRail = 15,
+		[ReleasedEnumMember] Network = 16,
 
 		/// <summary>
 		/// Operand parts use 20 to 24.
@@ -53,6 +59,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		[ReleasedEnumMember] JumpTarget = 30,
 
 		[ReleasedEnumMember] ReturnText = 40,
+		[ReleasedEnumMember] Negation = 41,
 
 		/// <summary>
 		/// Block parts use 50 to 58. Nothing is declared at 57.
@@ -67,17 +74,29 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		[ReleasedEnumMember] BlockSTCode = 58,
 
 		/// <summary>
-		/// Values 60 to 63 form their own block, separate from the parts of any one element.
+		/// Values 60 to 69 form their own block, separate from the parts of any one element.
 		/// </summary>
 		[ReleasedEnumMember] Before = 60,
 		[ReleasedEnumMember] Above = 61,
 		[ReleasedEnumMember] Below = 62,
 		[ReleasedEnumMember] Last = 63,
+		[ReleasedEnumMember] Content = 64,
+		[ReleasedEnumMember] LeftGap = 65,
+		[ReleasedEnumMember] NetworkStack = 66,
+		[ReleasedEnumMember] InputPosition = 67,
+		[ReleasedEnumMember] OutputPosition = 68,
+		[ReleasedEnumMember] EnablePosition = 69,
 
 		/// <summary>
 		/// Monitoring parts use the 70s.
 		/// </summary>
 		[ReleasedEnumMember] MonitoringText = 70,
 		[ReleasedEnumMember] MonitoringBreakpoint = 71,
+
+		/// <summary>
+		/// Parallel parts use the 80s.
+		/// </summary>
+		[ReleasedEnumMember] ConnectionIndexPath = 80,
+		[ReleasedEnumMember] Closing = 81,
 	}
 }

@@ -49,12 +49,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
 
     public Traversal Visit(LadderDataModel model)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Network network)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Sequence seq)
@@ -67,12 +67,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
           StructuredTextBlock stBlock = e as StructuredTextBlock;
           return stBlock != null && !stBlock.Input.IsEmpty();
         }))
-        return Traversal.CONTINUE;
+        return Traversal.Default;
 
       SetNextObjectToSequentialize(seq);
       // SKIP stops descent into the matched sequence, so nested sequences inside it are not
       // checked.
-      return Traversal.SKIP;
+      return Traversal.Specific;
     }
 
     #endregion
@@ -81,57 +81,57 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
 
     public Traversal Visit(Operand operand)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Contact contact)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Coil coil)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Block block)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(StructuredTextBlock structuredTextBlock)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Jump jump)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Return ret)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(InVariable inVariable)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(OutVariable outVariable)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(ParallelOpen parallelOpen)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(ParallelClosed parallelClosed)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     #endregion
@@ -140,12 +140,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
 
     public Traversal Visit(Input input)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     public Traversal Visit(Output output)
     {
-      return Traversal.CONTINUE;
+      return Traversal.Default;
     }
 
     #endregion

@@ -66,7 +66,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
                 SetNextObjectToNormalize(seq);
                 // Skip stops the walk once a path is recorded, so only the first offending object
                 // is reported.
-                return Traversal.Skip;
+                return Traversal.Specific;
             }
 
             // Children are visited in order and the loop exits at the first hit, so the reported
@@ -75,10 +75,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
             {
                 _lvs.AcceptVisitor(this, e);
                 if (NextPathToNormalize!=null)
-                    return Traversal.Skip;
+                    return Traversal.Specific;
             }
 
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Operand operand)
@@ -166,7 +166,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
             if (needSplit)
             {
                 SetNextObjectToNormalize(parallelOpen);
-                return Traversal.Skip;
+                return Traversal.Specific;
             }
 
             // Stop is returned even when nothing is flagged; nested sequences of the branches are
@@ -183,7 +183,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Analysis
                      branch.Elements[0] is ParallelClosed)))
             {
                 SetNextObjectToNormalize(parallelClosed);
-                return Traversal.Skip;
+                return Traversal.Specific;
             }
 
             return Traversal.Stop;

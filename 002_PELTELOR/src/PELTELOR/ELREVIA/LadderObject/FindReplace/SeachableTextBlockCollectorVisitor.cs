@@ -40,32 +40,32 @@ namespace PELTELOR.ELREVIA.LadderObject.FindReplace
 
             // Networks are visited explicitly above, so the default child walk is skipped to avoid
             // visiting them twice.
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Network network)
         {
             ILadderPath path = _identificationModel!.GetPath(network);
-            AddSearchableTextBlock(path, Title, network.Title);
-            AddSearchableTextBlock(path, Comment, network.Comment);
-            AddSearchableTextBlock(path, Label, network.Label);
+            AddSearchableTextBlock(path, NetworkTitle, network.Title);
+            AddSearchableTextBlock(path, NetworkComment, network.Comment);
+            AddSearchableTextBlock(path, NetworkLabel, network.Label);
             // Only the sequence is walked, with the title, comment and label already recorded, and
             // SkipChildren prevents a second walk.
             _lvs!.AcceptVisitor(this, network.Sequence);
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Sequence seq)
         {
-            return Traversal.Continue;  // visit elements of the sequence individually
+            return Traversal.Default;  // visit elements of the sequence individually
         }
 
         public Traversal Visit(Operand	operand)
         {
             ILadderPath path = _identificationModel!.GetPath(operand);
-            AddSearchableTextBlock(path, Expression, operand.Expression);
+            AddSearchableTextBlock(path, OperandExpression, operand.Expression);
             AddSearchableTextBlock(path, OperandComment, operand.Comment);
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Contact	contact)
@@ -73,27 +73,27 @@ namespace PELTELOR.ELREVIA.LadderObject.FindReplace
             // Contacts, coils and the other element types below carry no searchable text of their
             // own and are not expected to be reached by this collector.
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Coil	coil)
         {
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Block block)
         {
             ILadderPath path = _identificationModel!.GetPath(block);
             AddSearchableTextBlock(path, BlockType, block.BlockType);
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(StructuredTextBlock structuredTextBlock)
         {
             ILadderPath path = _identificationModel!.GetPath(structuredTextBlock);
-            AddSearchableTextBlock(path, STBCode, structuredTextBlock.Code);
-            return Traversal.Continue;
+            AddSearchableTextBlock(path, BlockSTCode, structuredTextBlock.Code);
+            return Traversal.Default;
         }
 
 
@@ -102,47 +102,47 @@ namespace PELTELOR.ELREVIA.LadderObject.FindReplace
         {
             ILadderPath path = _identificationModel!.GetPath(jump);
             AddSearchableTextBlock(path, JumpTarget, jump.Target);
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Return ret)
         {
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(InVariable	inVariable)
         {
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(OutVariable	outVariable)
         {
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(ParallelOpen	parallelOpen)
         {
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(ParallelClosed	parallelClosed)
         {
             Debug.Fail("not used here");
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Input	input)
         {
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Output	output)
         {
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         private void AddSearchableTextBlock(ILadderPath path, LadderPathPart part, string txt)

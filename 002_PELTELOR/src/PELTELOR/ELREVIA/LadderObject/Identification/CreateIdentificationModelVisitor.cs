@@ -36,7 +36,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
     {
         // The model itself is recorded with an empty id and no indices, because no network is
         // current at that point.
-        var path = new LadderPath("", new ushort[] { }, LadderPathPart.Elements);
+        var path = new LadderPath("", new ushort[] { }, LadderPathPart.None);
         RecordObject(model, path);
 
         foreach (var network in model.Networks)
@@ -44,14 +44,14 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
             _lvs.AcceptVisitor(this, network);
         }
 
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(Network network)
     {
         // A skipped network returns Continue so that the networks after it are still visited.
         if (_networkWhitelist != null && !_networkWhitelist.Contains(network))
-            return Traversal.Continue;
+            return Traversal.Specific;
 
         // CreateCurrentPath reads this field, so every object below this network takes its id
         // until the field is cleared after the descent.
@@ -80,7 +80,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
     public Traversal Visit(Operand operand)
     {
         RecordObject(operand);
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(Contact contact)
@@ -90,7 +90,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
         {
             _lvs.AcceptVisitor(this, operand);
         });
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(Coil coil)
@@ -100,7 +100,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
         {
             _lvs.AcceptVisitor(this, operand);
         });
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(Block block)
@@ -126,7 +126,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
             _lvs.AcceptVisitor(this, output);
         });
 
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(StructuredTextBlock structuredTextBlock)
@@ -144,19 +144,19 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
             _lvs.AcceptVisitor(this, output);
         });
 
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(Jump jump)
     {
         RecordObject(jump);
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(Return ret)
     {
         RecordObject(ret);
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     public Traversal Visit(InVariable inVariable)
@@ -236,7 +236,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
             _elementPathStack.Pop();
         }
 
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     /// <summary>
@@ -253,7 +253,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
             _elementPathStack.Pop();
         }
 
-        return Traversal.Continue;
+        return Traversal.Specific;
     }
 
     void RecordObject(object obj)
@@ -271,7 +271,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
     {
         // The stack enumerates from the top, so it is reversed to give the indices from the
         // outermost level to the innermost.
-        var path = new LadderPath(_currentNetwork!.Id, _elementPathStack.Reverse().ToArray(), LadderPathPart.Elements);
+        var path = new LadderPath(_currentNetwork!.Id, _elementPathStack.Reverse().ToArray(), LadderPathPart.None);
         return path;
     }
 }

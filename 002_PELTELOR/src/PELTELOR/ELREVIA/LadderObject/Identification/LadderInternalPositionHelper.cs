@@ -110,7 +110,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 				case NetworkMappedLDPart.MonitoringBreakpoint:
 					// Breakpoint is the shared part name, and each element type stores it under
 					// its own MonitoringBreakpoint code.
-					return LadderPathPart.Breakpoint;
+					return LadderPathPart.MonitoringBreakpoint;
 				default:
 					return LadderPathPart.None;
 			}
@@ -138,7 +138,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 					return (UInt16)NetworkMappedLDPart.NetworkPowerRail;
 				case LadderPathPart.Before:
 					return (UInt16)NetworkMappedLDPart.Before;
-				case LadderPathPart.Breakpoint:
+				case LadderPathPart.MonitoringBreakpoint:
 					return (UInt16)NetworkMappedLDPart.MonitoringBreakpoint;
 
 				default:
@@ -166,7 +166,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 				case OperandMappedLDPart.MonitoringText:
 					return LadderPathPart.MonitoringText;
 				case OperandMappedLDPart.MonitoringBreakpoint:
-					return LadderPathPart.Breakpoint;
+					return LadderPathPart.MonitoringBreakpoint;
 				default:
 					return LadderPathPart.None;
 			}
@@ -189,7 +189,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 					return (UInt16)OperandMappedLDPart.OperandAddress;
 				case LadderPathPart.MonitoringText:
 					return (UInt16)OperandMappedLDPart.MonitoringText;
-				case LadderPathPart.Breakpoint:
+				case LadderPathPart.MonitoringBreakpoint:
 					return (UInt16)OperandMappedLDPart.MonitoringBreakpoint;
 				default:
 					return (UInt16)OperandMappedLDPart.None;
@@ -470,7 +470,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 				case BlockMappedLDPart.Below:
 					return LadderPathPart.Below;
 				case BlockMappedLDPart.MonitoringBreakpoint:
-					return LadderPathPart.Breakpoint;
+					return LadderPathPart.MonitoringBreakpoint;
 				default:
 					return LadderPathPart.None;
 			}
@@ -490,7 +490,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 					return (UInt16)BlockMappedLDPart.Above;
 				case LadderPathPart.Below:
 					return (UInt16)BlockMappedLDPart.Below;
-				case LadderPathPart.Breakpoint:
+				case LadderPathPart.MonitoringBreakpoint:
 					return (UInt16)BlockMappedLDPart.MonitoringBreakpoint;
 				default:
 					return (UInt16)BlockMappedLDPart.None;
@@ -593,7 +593,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 				case ParallelsMappedLDPart.Before:
 					return LadderPathPart.Before;
 				case ParallelsMappedLDPart.MonitoringBreakpoint:
-					return LadderPathPart.Breakpoint;
+					return LadderPathPart.MonitoringBreakpoint;
 				default:
 					return LadderPathPart.None;
 			}
@@ -604,7 +604,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 			switch (part) {
 				case LadderPathPart.Before:
 					return (UInt16)ParallelsMappedLDPart.Before;
-				case LadderPathPart.Breakpoint:
+				case LadderPathPart.MonitoringBreakpoint:
 					return (UInt16)ParallelsMappedLDPart.MonitoringBreakpoint;
 				default:
 					return (UInt16)ParallelsMappedLDPart.None;

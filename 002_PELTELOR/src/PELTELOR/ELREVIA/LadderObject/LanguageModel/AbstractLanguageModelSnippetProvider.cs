@@ -4,8 +4,6 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
     using PELTELOR.ELREVIA.LadderObject.Identification;
-    using PELTELOR.ELREVIA.LadderObject.LanguageModel.Library;
-    using PELTELOR.ELREVIA.LadderObject.Mathematics;
     using PELTELOR.ELREVIA.LadderObject.Util;
     using PELTELOR.ELREVIA.LadderObject.Visitor;
     using PELTELOR.ElreVia.Core.LanguageModel;
@@ -346,7 +344,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             var blockInfo = new BlockInfo(block, GetId(block));
             Process(blockInfo, expressionsIn);
-            return Traversal.Continue;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(StructuredTextBlock structuredTextBlock)
@@ -364,13 +362,13 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             RestoreState(state);
 
             Process(structuredTextBlock, Expression);
-            return Traversal.Continue;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Input input)
         {
             Process(input);
-            return Traversal.Continue;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Output output)
@@ -452,7 +450,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 AfterVisitTrees(parallelClosed, expressions);
             }
             RestoreState(state);
-            return Traversal.Continue;
+            return Traversal.Specific;
         }
 
         #region Traversal primitives
@@ -469,11 +467,11 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
         protected virtual Traversal Process(Coil coil) { return Traversal.Stop; }
 
-        protected virtual Traversal Process(BlockInfo bi, IList<IExpression> expressions) { return Traversal.Continue; }
+        protected virtual Traversal Process(BlockInfo bi, IList<IExpression> expressions) { return Traversal.Specific; }
 
-        protected virtual Traversal Process(StructuredTextBlock structuredTextBlock, IExpression expression) { return Traversal.Continue; }
+        protected virtual Traversal Process(StructuredTextBlock structuredTextBlock, IExpression expression) { return Traversal.Specific; }
 
-        protected virtual Traversal Process(Input input) { return Traversal.Continue; }
+        protected virtual Traversal Process(Input input) { return Traversal.Specific; }
 
         protected virtual Traversal Process(Output output) { return Traversal.Stop; }
 
@@ -487,7 +485,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
         protected virtual Traversal Process(ParallelOpen parallelOpen) { return Traversal.Stop; }
 
-        protected virtual Traversal Process(ParallelClosed parallelClosed, IExpression exprInput, IList<IExpression> expressions) { return Traversal.Continue; }
+        protected virtual Traversal Process(ParallelClosed parallelClosed, IExpression exprInput, IList<IExpression> expressions) { return Traversal.Specific; }
 
         protected long GetId(object o)
         {

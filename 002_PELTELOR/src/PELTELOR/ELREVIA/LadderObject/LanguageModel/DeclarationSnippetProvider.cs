@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using PELTELOR.ELREVIA.LadderObject.Visitor;
-using PELTELOR.ELREVIA.SR;
-using PELTELOR.ELREVIA.Util;
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.ExpressionParser.Expression;
-using PELTELOR.ElreVia.LanguageModel;
 
 namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 {
@@ -62,7 +58,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(Network network)
 		{
 			if (network.OutCommented)
-				return Traversal.SkipDown;
+				return Traversal.Specific;
 			// An empty network leaves the expression null, so no result variable is declared for
 			// it; a coil, jump, return or output clears it again.
 			if(network.Sequence.Elements.Any())
@@ -75,45 +71,45 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 				_implVars.Add(GetId(network));
 				ClearExpression();
 			}
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(Contact contact)
 		{
 			Trigger(contact.Operand);
 			SetDummyExpression();
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(Coil coil)
 		{
 			ClearExpression();
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(Jump jump)
 		{
 			ClearExpression();
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(Return ret)
 		{
 			ClearExpression();
-			return Traversal.Down;
+			return Traversal.Default;
 		}
 
 		protected override Traversal Process(InVariable inVariable)
 		{
 			Trigger(inVariable.Operand);
 			SetDummyExpression();
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(OutVariable outVariable)
 		{
 			ClearExpression();
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override Traversal Process(BlockInfo bi, IList<IExpression> expressions)
@@ -146,7 +142,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 			// Calls other than operators get one variable per output, starting at FirstOutput.
 			if (bi.KindOfCall != KindOfCall.Operator)
 				AddImplicitVariablesForOutputs(bi);
-			return Traversal.Down;
+			return Traversal.Default;
 		}
 
 		protected override Traversal Process(StructuredTextBlock structuredTextBlock, IExpression expression)
@@ -159,9 +155,9 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 			if (structuredTextBlock.Output.OutVariable != null)
 			{
 				ClearExpression();
-				return Traversal.SkipDown;
+				return Traversal.Specific;
 			}
-			return Traversal.Down;
+			return Traversal.Default;
 		}
 
 		protected override Traversal Process(Input input)
@@ -171,7 +167,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 			// before the pin's edge.
 			Trigger(input, _expression);
 			SetDummyExpression();
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 		protected override Traversal Process(ParallelOpen parallelOpen)
 		{
@@ -199,13 +195,13 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 				}
 			}
 			_expression = expr;
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		protected override PELTELOR.ELREVIA.LadderObject.Visitor.Traversal Process(ParallelClosed parallelClosed, IExpression exprInput, IList<IExpression> expressions)
 		{
 			SetDummyExpression();
-			return Traversal.Down;
+			return Traversal.Default;
 		}
 
 
@@ -228,7 +224,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 				_lvs.AcceptVisitor(this, element);
 			}
 			_bLastInSequence = lastInSequence;
-			return Traversal.SkipDown;
+			return Traversal.Specific;
 		}
 
 		#endregion

@@ -98,7 +98,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
         {
             if (network.OutCommented)
             {
-                return Visitor.Traversal.Skip;
+                return Visitor.Traversal.Specific;
             }
 
             // If there is a network label, create a LABLE-Statement from it.
@@ -155,7 +155,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 }
             }
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         #endregion
@@ -201,7 +201,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             _nIndexInSequence = nIndexInSequence;
             _bLastInSequence = bLastInSequence;
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         #endregion
@@ -272,7 +272,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             AddMonitoringExpressionForContact(contact, operandExpr);
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         #endregion
@@ -369,7 +369,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 IssueError(Resource.LM_Error_CoilInBlockInput, _id);
             }
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
         #endregion
 
@@ -506,7 +506,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             AddMonitoringExpression(inVariable, _expression);
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
         #endregion
 
@@ -594,7 +594,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 IssueError(Resource.LM_Error_OutVarInBlockInput, _id);
             }
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
         #endregion
 
@@ -634,13 +634,13 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 if (MayBeCreateStatementForOperator(bi.OperatorInformation))
                 {
                     _expression = null;
-                    return Visitor.Traversal.Skip;
+                    return Visitor.Traversal.Specific;
                 }
 
                 CheckOperatorBlockForErrors(bi);
 
                 _expression = ProcessOperator(bi, expressions, exprEn, exprEnEno);
-                return Visitor.Traversal.Skip;
+                return Visitor.Traversal.Specific;
             }
 
             // Create/get call expression with all input and output assignments
@@ -653,7 +653,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             // return expression for optimization
             if (QuickModel)
             {
-                return Visitor.Traversal.Skip;
+                return Visitor.Traversal.Specific;
             }
 
             #region calling user fbs, functions and methods
@@ -694,7 +694,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             }
             #endregion
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         protected override Visitor.Traversal Process(StructuredTextBlock structuredTextBlock, IExpression expression)
@@ -741,7 +741,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 ReportMainOutputModifier(id, structuredTextBlock.Output.Pin.Modifier);
                 _expression = exprVarEn;
             }
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         #endregion
@@ -770,7 +770,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 IssueError(Resource.LM_Error_StorageNABlockInputs, _id);
             }
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         #endregion
@@ -847,7 +847,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             // The expression of the first branch is the result of this parallel opening section
             _expression = exprTmpOne;
             RestoreState(stateBefore);
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         protected override Visitor.Traversal Process(ParallelClosed parallelClosed, IExpression exprInput, IList<IExpression> expressions)
@@ -909,7 +909,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 }
             }
 
-            return Visitor.Traversal.Skip;
+            return Visitor.Traversal.Specific;
         }
 
         private void CheckBlockForErrors(BlockInfo bi, IList<IExpression> expressions)

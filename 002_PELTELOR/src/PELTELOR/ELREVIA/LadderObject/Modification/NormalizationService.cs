@@ -121,7 +121,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification
             {
                 var idModel = LadderServices.Identification
                     .CreateIdentificationModel(dataModel, null);
-                var detector = new DetectNormalizationVisitor(idModel, LadderServices.Visitor);
+                var detector = new Visitors.DetectNormalizationVisitor(idModel, LadderServices.Visitor);
                 LadderServices.Visitor.AcceptVisitor(detector, dataModel);
                 if (detector.NextPathToNormalize == null)
                     return dataModel.Networks.Single();

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Text;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ELREVIA.LadderObject.Util;
-using PELTELOR.ELREVIA.LadderObject.Entity;
-using PELTELOR.ELREVIA.LadderObject.Entity.EntityElements;
 
 namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 {

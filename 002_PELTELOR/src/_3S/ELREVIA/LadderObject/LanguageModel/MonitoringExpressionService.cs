@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ELREVIA.LadderObject.Identification;
-using PELTELOR.ELREVIA.LadderObject.Lad;
 using PELTELOR.ELREVIA.LadderObject.Util;
 using PELTELOR.ELREVIA.LadderObject.Visitor;
 

@@ -7,7 +7,6 @@ using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Layout.Options;
 using PELTELOR.ELREVIA.LadderObject.Util;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

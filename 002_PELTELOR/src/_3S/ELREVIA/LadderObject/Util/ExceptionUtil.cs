@@ -15,7 +15,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Util
         /// </summary>
         /// <param name="obj">the object to check.</param>
         /// <param name="paramName">the parameter name, should not be null.</param>
-        public static void VerifyNotNull(object obj, string paramName)
+        public static void VerifyNotNull(this object obj, string paramName)
         {
             // The ArgumentNullException carries paramName, so callers pass nameof of their
             // argument.

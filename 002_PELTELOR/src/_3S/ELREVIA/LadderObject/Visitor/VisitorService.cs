@@ -77,11 +77,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
             // children, and any other value skips the children but still returns that value to the
             // caller.
             Traversal traversal = _client.Visit(model);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 foreach (var network in model.Networks)
                 {
@@ -89,7 +89,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
                     // overwritten by the next network, so the method returns the last network's
                     // result.
                     traversal = Visit(network);
-                    if (traversal == Traversal.Break)
+                    if (traversal == Traversal.Stop)
                     {
                         break;
                     }
@@ -103,11 +103,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(network, nameof(network));
             Traversal traversal = _client.Visit(network);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 // The network's single sequence is walked through Sequence.Accept, which comes
                 // back into Visit(Sequence).
@@ -121,18 +121,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(seq, nameof(seq));
             Traversal traversal = _client.Visit(seq);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 // Elements are visited in sequence order, and a Break from any nested branch or
                 // block input ends the remaining elements too.
                 foreach (var element in seq.Elements)
                 {
                     traversal = Visitor.Accept(element, this);
-                    if (traversal == Traversal.Break)
+                    if (traversal == Traversal.Stop)
                     {
                         break;
                     }
@@ -153,18 +153,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(contact, nameof(contact));
             Traversal traversal = _client.Visit(contact);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 // The operand is visited after the contact itself, and only when the client
                 // returned Continue for the contact.
                 traversal = Visit(contact.Operand);
-                if (traversal == Traversal.Break)
+                if (traversal == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
 
@@ -176,16 +176,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(coil, nameof(coil));
             Traversal traversal = _client.Visit(coil);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 traversal = Visit(coil.Operand);
-                if (traversal == Traversal.Break)
+                if (traversal == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
             return traversal;
@@ -211,16 +211,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(inVariable, nameof(inVariable));
             Traversal traversal = _client.Visit(inVariable);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 traversal = Visit(inVariable.Operand);
-                if (traversal == Traversal.Break)
+                if (traversal == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
             return traversal;
@@ -231,16 +231,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(outVariable, nameof(outVariable));
             Traversal traversal = _client.Visit(outVariable);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 traversal = Visit(outVariable.Operand);
-                if (traversal == Traversal.Break)
+                if (traversal == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
 
@@ -252,18 +252,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(parallelOpen, nameof(parallelOpen));
             Traversal traversal = _client.Visit(parallelOpen);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 // Each branch is a full sequence, so nesting is walked depth first; a Break inside
                 // one branch skips the remaining branches.
                 foreach (Sequence branch in parallelOpen.Branches)
                 {
                     traversal = Visitor.Accept(branch, this);
-                    if (traversal == Traversal.Break)
+                    if (traversal == Traversal.Stop)
                     {
                         break;
                     }
@@ -277,16 +277,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             ExceptionUtil.VerifyNotNull(parallelClosed, nameof(parallelClosed));
             Traversal traversal = _client.Visit(parallelClosed);
-            if (traversal == Traversal.Break)
+            if (traversal == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
-            if (traversal == Traversal.Continue)
+            if (traversal == Traversal.Default)
             {
                 foreach (Sequence branch in parallelClosed.Branches)
                 {
                     traversal = Visitor.Accept(branch, this);
-                    if (traversal == Traversal.Break)
+                    if (traversal == Traversal.Stop)
                     {
                         break;
                     }
@@ -301,7 +301,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
             // Unlike the other overloads, neither Input nor Output is checked for null, and only
             // Continue descends; any other result is handed back unchanged.
             Traversal result = _client.Visit(input);
-            if (result == Traversal.Continue)
+            if (result == Traversal.Default)
             {
                 result = Visitor.Accept(input.Sequence, this);
             }
@@ -313,7 +313,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
         {
             Traversal result = _client.Visit(output);
             // Outputs with no attached OutVariable are legal, so only the client sees them.
-            if (result == Traversal.Continue && output.OutVariable != null)
+            if (result == Traversal.Default && output.OutVariable != null)
             {
                 result = Visitor.Accept(output.OutVariable, this);
             }
@@ -327,26 +327,26 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
 
             Traversal result = _client.Visit(block);
 
-            if (result == Traversal.Break)
+            if (result == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
 
-            if (result == Traversal.Continue)
+            if (result == Traversal.Default)
             {
 
                 // Order is fixed: the instance operand first, then all inputs, then all outputs; a
                 // Break at any step skips the later steps.
                 result = Visit(block.Instance);
-                if (result == Traversal.Break)
+                if (result == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
 
                 result = VisitInOuts(block, result);
-                if (result == Traversal.Break)
+                if (result == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
 
             }
@@ -361,25 +361,25 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
 
             Traversal result = _client.Visit(structuredTextBlock);
 
-            if (result == Traversal.Break)
+            if (result == Traversal.Stop)
             {
-                return Traversal.Break;
+                return Traversal.Stop;
             }
 
-            if (result == Traversal.Continue)
+            if (result == Traversal.Default)
             {
                 // A structured text block has exactly one Input and one Output, visited in that
                 // order.
                 result = Visitor.Accept(structuredTextBlock.Input, this);
-                if (result == Traversal.Break)
+                if (result == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
 
                 result = Visitor.Accept(structuredTextBlock.Output, this);
-                if (result == Traversal.Break)
+                if (result == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
 
@@ -399,18 +399,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Visitor
             foreach (Input input in block.Inputs)
             {
                 result = Visitor.Accept(input, this);
-                if (result == Traversal.Break)
+                if (result == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
 
             foreach (Output output in block.Outputs)
             {
                 result = Visitor.Accept(output, this);
-                if (result == Traversal.Break)
+                if (result == Traversal.Stop)
                 {
-                    return Traversal.Break;
+                    return Traversal.Stop;
                 }
             }
 

@@ -54,10 +54,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         public SocketElement Build()
         {
-            var pathOuter   = _path?.WithPart(LadderPathPart.Layout);
-            var pathType    = _path?.WithPart(LadderPathPart.Type);
-            var pathBitmap  = _path?.WithPart(LadderPathPart.Bitmap);
-            var pathDown    = _path?.WithPart(LadderPathPart.VarDown);
+            var pathOuter   = _path?.WithPart(LadderPathPart.BlockInner);
+            var pathType    = _path?.WithPart(LadderPathPart.BlockType);
+            var pathBitmap  = _path?.WithPart(LadderPathPart.BlockBitmap);
+            var pathDown    = _path?.WithPart(LadderPathPart.Below);
             // An empty type gets a 2 by 1 placeholder, so the box still has a cell to select.
             var textType = string.IsNullOrEmpty(_setup.Type) ? (LayoutElementBase)new EmptyTextPlaceholderElement(2, 1, pathType)
                                                              : CreateUnrestrictedText(_setup.Type, AxisAlignment.Center, null, pathType);
@@ -69,11 +69,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // The output operands are given the input operands, and the output name texts the
             // input name texts, because each builder depends on what was built before it.
             var varIn       = CreateOperands(textType, _setup.Inputs, RenderingAttributes.Glyph.LeftPowerRail, 
-                                             LadderPathPart.VarIn, _options, null);
+                                             LadderPathPart.BlockInput, _options, null);
             var varOut      = CreateOperands(textType, _setup.Outputs, RenderingAttributes.Glyph.NoOutputVariable, 
-                                             LadderPathPart.VarOut, _options, varIn);
-            var varInTexts  = CreateVarTexts(true, _setup.Inputs, varIn, LadderPathPart.VarInName, 1, null);
-            var varOutTexts = CreateVarTexts(false, _setup.Outputs, varOut, LadderPathPart.VarOutName, 1, varInTexts);
+                                             LadderPathPart.BlockOutput, _options, varIn);
+            var varInTexts  = CreateVarTexts(true, _setup.Inputs, varIn, LadderPathPart.BlockInputPinName, 1, null);
+            var varOutTexts = CreateVarTexts(false, _setup.Outputs, varOut, LadderPathPart.BlockOutputPinName, 1, varInTexts);
             var bitmap      = CreateBitmapWithPosition(pathBitmap, _setup, pathDown, _options.BlockOption);
             // Index 1 of the middle shelf is the bitmap column, which takes the stretch between
             // the input and output name columns.
@@ -151,11 +151,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_path is not null && _registeredPathNavs is not null)
             {
-                var pathOuter   = _path.WithPart(LadderPathPart.Layout);
-                var pathType    = _path.WithPart(LadderPathPart.Type);
-                var pathBitmap  = _path.WithPart(LadderPathPart.Bitmap);
-                var pathVarUp   = _path.WithPart(LadderPathPart.VarUp);
-                var pathVarDown = _path.WithPart(LadderPathPart.VarDown);
+                var pathOuter   = _path.WithPart(LadderPathPart.BlockInner);
+                var pathType    = _path.WithPart(LadderPathPart.BlockType);
+                var pathBitmap  = _path.WithPart(LadderPathPart.BlockBitmap);
+                var pathVarUp   = _path.WithPart(LadderPathPart.Above);
+                var pathVarDown = _path.WithPart(LadderPathPart.Below);
 
                 var pathDefault = pathType;
                 ILadderPath? pathOuterLeft = null;
@@ -164,18 +164,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 // With no inputs or outputs, the outer layout has no left or right neighbour.
                 if (_setup.Inputs.List.Count > 0)
                 {
-                    pathOuterLeft = _setup.Inputs.List[0].Path.WithPart(LadderPathPart.VarIn);
+                    pathOuterLeft = _setup.Inputs.List[0].Path.WithPart(LadderPathPart.BlockInput);
                 }
 
                 if (_setup.Outputs.List.Count > 0)
                 {
-                    pathOuterRight = _setup.Outputs.List[0].Path.WithPart(LadderPathPart.VarOut);
+                    pathOuterRight = _setup.Outputs.List[0].Path.WithPart(LadderPathPart.BlockOutput);
                 }
 
                 _registeredPathNavs.Add(pathOuter, new PathNavigationItem(pathDefault, pathOuter, pathOuterLeft, pathOuterRight, pathType, null)); 
                 // Up from the type goes to the operand of the first child, which is the instance
                 // row above the box.
-                _registeredPathNavs.Add(pathType, new PathNavigationItem(pathDefault, pathType, pathOuter, pathOuter, _path.Descend(0).WithPart(LadderPathPart.Operand), pathVarUp));
+                _registeredPathNavs.Add(pathType, new PathNavigationItem(pathDefault, pathType, pathOuter, pathOuter, _path.Descend(0).WithPart(LadderPathPart.OperandExpression), pathVarUp));
                 _registeredPathNavs.Add(pathVarUp, new PathNavigationItem(pathDefault, pathVarUp, pathOuter, pathOuter, pathType, pathBitmap));
                 _registeredPathNavs.Add(pathBitmap, new PathNavigationItem(pathDefault, pathBitmap, pathOuter, pathOuter, pathVarUp, pathVarDown));
                 _registeredPathNavs.Add(pathVarDown, new PathNavigationItem(pathDefault, pathVarDown, pathOuter, pathOuter, pathBitmap, pathOuter));

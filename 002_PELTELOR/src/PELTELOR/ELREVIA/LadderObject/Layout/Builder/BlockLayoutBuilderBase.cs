@@ -59,7 +59,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
                 AddModifierLayoutAttributes(inputOutput.RenderingAttributes, connectionModifier);
 
-                var operandsPath = inputOutput.Path?.WithPart(LadderPathPart.Operand);
+                var operandsPath = inputOutput.Path?.WithPart(LadderPathPart.OperandExpression);
                 // positionIndex is the stretch index, telling the shelf which child absorbs extra
                 // width.
                 var childe = CreateOperandsWithPosition(
@@ -201,7 +201,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
                 if (IsBreakPointPossible(inOut.Path))
                 {
-                    var breakpoint = new FixedPlainElement(widthAlignment: 1, heightAlignment: 1, path: inOut.Path?.WithPart(LadderPathPart.Breakpoint));
+                    var breakpoint = new FixedPlainElement(widthAlignment: 1, heightAlignment: 1, path: inOut.Path?.WithPart(LadderPathPart.MonitoringBreakpoint));
                     breakpoint.RenderingAttributes.Add(_Ge.Glyph, RenderingAttributes.Glyph.LineHorizontal);
 
                     var afterBreakpoint = new PlainElement();
@@ -430,7 +430,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 // The pin path is stripped of its part and then re-tagged as Input or Output,
                 // giving the variable path on the block side.
                 var defaultNavigationObj = paramPath.WithoutPart();
-                var varPath = isInput ? path.WithoutPart().WithPart(LadderPathPart.Input) : path.WithoutPart().WithPart(LadderPathPart.Output);
+                var varPath = isInput ? path.WithoutPart().WithPart(LadderPathPart.BlockInput) : path.WithoutPart().WithPart(LadderPathPart.BlockOutput);
 
                 var varPathNoPart = varPath.WithoutPart();
 
@@ -443,24 +443,24 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                     // entry goes left back to the parameter and right to the block instance.
                     if (isInOutVar)
                     {
-                        _registeredPathNavs.Add(paramPath, new PathNavigationItem(paramPathWithPart, paramPath, null, varPath, defaultNavigationObj.GetPrevious().WithPart(LadderPathPart.Input), defaultNavigationObj.GetNext().WithPart(LadderPathPart.Input)));
-                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, paramPath, varPathNoPart.GetParent().WithPart(LadderPathPart.Instance), varPathNoPart.GetPrevious().WithPart(LadderPathPart.Input), varPathNoPart.GetNext().WithPart(LadderPathPart.Input)));
+                        _registeredPathNavs.Add(paramPath, new PathNavigationItem(paramPathWithPart, paramPath, null, varPath, defaultNavigationObj.GetPrevious().WithPart(LadderPathPart.BlockInput), defaultNavigationObj.GetNext().WithPart(LadderPathPart.BlockInput)));
+                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, paramPath, varPathNoPart.GetParent().WithPart(LadderPathPart.BlockInner), varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockInput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockInput)));
                     }
                     else
                     {
                         // A plain input has no parameter element, so Left jumps into the first
                         // child's Variable part instead.
-                        var operandPath = varPathNoPart.Descend(0).WithPart(LadderPathPart.Variable);
+                        var operandPath = varPathNoPart.Descend(0).WithPart(LadderPathPart.OperandExpression);
 
-                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, operandPath, varPathNoPart.GetParent().WithPart(LadderPathPart.Instance), varPathNoPart.GetPrevious().WithPart(LadderPathPart.Input), varPathNoPart.GetNext().WithPart(LadderPathPart.Input)));
+                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, operandPath, varPathNoPart.GetParent().WithPart(LadderPathPart.BlockInner), varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockInput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockInput)));
                     }
                 }
                 else
                 {
                     // Outputs mirror inputs. The parameter entry has no right neighbour and goes
                     // left to the pin, and the pin entry goes left to the block instance.
-                    _registeredPathNavs.Add(paramPath, new PathNavigationItem(paramPathWithPart, paramPath, varPath, null, defaultNavigationObj.GetPrevious().WithPart(LadderPathPart.Output), defaultNavigationObj.GetNext().WithPart(LadderPathPart.Output)));
-                    _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, varPathNoPart.GetParent().WithPart(LadderPathPart.Instance), paramPath, varPathNoPart.GetPrevious().WithPart(LadderPathPart.Output), varPathNoPart.GetNext().WithPart(LadderPathPart.Output)));
+                    _registeredPathNavs.Add(paramPath, new PathNavigationItem(paramPathWithPart, paramPath, varPath, null, defaultNavigationObj.GetPrevious().WithPart(LadderPathPart.BlockOutput), defaultNavigationObj.GetNext().WithPart(LadderPathPart.BlockOutput)));
+                    _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, varPathNoPart.GetParent().WithPart(LadderPathPart.BlockInner), paramPath, varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockOutput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockOutput)));
                 }
             }
         }

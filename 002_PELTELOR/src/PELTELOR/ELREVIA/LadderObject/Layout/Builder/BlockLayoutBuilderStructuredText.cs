@@ -59,27 +59,27 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         public SocketElement Build()
         {
-            ILadderPath path_CenterShelf = _path?.WithPart(LadderPathPart.CenterShelf);
-            ILadderPath path_Code = _path?.WithPart(LadderPathPart.CodeText);
+            ILadderPath path_CenterShelf = _path?.WithPart(LadderPathPart.BlockInner);
+            ILadderPath path_Code = _path?.WithPart(LadderPathPart.BlockSTCode);
             // The code stack reuses the path parts UnusedIndex_61 and UnusedIndex_62 for its up
             // and down slots, and RegisterNavigation uses the same parts, so both places must
             // change together.
-            ILadderPath path_Up = _path?.WithPart(LadderPathPart.UnusedIndex_61);
-            ILadderPath path_Down = _path?.WithPart(LadderPathPart.UnusedIndex_62);
+            ILadderPath path_Up = _path?.WithPart(LadderPathPart.Above);
+            ILadderPath path_Down = _path?.WithPart(LadderPathPart.Below);
 
            StackElement leftConnectorsStack =
-                CreateOperands(null, _setup.Inputs, RenderingAttributes.Glyph.InputConnector, LadderPathPart.LeftOperandsStack, _options);
+                CreateOperands(null, _setup.Inputs, RenderingAttributes.Glyph.InputConnector, LadderPathPart.BlockInput, _options);
 
             // The left stack is passed in so the right connectors can be laid out against it.
             StackElement rightConnectorsStack =
-                CreateOperands(null, _setup.Outputs, RenderingAttributes.Glyph.OutputConnector, LadderPathPart.RightOperandsStack, _options, leftConnectorsStack);
+                CreateOperands(null, _setup.Outputs, RenderingAttributes.Glyph.OutputConnector, LadderPathPart.BlockOutput, _options, leftConnectorsStack);
 
             StackElement leftTextsStack =
                 CreateVarTexts(true, _setup.Inputs, leftConnectorsStack,
-                    LadderPathPart.LeftOperandsTextStack);
+                    LadderPathPart.BlockInputPinName);
             StackElement rightTextsStack =
                 CreateVarTexts(false, _setup.Outputs, rightConnectorsStack,
-                    LadderPathPart.RightOperandsTextStack, contentList: leftTextsStack);
+                    LadderPathPart.BlockOutputPinName, contentList: leftTextsStack);
 
             StackElement codeContent = CreateCodeWithPosition(path_Code, path_Up, path_Down);
 
@@ -172,12 +172,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // the same path is registered twice.
             if (_path != null && _registeredPathNavs != null)
             {
-                var path_CenterShelf = _path.WithPart(LadderPathPart.CenterShelf);
+                var path_CenterShelf = _path.WithPart(LadderPathPart.BlockInner);
                 var path_Network = _path.WithPart(LadderPathPart.Network);
 
-                var path_CodeContent = _path.WithPart(LadderPathPart.UnusedIndex_61);
-                var path_StructuredTextCode = _path.WithPart(LadderPathPart.CodeText);
-                var path_PositionStack = _path.WithPart(LadderPathPart.UnusedIndex_62);
+                var path_CodeContent = _path.WithPart(LadderPathPart.Above);
+                var path_StructuredTextCode = _path.WithPart(LadderPathPart.BlockSTCode);
+                var path_PositionStack = _path.WithPart(LadderPathPart.Below);
                 // Every entry uses the center shelf as its first target.
                 var path_Input = path_CenterShelf;
                 ILadderPath path_InputConnector = null;
@@ -185,11 +185,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 // With no inputs or outputs the matching connector target stays null.
                 if (_setup.Inputs.List.Count > 0)
                 {
-                    path_InputConnector = _setup.Inputs.List[0].Path.WithPart(LadderPathPart.LeftOperandsStack);
+                    path_InputConnector = _setup.Inputs.List[0].Path.WithPart(LadderPathPart.BlockInput);
                 }
                 if (_setup.Outputs.List.Count > 0)
                 {
-                    path_OutputConnector = _setup.Outputs.List[0].Path.WithPart(LadderPathPart.RightOperandsStack);
+                    path_OutputConnector = _setup.Outputs.List[0].Path.WithPart(LadderPathPart.BlockOutput);
                 }
                 _registeredPathNavs.Add(path_CenterShelf, new PathNavigationItem(path_Input, path_CenterShelf, path_InputConnector, path_OutputConnector, path_CodeContent, null));
                 _registeredPathNavs.Add(path_Network, new PathNavigationItem(path_Input, path_Network, path_InputConnector, path_OutputConnector, path_CodeContent, null));

@@ -2,8 +2,6 @@ using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Layout.Builder.Setup;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
-using PELTELOR.ELREVIA.LadderObject.Layout.Model;
-using PELTELOR.ELREVIA.LadderObject.Utilities;
 using PELTELOR.ELREVIA.LadderObject.Layout.Options;
 using System;
 using System.Linq;

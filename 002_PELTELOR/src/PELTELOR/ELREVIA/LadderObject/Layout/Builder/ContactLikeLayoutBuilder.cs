@@ -5,8 +5,7 @@ using PELTELOR.ELREVIA.LadderObject.Layout.Collections;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using PELTELOR.ELREVIA.LadderObject.Layout.Options;
-using RenderingAttributes;
-using PELTELOR.ELREVIA.LadderObject.CLayout;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 
 namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 {
@@ -59,8 +58,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             // With no path, these stay null through the null-conditional operator, and the
             // elements built from them carry no path.
-            var networkPositionPath = _path?.WithPart(LadderPathPart.NetworkPositionElement);
-            var glyphAndOperandPath = _path?.WithPart(LadderPathPart.GlyphAndOperandStack);
+            var networkPositionPath = _path?.WithPart(LadderPathPart.Before);
+            var glyphAndOperandPath = _path?.WithPart(LadderPathPart.Below);
             var networkPositionElement = networkPositionPath.BuildPlainPositionElement();
 
             var insertionStack = LayoutHelper.BuildInsertionStack(
@@ -91,7 +90,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // build.
             var operand = _setup.PreBuiltOperand ?? _setup.OperandBuilder.Build();
 
-            var pathGlyph = _path?.WithPart(LadderPathPart.GlyphElement);
+            var pathGlyph = _path?.WithPart(LadderPathPart.Content);
 
             // AddIf adds an attribute only when its flag is true, so unset modifiers leave no
             // attribute on the glyph.
@@ -124,9 +123,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 return;
 
             var networkStackPath = _path.WithPart(LadderPathPart.NetworkStack);
-            var networkPositionPath = _path.WithPart(LadderPathPart.NetworkPositionElement);
-            var stackPath = _path.WithPart(LadderPathPart.GlyphAndOperandStack);
-            var glyphPath = _path.WithPart(LadderPathPart.GlyphElement);
+            var networkPositionPath = _path.WithPart(LadderPathPart.Before);
+            var stackPath = _path.WithPart(LadderPathPart.Below);
+            var glyphPath = _path.WithPart(LadderPathPart.Content);
 
             // Every item shares the glyph path as its layout path, so navigation to any part
             // resolves to the glyph.
@@ -159,7 +158,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             // Descend(0) gives a child of this element's path, so moving past the glyph lands on
             // the cursor one level down.
-            var navCursor = _path.Descend(0).WithPart(LadderPathPart.NetworkCursor);
+            var navCursor = _path.Descend(0).WithPart(LadderPathPart.OperandExpression);
             var symbolNav = new PathNavigationItem(
                 layoutPath,
                 mounted: glyphPath,

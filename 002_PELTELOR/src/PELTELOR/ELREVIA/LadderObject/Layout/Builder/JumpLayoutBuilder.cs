@@ -4,8 +4,7 @@ using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Layout.Collections;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
-using RenderingAttributes;
-using PELTELOR.ELREVIA.LadderObject.CLayout;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 
 namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 {
@@ -41,9 +40,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         public AxisShelfElement Build()
         {
-            var networkPositionPath = _path?.WithPart(LadderPathPart.NetworkPositionElement);
-            var symbolStackPath = _path?.WithPart(LadderPathPart.GlyphAndOperandStack);
-            var symbolPath = _path?.WithPart(LadderPathPart.GlyphElement);
+            var networkPositionPath = _path?.WithPart(LadderPathPart.Before);
+            var symbolStackPath = _path?.WithPart(LadderPathPart.Below);
+            var symbolPath = _path?.WithPart(LadderPathPart.Content);
             // As in the contact-like builder, a null path gives null child paths and elements
             // without a path.
             var networkPositionElement = networkPositionPath.BuildPlainPositionElement();
@@ -61,7 +60,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             symbolElement.RenderingAttributes.AddIf(GraphicalElement.Negation, _setup.Negated);
             symbolElement.Hint = "jump symbol";
 
-            var labelPath = _path?.WithPart(LadderPathPart.JumpLabel);
+            var labelPath = _path?.WithPart(LadderPathPart.JumpTarget);
             // An empty label is replaced by one space so the text element does not render empty; a
             // null label is passed on as is.
             var staticTextElement = new StaticTextElement(_setup.Label == string.Empty ? " ": _setup.Label, null, 1f, null, AxisAlignment.Center, null, labelPath);
@@ -89,10 +88,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 return;
 
             var networkStackPath = _path.WithPart(LadderPathPart.NetworkStack);
-            var networkPositionPath = _path.WithPart(LadderPathPart.NetworkPositionElement);
-            var symbolStackPath = _path.WithPart(LadderPathPart.GlyphAndOperandStack);
-            var glyphPath = _path.WithPart(LadderPathPart.GlyphElement);
-            var labelPath = _path.WithPart(LadderPathPart.JumpLabel);
+            var networkPositionPath = _path.WithPart(LadderPathPart.Before);
+            var symbolStackPath = _path.WithPart(LadderPathPart.Below);
+            var glyphPath = _path.WithPart(LadderPathPart.Content);
+            var labelPath = _path.WithPart(LadderPathPart.JumpTarget);
 
             ILadderPath layoutPath = labelPath;
             var networkStackNav = new PathNavigationItem(

@@ -6,10 +6,8 @@ using PELTELOR.ELREVIA.LadderObject.Layout.Collections;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using PELTELOR.ELREVIA.LadderObject.Layout.Options;
-using RenderingAttributes;
-using PELTELOR.ELREVIA.LadderObject.CLayout;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 using PELTELOR.ELREVIA.LadderObject.Layout.Builder.Setup;
-using PELTELOR.ELREVIA.LadderObject.Layout.Builder.Setup.Collections;
 using PELTELOR.ELREVIA.LadderObject.Util;
 
 namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
@@ -58,7 +56,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 elements.Add(new PlainElement(2, 2));
             }
 
-            var phantomElementPath = _path?.WithPart(LadderPathPart.ProgramPhantom);
+            var phantomElementPath = _path?.WithPart(LadderPathPart.Model);
             var overflowElement = new FixedPlainElement(1.5f, 1.0f, path: phantomElementPath);
             
             overflowElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.PhantomBox);
@@ -90,8 +88,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             if (_path == null || _registeredPathNavs == null)
                 return;
 
-            var programPhantomPath = _path.WithPart(LadderPathPart.ProgramPhantom);
-            ILadderPath layoutPath = _path.WithPart(LadderPathPart.ProgramPhantom);
+            var programPhantomPath = _path.WithPart(LadderPathPart.Model);
+            ILadderPath layoutPath = _path.WithPart(LadderPathPart.Model);
             var modelNav = new PathNavigationItem(
                 layoutPath,
                 mounted: programPhantomPath,

@@ -58,7 +58,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         private LayoutElementBase BuildEmpty()
         {
-            ILadderPath path = _setup.Path?.WithPart(m.ExpressionPart);
+            ILadderPath path = _setup.Path?.WithPart(m.OperandExpression);
             // The empty operand still gets an expression path, so the cursor can land on it and a
             // value can be typed in.
             LayoutElementBase operand = CreateNonOptionalTextElement(string.Empty, false, path);
@@ -71,7 +71,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             StackElement operandWithPlaceholder;
             if (!string.IsNullOrEmpty(_setup.MonitoringValuePlaceholder))
             {
-                ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringValuePart);
+                ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringText);
                 LayoutElementBase monitoringElem = CreateMonitoringElement(_setup.MonitoringValuePlaceholder, monitoringPath);
                 // When a monitoring value is set, it replaces the empty placeholder in the stack,
                 // so the placeholder element built above is not shown.
@@ -102,7 +102,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // height and line up across the rung.
             if (_options.Operands.ShowComments)
             {
-                ILadderPath commentPath = _setup.Path?.WithPart(m.OperandCommentPart);
+                ILadderPath commentPath = _setup.Path?.WithPart(m.OperandComment);
                 var commentElem = CreateNonOptionalTextElement(_setup.Comment, true, commentPath);
                 ModifyTextAlignmentForConnections(commentElem);
                 elements.Add(commentElem);
@@ -112,7 +112,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // comment.
             if (_options.Operands.ShowSymbolComments && _setup.SymbolComment.Length > 0)
             {
-                ILadderPath symbolCommentPath = _setup.Path?.WithPart(m.SymbolCommentPart);
+                ILadderPath symbolCommentPath = _setup.Path?.WithPart(m.OperandSymbolComment);
                 var symbolCommentElem = CreateTextElement(_setup.SymbolComment, s_lineBreakStrategyForComments, symbolCommentPath);
                 symbolCommentElem.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.TypeInfo);
                 symbolCommentElem.RenderingAttributes.Add(GraphicalElement.IsTruncated);
@@ -123,7 +123,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             if (_options.Operands.ShowAddresses && _setup.Address.Length > 0)
             {
-                ILadderPath addressPath = _setup.Path?.WithPart(m.OperandAddressPart);
+                ILadderPath addressPath = _setup.Path?.WithPart(m.OperandAddress);
                 var addressElem = CreateTextElement(_setup.Address, s_lineBreakStrategyForExpressions, addressPath);
                 addressElem.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.Address);
                 addressElem.RenderingAttributes.Add(GraphicalElement.IsTruncated);
@@ -135,7 +135,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             if (!string.IsNullOrEmpty(_setup.MonitoringValuePlaceholder))
             {
-                ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringValuePart);
+                ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringText);
                 var monitoringElem = CreateMonitoringElement(_setup.MonitoringValuePlaceholder, monitoringPath);
                 elements.Add(monitoringElem);
             }
@@ -179,14 +179,14 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         private LayoutElementBase BuildOperand_CreateExpression()
         {
-            ILadderPath expressionPath = _setup.Path?.WithPart(m.ExpressionPart);
+            ILadderPath expressionPath = _setup.Path?.WithPart(m.OperandExpression);
             LayoutElementBase operandExpression = CreateNonOptionalTextElement(_setup.Expression, false, expressionPath);
             operandExpression.RenderingAttributes.Add(GraphicalElement.IsOrConcatenated);
             ModifyTextAlignmentForConnections(operandExpression);
             RegisterNavigation();
             if (IsBreakPointPossible())
             {
-                LayoutElementBase breakPointElement = new FixedPlainElement(1, 1, _setup.Path?.WithPart(m.OperandBreakpointPart));
+                LayoutElementBase breakPointElement = new FixedPlainElement(1, 1, _setup.Path?.WithPart(m.MonitoringBreakpoint));
                 breakPointElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.Breakpoint);
                 LayoutElementBase emptyElement = new PlainElement(0, 0, null, null);
                 LayoutElementBase emptyElement2 = new PlainElement(0, 0, null, null);
@@ -269,11 +269,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_setup.Path != null && _registeredPathNavs != null)
             {
-                var commentPath = _setup.Path?.WithPart(m.OperandCommentPart);
-                var symbolCommentPath = _setup.Path?.WithPart(m.SymbolCommentPart);
-                var addressPath = _setup.Path?.WithPart(m.OperandAddressPart);
-                var phvPath = _setup.Path?.WithPart(m.MonitoringValuePart);
-                var exprPath = _setup.Path?.WithPart(m.ExpressionPart);
+                var commentPath = _setup.Path?.WithPart(m.OperandComment);
+                var symbolCommentPath = _setup.Path?.WithPart(m.OperandSymbolComment);
+                var addressPath = _setup.Path?.WithPart(m.OperandAddress);
+                var phvPath = _setup.Path?.WithPart(m.MonitoringText);
+                var exprPath = _setup.Path?.WithPart(m.OperandExpression);
                 // All parts use the expression path as their parent, so leaving any part returns
                 // to the expression.
                 var parentPath = exprPath;

@@ -125,7 +125,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var stackElement = new StackElement(list.ToArray(), 0, 0, 1f, 0f, null, _path);
             stackElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, Glyph);
 
-            var posPath = _path?.WithPart(LadderPathPart.ParallelInsertStack_60);
+            var posPath = _path?.WithPart(LadderPathPart.Before);
 
             LayoutElementBase insertionStack;
             // The breakpoint column is used only when breakpoints are requested and the check
@@ -133,7 +133,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             if (IsBreakPointPossible())
             {
                 LayoutElementBase insertArrow = LayoutHelper.BuildPlainPositionElement(posPath);
-                LayoutElementBase breakpoint = new FixedPlainElement(1, 1f, _path?.WithPart(LadderPathPart.ParallelBreakpointInsert_71));
+                LayoutElementBase breakpoint = new FixedPlainElement(1, 1f, _path?.WithPart(LadderPathPart.MonitoringBreakpoint));
                 breakpoint.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, RenderingAttributes.Glyph.Breakpoint);
                 
                 insertionStack = new StackElement(new LayoutElementBase[] { breakpoint, insertArrow }, 1, 1);
@@ -143,7 +143,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 // Here the up arrow is hidden exactly when breakpoints are requested but not
                 // allowed, and the down slot is pathless with its arrow always hidden.
                 insertionStack = LayoutHelper.BuildInsertionStack(
-                    _path?.WithPart(LadderPathPart.UnusedIndex_61),
+                    _path?.WithPart(LadderPathPart.Above),
                     LayoutHelper.BuildPlainPositionElement(posPath),
                     null,
                     _setup.DrawBreakpoints,
@@ -169,9 +169,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 // The local names differ from the parts they hold: posPath uses the breakpoint
                 // part and breakPointPath uses the insert-stack part.
-                var posPath = _path.WithPart(LadderPathPart.ParallelBreakpointInsert_71);
-                var insPath = _path.WithPart(LadderPathPart.ParallelInsertElement_61);
-                var breakPointPath = _path.WithPart(LadderPathPart.ParallelInsertStack_60);
+                var posPath = _path.WithPart(LadderPathPart.MonitoringBreakpoint);
+                var insPath = _path.WithPart(LadderPathPart.Above);
+                var breakPointPath = _path.WithPart(LadderPathPart.Before);
                 var connPath = _path.WithPart(LadderPathPart.ConnectionIndexPath);
                 var networkPosPath = breakPointPath;
 

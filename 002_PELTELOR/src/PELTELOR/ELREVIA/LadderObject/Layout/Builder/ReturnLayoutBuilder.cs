@@ -44,7 +44,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         public AxisShelfElement Build()
         {
 
-            ILadderPath parentPath = _path?.WithPart(m.ReturnPart);
+            ILadderPath parentPath = _path?.WithPart(m.Content);
 
             // The circle and the flag share the return path, so selecting either selects the whole
             // return block.
@@ -54,12 +54,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             graphicalElement.RenderingAttributes.AddIf(GraphicalElement.Negated, _setup.Negated);
 
             //Build the element for the border of the prefix/postfix-operand
-            ILadderPath plainPath = _path?.WithPart(m.GlyphPart);
-            ILadderPath exprPath = _path?.WithPart(m.PreOrPostOperandPart);
+            ILadderPath plainPath = _path?.WithPart(m.Before);
+            ILadderPath exprPath = _path?.WithPart(m.Below);
             StackElement preOrPostOperand = LayoutHelper.BuildInsertionStack(null, LayoutHelper.BuildPlainPositionElement(plainPath), exprPath, true, _setup.IsOnlineLayout);
 
             //Build the element for the return-text
-            ILadderPath textPath = _path?.WithPart(m.NodeTitlePart);
+            ILadderPath textPath = _path?.WithPart(m.ReturnText);
             // The title is held to a single line with no width limit, so it is never wrapped.
             StaticTextElement returnText = new StaticTextElement(RETURNTEXT, default(float?), 1, null, AxisAlignment.Center, null, textPath);
             returnText.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.Address);
@@ -85,11 +85,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_path != null && _registeredPathNavs != null)
             {
-                var parentPath = _path?.WithPart(m.ReturnPart);
-                var negationPath = _path?.WithPart(m.NegationPart);
-                var glyphPath = _path?.WithPart(m.GlyphPart);
-                var exprPath = _path?.WithPart(m.PreOrPostOperandPart);
-                var textPath = _path?.WithPart(m.NodeTitlePart);
+                var parentPath = _path?.WithPart(m.Content);
+                var negationPath = _path?.WithPart(m.Negation);
+                var glyphPath = _path?.WithPart(m.Before);
+                var exprPath = _path?.WithPart(m.Below);
+                var textPath = _path?.WithPart(m.ReturnText);
 
                 // The title path is the root of all entries, so the other parts lead back to it.
                 var rootPath = textPath;

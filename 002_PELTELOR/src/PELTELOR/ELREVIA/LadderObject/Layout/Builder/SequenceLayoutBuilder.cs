@@ -44,7 +44,7 @@ public sealed partial class SequenceLayoutBuilder :
 
         // Without a path the end element has no path, and no navigation entry is registered for
         // it.
-        var finalPath = _path?.WithPart(LadderPathPart.FinalPart);
+        var finalPath = _path?.WithPart(LadderPathPart.Last);
         var finalPlainElement = new FixedPlainElement(1.5f, 1.0f, finalPath);
         finalPlainElement.RenderingAttributes.Add(
             RenderingAttributes.GraphicalElement.Symbol,
@@ -68,7 +68,7 @@ public sealed partial class SequenceLayoutBuilder :
     {
         if (_path != null && _registeredPathNavs != null)
         {
-            var finalPath = _path.WithPart(LadderPathPart.FinalPart);
+            var finalPath = _path.WithPart(LadderPathPart.Last);
             var navTreePath = finalPath;
             _registeredPathNavs.Add(finalPath, new ModelNavigation.PathNavigationItem(navTreePath, finalPath));
         }
@@ -86,6 +86,10 @@ public sealed partial class SequenceLayoutBuilder :
     }
 
     #region Types
+
+    public interface ISetup : IAnyElementListSetup<ISetup>
+    {
+    }
 
     private sealed class SetupData :
         AnyElementListSetupDataBase<ISetup>,

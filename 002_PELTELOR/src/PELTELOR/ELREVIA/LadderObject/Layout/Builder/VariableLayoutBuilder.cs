@@ -1,6 +1,5 @@
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
-using PELTELOR.ELREVIA.LadderObject.Layout.Model;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Layout.Options;
 using System;
@@ -53,8 +52,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // on the node, not on the operand.
             var pathNode = lbeOperand.Path?.WithoutPart()
                                      .GetParent();
-            var pathVarInsert = pathNode?.WithPart(LadderPathPart.VarInsert);
-            var pathVarDown   = pathNode?.WithPart(LadderPathPart.VarDown);
+            var pathVarInsert = pathNode?.WithPart(LadderPathPart.Before);
+            var pathVarDown   = pathNode?.WithPart(LadderPathPart.Below);
             StackElement stackInsert = LayoutHelper.BuildInsertionStack(null,
                                                                         LayoutHelper.BuildPlainPositionElement(pathVarInsert), 
                                                                         pathVarDown, 
@@ -92,7 +91,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 // Dictionary.Add throws on a duplicate key, so the same node must not be
                 // registered twice.
                 _registeredPathNavs.Add(parentNodePath, new PathNavigationItem(parentNodePath,                                           // defaultElementPath
-                                                                               path.WithoutPart().WithPart(LadderPathPart.Operand), // current
+                                                                               path.WithoutPart().WithPart(LadderPathPart.OperandExpression), // current
                                                                                Left: null, Right: null, Up: null, Down: null));
             }
         }
@@ -107,10 +106,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 var parentNodePath = path.WithoutPart()
                                          .GetParent();
-                var pathVarUp      = parentNodePath.WithPart(LadderPathPart.VarUp);
-                var pathVarInsert  = parentNodePath.WithPart(LadderPathPart.VarInsert);
-                var pathVarDown    = parentNodePath.WithPart(LadderPathPart.VarDown);
-                var pathOperand    = path.WithoutPart().WithPart(LadderPathPart.Operand);
+                var pathVarUp      = parentNodePath.WithPart(LadderPathPart.Above);
+                var pathVarInsert  = parentNodePath.WithPart(LadderPathPart.Before);
+                var pathVarDown    = parentNodePath.WithPart(LadderPathPart.Below);
+                var pathOperand    = path.WithoutPart().WithPart(LadderPathPart.OperandExpression);
                 var pathOperandIns = pathOperand;
 
                 _registeredPathNavs.Add(pathVarUp,      new PathNavigationItem(pathOperandIns, pathVarUp     , Left: null, Right: pathOperand, Up: null         , Down: pathVarInsert));

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELTELOR.ELREVIA.LadderObject.Layout.Common;
 
 namespace PELTELOR.ELREVIA.LadderObject.Layout.Collections
 {

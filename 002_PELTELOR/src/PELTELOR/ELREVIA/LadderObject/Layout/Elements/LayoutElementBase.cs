@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PELTELOR.ELREVIA.LadderObject.Layout.Collections;
-using PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 using PELTELOR.ELREVIA.LadderObject.Util;
 
 namespace PELTELOR.ELREVIA.LadderObject.Layout.Elements

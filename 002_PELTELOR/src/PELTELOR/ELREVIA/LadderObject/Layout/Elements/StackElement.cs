@@ -14,6 +14,27 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Elements
         private readonly float _horizontalPadding;
         private readonly float _verticalPadding;
 
+        /// <summary>
+        /// Creates an instance of the <see cref="StackElement"/> class.
+        /// </summary>
+        /// <param name="children">The child elements, from top to bottom.</param>
+        /// <param name="leftAxisIndex">The index of the child that supplies the left axis.</param>
+        /// <param name="rightAxisIndex">The index of the child that supplies the right axis.</param>
+        /// <param name="horizontalPadding">The padding left and right, in line heights.</param>
+        /// <param name="verticalPadding">The padding above and below, in line heights.</param>
+        /// <param name="sizeSyncInfo">The information about which elements have to get the same size as this one. May be
+        /// <c>null</c> or <see cref="SizeSyncInfo.None"/> if none should.</param>
+        /// <param name="path">The layout element path for <see cref="ILayoutElementBase.Path"/>.</param>
+        public StackElement(LayoutElementBase[] children, int leftAxisIndex = 0, int rightAxisIndex = 0, float horizontalPadding = 0,
+            float verticalPadding = 0, SizeSyncInfo sizeSyncInfo = null, Identification.ILadderPath path = null)
+            : base(children, sizeSyncInfo, path)
+        {
+            _leftAxisIndex = leftAxisIndex;
+            _rightAxisIndex = rightAxisIndex;
+            _horizontalPadding = horizontalPadding;
+            _verticalPadding = verticalPadding;
+        }
+
         #region Overrides of ContainerElementBase
         /// <inheritdoc/>
         public override void AlignChildren(ITextMeasurementService tms)

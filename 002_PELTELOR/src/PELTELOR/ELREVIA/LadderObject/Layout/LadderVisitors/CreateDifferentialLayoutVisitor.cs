@@ -77,7 +77,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			_lastBuiltElement = modelLayoutBuilder.Build();
 			Result = _lastBuiltElement;
 
-			return Traversal.None;
+			return Traversal.Specific;
 		}
 
 		private void ReusePathNav(string nwIDtoClear, Dictionary<ILadderPath, PathNavigationItem> newPathNavDict)

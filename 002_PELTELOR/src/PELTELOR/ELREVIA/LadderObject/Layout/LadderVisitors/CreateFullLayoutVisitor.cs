@@ -39,7 +39,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			_lastBuiltElement = modelLayoutBuilder.Build();
 			Result = _lastBuiltElement;
 
-			return Traversal.None;
+			return Traversal.Specific;
 		}
 	}
 }

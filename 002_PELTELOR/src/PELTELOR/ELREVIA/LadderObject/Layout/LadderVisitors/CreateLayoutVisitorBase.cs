@@ -89,7 +89,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			// own its creation and reset.
 			builder._registeredPathNavs = _pathNavDict;
 			_lastBuiltElement = builder.Build();
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(Sequence seq)
@@ -160,7 +160,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 				RenderingAttributes.GraphicalElement.PreventTrailingHorizontalLine,
 				sequenceContainedSink);
 
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(Operand operand)
@@ -223,7 +223,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 
 			contBuilder._registeredPathNavs = _pathNavDict;
 			_lastBuiltElement = contBuilder.Build();
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(Coil coil)
@@ -243,7 +243,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 
 			coilBuilder._registeredPathNavs = _pathNavDict;
 			_lastBuiltElement = coilBuilder.Build();
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(Jump jump)
@@ -311,7 +311,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			if (firstBranchHandledSink)
 				_lastBuiltElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.PreventTrailingHorizontalLine);
 
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(ParallelClosed parallelClosed)
@@ -333,7 +333,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			this._visitingParalellBranch = oldVisitingParalellBranch;
 			parallelClosedBuilder._registeredPathNavs = _pathNavDict;
 			_lastBuiltElement = parallelClosedBuilder.Build();
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(Input input)
@@ -363,7 +363,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 
 			variableBuilder._registeredPathNavs = _pathNavDict;
 			_lastBuiltElement = variableBuilder.Build();
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(OutVariable outVariable)
@@ -380,7 +380,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 
 			variableBuilder._registeredPathNavs = _pathNavDict;
 			_lastBuiltElement = variableBuilder.Build();
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(LadderObject.Block block)
@@ -419,7 +419,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 				blockTreeBuilder.Setup(bt => bt.WithRootBlock(builtBlock));
 				_lastBuiltElement = blockTreeBuilder.Build();
 			}
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		public Traversal Visit(StructuredTextBlock structuredTextBlock)
@@ -446,7 +446,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 				blockTreeBuilder.Setup(bt => bt.WithRootBlock(builtBlock));
 				_lastBuiltElement = blockTreeBuilder.Build();
 			}
-			return Traversal.Continue;
+			return Traversal.Specific;
 		}
 
 		#endregion
@@ -755,9 +755,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			// A terminator is returned only when both flags are true; every other combination
 			// yields a power rail. Both use an empty-index path of the network.
 			if (terminator && needsLocalPowerRail)
-				return new TerminatorLayoutBuilder(new LadderPath(basePath.NetworkId, new ushort[] {}, LadderPathPart.Alternative)).Build();
+				return new TerminatorLayoutBuilder(new LadderPath(basePath.NetworkId, new ushort[] {}, LadderPathPart.NetworkPowerRail)).Build();
 			else
-				return new PowerRailLayoutBuilder(new LadderPath(basePath.NetworkId, new ushort[] {}, LadderPathPart.Alternative)).Build();
+				return new PowerRailLayoutBuilder(new LadderPath(basePath.NetworkId, new ushort[] {}, LadderPathPart.NetworkPowerRail)).Build();
 		}
 
 		/// <summary>

@@ -117,7 +117,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
         {
             adaptedPath = null;
 
-            if (currentPath == null || currentPath.Part != LadderPathPart.IL_BP)
+            if (currentPath == null || currentPath.Part != LadderPathPart.MonitoringBreakpoint)
                 return false;
 
             ILadderPath currentPathNew = currentPath.WithoutPart();
@@ -126,17 +126,17 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
 
             if (objByPath is Operand)
             {
-                adaptedPath = currentPathNew.WithPart(LadderPathPart.IL_OPERAND);
+                adaptedPath = currentPathNew.WithPart(LadderPathPart.OperandExpression);
                 return true;
             }
             if (objByPath is Input)
             {
-                adaptedPath = currentPathNew.WithPart(LadderPathPart.IL_INPUT);
+                adaptedPath = currentPathNew.WithPart(LadderPathPart.BlockInput);
                 return true;
             }
             if (objByPath is Output)
             {
-                adaptedPath = currentPathNew.WithPart(LadderPathPart.IL_OUTPUT);
+                adaptedPath = currentPathNew.WithPart(LadderPathPart.BlockOutput);
                 return true;
             }
 
@@ -148,7 +148,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             Debug.Assert(currentPath != null, "currentPathmay not be null for this subfunction!");
 
             // only adapt when moving from a block/proc input/output
-            if (currentPath.Part == LadderPathPart.IL_INPUT)
+            if (currentPath.Part == LadderPathPart.BlockInput)
                 return newPath;
 
             Block nextBlock;
@@ -257,7 +257,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             // A standalone variable is never selected itself; the cursor goes to its first child
             // as an operand.
             if (nextObj is InVariable || nextObj is OutVariable) // #507
-                return newPath.Descend(0).WithPart(LadderPathPart.IL_OPERAND);
+                return newPath.Descend(0).WithPart(LadderPathPart.OperandExpression);
 
             return newPath;
         }
@@ -277,7 +277,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 var parPath = newPath.GetParent();
                 var seqObj = identificationModel.GetObject(parPath) as Sequence;
                 if (seqObj != null && !seqObj.Elements.Any())
-                    return parPath.WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                    return parPath.WithPart(LadderPathPart.Last);
             }
             return newPath;
         }
@@ -296,7 +296,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             var seq = model.GetObject(currentPath.WithoutPart()) as Sequence;
             // An empty sequence shown by its placeholder is its own parent for this walk, because
             // it has no element to climb out of.
-            if (currentPath.Part == LadderPathPart.IL_QUATSCH_MARK && seq != null && !seq.Elements.Any()) 
+            if (currentPath.Part == LadderPathPart.Last && seq != null && !seq.Elements.Any()) 
                 parentPath = currentPath.WithoutPart();
             else
                 parentPath = currentPath.WithoutPart().GetParent();
@@ -346,7 +346,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
         {
             pathToChoose = null;
 
-            if (currentPath.Part != LadderPathPart.IL_QUATSCH_MARK)
+            if (currentPath.Part != LadderPathPart.Last)
                 return false;
 
             if (navDirection == NavigationDirection.Left)
@@ -424,7 +424,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 // An output with no variable is selected through its IL_OUTPUT part; one with a
                 // variable is selected at its first child.
                 if (nextSeqOut.OutVariable == null)
-                    pathToChoose = pathToChoose.WithPart(LadderPathPart.IL_OUTPUT);
+                    pathToChoose = pathToChoose.WithPart(LadderPathPart.BlockOutput);
                 else
                     pathToChoose = pathToChoose.Descend(0); //new function implies pathPart OUTVARIABLE so we can take the descend path as it is
 
@@ -453,7 +453,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                     pathToChoose = parent.GetNext();
                 if (pathToChoose == null || !(model.GetObject(pathToChoose) is Input)) 
                     return false;
-                pathToChoose = pathToChoose.WithPart(LadderPathPart.IL_INPUT);
+                pathToChoose = pathToChoose.WithPart(LadderPathPart.BlockInput);
                 return true;
             }
             return false;
@@ -468,7 +468,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
 
             // An index or input part means the cursor is on a block input, so a Left move goes
             // into the input sequence; any other part is tried as an output variable.
-            if (currentPath.Part == LadderPathPart.IL_INDEX || currentPath.Part == LadderPathPart.IL_INPUT)
+            if (currentPath.Part == LadderPathPart.OperandExpression || currentPath.Part == LadderPathPart.BlockInput)
                 return InterObjectNav_HandleBlockInputNavLeft(model, currentPath, out pathToChoose);
 
             return InterObjectNav_HandleBlockOutputNavLeft(model, currentPath, out pathToChoose);
@@ -492,7 +492,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 // The null-conditional matters: GetPath may return null, and the result then stays
                 // null while true is still returned.
                 if (lastElement is InVariable)
-                    pathToChoose = model.GetPath(lastElement)?.Descend(0).WithPart(LadderPathPart.IL_OPERAND);
+                    pathToChoose = model.GetPath(lastElement)?.Descend(0).WithPart(LadderPathPart.OperandExpression);
                 else
                     pathToChoose = model.GetPath(lastElement);
 
@@ -513,7 +513,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 // output to go back to, so it is left to the general walk.
                 if (!(model.GetObject(pathToChoose) is Sequence))
                 {
-                    pathToChoose = pathToChoose.WithPart(LadderPathPart.IL_OUTPUT);//go to output
+                    pathToChoose = pathToChoose.WithPart(LadderPathPart.BlockOutput);//go to output
                     return true;
                 }
             }
@@ -538,16 +538,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 // only go to input if current parent is a blocktype
                 if (outVarSeq != null && outVarSeq.GetKind(model) != KindOfSequence.BlockInput)
                     return false;
-                pathToChoose = outVarPath.GetParent().WithPart(LadderPathPart.IL_INPUT);
+                pathToChoose = outVarPath.GetParent().WithPart(LadderPathPart.BlockInput);
                 return true;
             }
 
-            if (currentPath.Part == LadderPathPart.IL_INDEX)
+            if (currentPath.Part == LadderPathPart.OperandExpression)
             {
                 var nextPath = currentPath.WithoutPart().Descend(0);
                 if (model.GetObject(nextPath) is OutVariable)
                 {
-                    pathToChoose = nextPath.Descend(0).WithPart(LadderPathPart.IL_OPERAND);
+                    pathToChoose = nextPath.Descend(0).WithPart(LadderPathPart.OperandExpression);
                     return true;
                 }
             }
@@ -614,7 +614,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 // climbs one level to the parallel element; a real element climbs two.
                 if (newPath.ElementPath.QuickLast() == 0)
                 {
-                    if (currentPath.Part == LadderPathPart.IL_QUATSCH_MARK)
+                    if (currentPath.Part == LadderPathPart.Last)
                         newPath = newPath.GetParent();  // from a line to the complete parallel element 
                     else
                         newPath = newPath.GetParent().GetParent(); // from the most left line to the parallel element itself
@@ -636,7 +636,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
         {
             // When the cursor is already on the enclosing sequence's placeholder, the right end
             // has been reached and null lets the walk go on outward.
-            var newPathTest = newPath.GetParent().WithPart(LadderPathPart.IL_QUATSCH_MARK);
+            var newPathTest = newPath.GetParent().WithPart(LadderPathPart.Last);
             if (currentPath.Equals(newPathTest))
                 return null;
 
@@ -651,10 +651,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             // placeholder at its right end. Example: last element at index 2 and next index 3
             // gives the placeholder.
             if (maxElPath.ElementPath.QuickLast() < newPath.ElementPath.QuickLast())
-                return newPath.GetParent().WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                return newPath.GetParent().WithPart(LadderPathPart.Last);
 
             if (lastObj is OutVariable)
-                return newPath.Descend(0).WithPart(LadderPathPart.IL_OPERAND);
+                return newPath.Descend(0).WithPart(LadderPathPart.OperandExpression);
 
             return newPath;
         }
@@ -674,17 +674,17 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             }
             else if (navDirection == NavigationDirection.Right)
             {
-                var newPathTest = newPath.WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                var newPathTest = newPath.WithPart(LadderPathPart.Last);
                 // From the placeholder at the end of an input sequence, Right goes on to the block
                 // input itself.
                 if (currentPath.Equals(newPathTest))
-                    return newPath.GetParent().WithPart(LadderPathPart.IL_INPUT);
+                    return newPath.GetParent().WithPart(LadderPathPart.BlockInput);
 
                 var lastObj = seq.Elements.QuickLast();
                 var maxElPath = model.GetPath(lastObj);
                 newPath = newPath.GetNext();
                 if (maxElPath.ElementPath.QuickLast() < newPath.ElementPath.QuickLast())
-                    newPath = newPath.GetParent().WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                    newPath = newPath.GetParent().WithPart(LadderPathPart.Last);
             }
             return newPath;
         }
@@ -711,10 +711,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                     var el = pSeq.Elements.QuickLast();
                     return model.GetPath(el);
                 }
-                return model.GetPath(pSeq).WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                return model.GetPath(pSeq).WithPart(LadderPathPart.Last);
             }
             if (element is InVariable)
-                return startPath.Descend(0).WithPart(LadderPathPart.IL_OPERAND);
+                return startPath.Descend(0).WithPart(LadderPathPart.OperandExpression);
 
             return startPath;
         }
@@ -763,7 +763,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                     newPath = newPath.Descend(maxElementIndex);
                 }
                 else //special case cause subsequences cannot be empty
-                    newPath = newPath.WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                    newPath = newPath.WithPart(LadderPathPart.Last);
             }
 
             newPath = MaybeAdaptPathForBlockLike(model, newPath, newPath);
@@ -792,7 +792,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             if (seq2 != null)
             {
                 if (!seq2.Elements.Any())
-                    return newPath.WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                    return newPath.WithPart(LadderPathPart.Last);
 
                 // Moving vertically between block inputs lands on the last element of the target
                 // input, which is the one next to the block.
@@ -827,12 +827,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                 // Down past the last network goes to the placeholder of the whole model, after the
                 // final network.
                 if (newIndex >= ldm.Networks.Length)
-                    return ldPath.WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                    return ldPath.WithPart(LadderPathPart.Last);
             }
             else if (navDirection == NavigationDirection.Up)
                 newIndex = Math.Max(0, index - 1);
             else if (navDirection == NavigationDirection.Right && !nw.Sequence.Elements.Any())
-                return model.GetPath(nw.Sequence).WithPart(LadderPathPart.IL_QUATSCH_MARK);
+                return model.GetPath(nw.Sequence).WithPart(LadderPathPart.Last);
 
             return model.GetPath(ldm.Networks[newIndex]);
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using PELTELOR.ELREVIA.Util.ObjectIdentity;
 
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Modification.Visitors;

@@ -110,7 +110,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             // The first change text operation changes the outvariable into the same text.
             List<ILadderPath> affectedPathsStep1 = new List<ILadderPath>();
             affectedPathsStep1.Add(identificationModel.GetPath(
-                outVariable.Operand).WithPart(LadderPathPart.Expression));
+                outVariable.Operand).WithPart(LadderPathPart.OperandExpression));
 
             EditorState editorState1 = new EditorState(
                 editorState.DataModel,
@@ -129,7 +129,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             // The in-variable's path is taken from the original identification model. The first
             // change is assumed not to move it.
             affectedPathsStep2.Add(identificationModel.GetPath(
-                inVariable.Operand).WithPart(LadderPathPart.Expression));
+                inVariable.Operand).WithPart(LadderPathPart.OperandExpression));
 
             // The first promise is run here, before the combined promise is returned, because the
             // second text change must be dry-run against the model that already has the renamed
@@ -281,7 +281,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             List<ILadderPath> pathsToUpdate = new List<ILadderPath>();
             foreach (ILadderPath path in editorState.Selection)
             {
-                pathsToUpdate.Add(path.WithoutPart().WithPart(LadderPathPart.Inputs));
+                pathsToUpdate.Add(path.WithoutPart().WithPart(LadderPathPart.BlockInput));
             }
 
             EditorState newEditorState = new EditorState(
@@ -335,7 +335,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                     Dictionary<ILadderPath, ILadderPath> oldToNewPathsMap = null;
                     // Normalization can renumber elements. The old-to-new map is used to report
                     // the element under its new path.
-                    if (modifiedPath.Part == LadderPathPart.Inputs)
+                    if (modifiedPath.Part == LadderPathPart.BlockInput)
                     {
                         newDataModel = LadderServices.Normalization.Normalize(newDataModel, modifiedPath,
                             out int[] affectedNetworkIdx, out oldToNewPathsMap);

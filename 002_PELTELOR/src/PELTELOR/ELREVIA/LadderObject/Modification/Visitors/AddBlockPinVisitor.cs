@@ -37,7 +37,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 			ILadderPath blockPath;
 			// When the path names the block's input or output list, the block itself is the
 			// parent; when it names a single pin, the parent is one level up.
-			if (_targetPart == LadderPathPart.Block_Input || _targetPart == LadderPathPart.Block_Output)
+			if (_targetPart == LadderPathPart.BlockInput || _targetPart == LadderPathPart.BlockOutput)
 			{
 				blockPath = targetPath.WithoutPart();
 			}
@@ -229,11 +229,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 			}
 			else if (TargetObject is Block)
 			{
-				if (_targetPart == LadderPathPart.Block_Input)
+				if (_targetPart == LadderPathPart.BlockInput)
 				{
 					inputs.Add(CreateInput());
 				}
-				else if (_targetPart == LadderPathPart.Block_Output)
+				else if (_targetPart == LadderPathPart.BlockOutput)
 				{
 					outputs.Add(CreateOutput());
 				}

@@ -60,7 +60,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 return _targetPart == LadderPathPart.BlockType;
 
             if (TargetElement is StructuredTextBlock)
-                return _targetPart == LadderPathPart.StructuredTextBlockCode;
+                return _targetPart == LadderPathPart.BlockSTCode;
 
             return false;
         }

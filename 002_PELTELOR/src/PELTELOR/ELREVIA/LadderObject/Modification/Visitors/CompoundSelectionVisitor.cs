@@ -140,9 +140,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             HandleInnerBlockInputs(currentPath, blockInputSequencePaths, block);
 
-            // Returns Stop because the inputs and outputs were already walked by hand; walking
+            // Returns Specific because the inputs and outputs were already walked by hand; walking
             // them again would record the selected items twice.
-            return Traversal.Stop;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(StructuredTextBlock structuredTextBlock)
@@ -190,7 +190,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             _componentsToInsert.Push(item);
 
-            return Traversal.Stop;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(ParallelClosed parallelClosed)
@@ -211,7 +211,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             _componentsToInsert.Push(item);
 
-            return Traversal.Stop;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Input input)
@@ -477,7 +477,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 }
             }
 
-            return Traversal.Continue;
+            return Traversal.Default;
         }
 
         private ILadderElement MaybeMergeElement(AttributedLadderElement originalElem, AttributedLadderElement elemToMergeIntoExisting)

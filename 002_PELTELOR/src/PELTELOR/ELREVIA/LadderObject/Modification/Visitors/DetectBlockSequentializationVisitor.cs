@@ -51,12 +51,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
         public Traversal Visit(LadderDataModel model)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Network network)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Sequence seq)
@@ -66,7 +66,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             // or with at least one empty input, does not count.
             if (!seq.Elements.Any(e => { var b = e as Block; if (b != null && b.Inputs.Any() && !b.HasEmptyInput()) return true; var s = e as StructuredTextBlock; return s != null && !s.Input.IsEmpty(); }))
             { 
-                return Traversal.ContinueTraversal;
+                return Traversal.Default;
             }
 
             // The path is overwritten on each hit, so the caller must act on the first hit that
@@ -74,72 +74,72 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             SetNextObjectToSequentialize(seq);
             // GoBack ends the search at the first match, so the property holds the first sequence
             // found in traversal order.
-            return Traversal.GoBack;
+            return Traversal.Stop;
         }
 
         public Traversal Visit(Operand operand)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Contact contact)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Coil coil)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Block block)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(StructuredTextBlock structuredTextBlock)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Jump jump)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Return ret)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(InVariable inVariable)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(OutVariable outVariable)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(ParallelOpen parallelOpen)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(ParallelClosed parallelClosed)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Input input)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Output output)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         #endregion

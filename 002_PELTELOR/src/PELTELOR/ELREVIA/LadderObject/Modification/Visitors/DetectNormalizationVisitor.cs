@@ -56,12 +56,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
         public Traversal Visit(LadderDataModel model)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Network network)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Sequence seq)
@@ -82,7 +82,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             if (normalize)
             {
                 SetNextObjectToNormalize(seq);
-                return Traversal.GoBack;
+                return Traversal.Stop;
             }
 
             // Elements are visited by hand in order, so the search stops at the first nested
@@ -94,58 +94,58 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 // without looking at later elements.
                 if (this.NextPathToNormalize != null)
                 {
-                    return Traversal.GoBack;
+                    return Traversal.Stop;
                 }
             }
 
-            // Stop keeps the outer traversal from walking these elements a second time, since the
+            // Specific keeps the outer traversal from walking these elements a second time, since the
             // loop above already visited them.
-            return Traversal.Stop;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Operand operand)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Contact contact)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Coil coil)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Block block)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(StructuredTextBlock structuredTextBlock)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Jump jump)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Return ret)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(InVariable inVariable)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(OutVariable outVariable)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(ParallelOpen parallelOpen)
@@ -166,11 +166,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             if (!normalize)
             {
-                return Traversal.ContinueTraversal;
+                return Traversal.Default;
             }
 
             SetNextObjectToNormalize(parallelOpen);
-            return Traversal.GoBack;
+            return Traversal.Stop;
         }
 
         public Traversal Visit(ParallelClosed parallelClosed)
@@ -179,21 +179,21 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             // parallel closed.
             if (!parallelClosed.Branches.Any(branch => branch.Elements.Length == 0 || (branch.Elements.Length == 1 && branch.Elements[0] is ParallelClosed)))
             {
-                return Traversal.ContinueTraversal;
+                return Traversal.Default;
             }
 
             SetNextObjectToNormalize(parallelClosed);
-            return Traversal.GoBack;
+            return Traversal.Stop;
         }
 
         public Traversal Visit(Input input)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Output output)
         {
-            return Traversal.ContinueTraversal;
+            return Traversal.Default;
         }
 
         #endregion

@@ -188,7 +188,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             Int32 tmp2;
             // When the common ancestor is an element such as a parallel, the sequence holding it
             // is used instead.
-            _commonPath = GetParentSequenceForPath(_commonPath, LadderPathPart.Element, out tmp2);
+            _commonPath = GetParentSequenceForPath(_commonPath, LadderPathPart.None, out tmp2);
             if (_commonPath == null)
             {
                 // An empty path stands for the root when no enclosing sequence exists.
@@ -232,11 +232,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
                 // Only input or output targets and output sources are meaningful connection points
                 // here.
-                if (_targetPart != LadderPathPart.Input && _targetPart != LadderPathPart.Output)
+                if (_targetPart != LadderPathPart.BlockInput && _targetPart != LadderPathPart.BlockOutput)
                 {
                     return true;
                 }
-                if (_sourcePart != LadderPathPart.Output)
+                if (_sourcePart != LadderPathPart.BlockOutput)
                 {
                     return true;
                 }
@@ -402,7 +402,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             {
                 if (path.ElementPath.Any())
                 {
-                    if (part == LadderPathPart.Input)
+                    if (part == LadderPathPart.BlockInput)
                     {
                         // Input parts refer to the slot before the element, hence one less than
                         // the element step.

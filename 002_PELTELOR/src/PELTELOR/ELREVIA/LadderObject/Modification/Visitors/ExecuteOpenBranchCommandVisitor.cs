@@ -34,7 +34,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 return null;
             }
 
-            if (_targetPart != LadderPathPart.Output)
+            if (_targetPart != LadderPathPart.BlockOutput)
             {
                 return null;
             }
@@ -127,7 +127,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 return false;
             }
 
-            if (_targetPart != LadderPathPart.Output || _sourcePart != LadderPathPart.Output)
+            if (_targetPart != LadderPathPart.BlockOutput || _sourcePart != LadderPathPart.BlockOutput)
             {
                 return false;
             }

@@ -49,11 +49,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             int networkInsertIndex = -1;
             // An empty network id with a ladder-level target part means append after the last
             // rung.
-            if (_targetPath.NetworkId == string.Empty && _targetPart == LadderPathPart.LADDER_GUID)
+            if (_targetPath.NetworkId == string.Empty && _targetPart == LadderPathPart.Model)
             {
                 networkInsertIndex = existingModel.Networks.Length;
             }
-            else if (_targetPath.NetworkId != string.Empty && _targetPart == LadderPathPart.NETWORK)
+            else if (_targetPath.NetworkId != string.Empty && _targetPart == LadderPathPart.Network)
             {
                 // FindIndex returns -1 when no rung has the target id, which leaves the model
                 // unchanged.

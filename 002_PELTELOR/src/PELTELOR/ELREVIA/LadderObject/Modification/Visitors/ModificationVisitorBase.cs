@@ -1323,7 +1323,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
                 // The surrounding loops call AcceptVisitor for every child regardless of this
                 // value. The result is what the visitor service reports back.
-                return Traversal.ContinueTraversal;
+                return Traversal.Specific;
             }
 
             // Success is set to true at the start of Visit(LadderDataModel), so a single null

@@ -6,7 +6,6 @@ using System.Linq;
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Util;
 using PELTELOR.ELREVIA.LadderObject.Visitor;
-using PELTELOR.ELREVIA.LadderObject.Visualization;
 
 namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 {

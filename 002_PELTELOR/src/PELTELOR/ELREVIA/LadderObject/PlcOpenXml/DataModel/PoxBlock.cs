@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Xml;
 
-using PELTELOR.ELREVIA.LadderObject.LadderServices;
+using static PELTELOR.ELREVIA.LadderObject.LadderServices;
 
 // ReSharper disable once CheckNamespace
 namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel

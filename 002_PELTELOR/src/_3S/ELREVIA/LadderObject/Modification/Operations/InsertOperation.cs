@@ -55,7 +55,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 // single and multi w/ normal parallel -> replace element, complicated with parallel open structure
                 case LadderPathPart.LeftGap:
                 case LadderPathPart.Content:
-                case LadderPathPart.Operand:
+                case LadderPathPart.OperandExpression:
                     // Dropping onto an element, its left gap or an operand means replacing that
                     // element, so the part is stripped to address the element itself.
                     dropPath = dropPath.WithoutPart();
@@ -75,20 +75,20 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                     }
                     break;
 
-                case LadderPathPart.BeforeElement:
+                case LadderPathPart.Before:
                     constructVisitor =
                     (dryRun) => new InsertElementsBeforeVisitor(identificationModel, dropPath, newSequence, LadderServices.Visitor, dryRun, multiSelection);
                     break;
-                case LadderPathPart.RightGap:
+                case LadderPathPart.Last:
                     constructVisitor =
                     (dryRun) => new InsertElementsLastVisitor(identificationModel, dropPath, newSequence, LadderServices.Visitor, dryRun, multiSelection);
                     break;
 
-                case LadderPathPart.ElementAbove:
+                case LadderPathPart.Above:
                     constructVisitor =
                     (dryRun) => new InsertElementsParallelOpenVisitor(identificationModel, dropPath, newSequence, true, LadderServices.Visitor, dryRun, multiSelection);
                     break;
-                case LadderPathPart.ElementBelow:
+                case LadderPathPart.Below:
                     constructVisitor =
                     (dryRun) => new InsertElementsParallelOpenVisitor(identificationModel, dropPath, newSequence, false, LadderServices.Visitor, dryRun, multiSelection);
                     break;
@@ -197,7 +197,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 // --> elements of a network are transformed into a parallel open structure
                 if ((oldPath.Part == LadderPathPart.Content) && isInsertNetwork)
                 {
-                    result = oldPath.WithPart(LadderPathPart.BeforeElement);
+                    result = oldPath.WithPart(LadderPathPart.Before);
                 }
 
                 return true;
@@ -235,7 +235,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                         // The drop goes to the right gap of the block's main input sequence, so
                         // the new elements are appended at its end. If that sequence has no path,
                         // false is returned and operand handling is tried next.
-                        result = blockMainInputPath?.WithPart(LadderPathPart.RightGap);
+                        result = blockMainInputPath?.WithPart(LadderPathPart.Last);
 
                         return result != null;
                     }
@@ -247,7 +247,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                     var sequence = stblock.Input.Sequence;
 
                     var blockMainInputPath = model.GetPath(sequence);
-                    result = blockMainInputPath.WithPart(LadderPathPart.RightGap);
+                    result = blockMainInputPath.WithPart(LadderPathPart.Last);
 
                     return true;
                 }
@@ -260,7 +260,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 }
 
                 // other drop path
-                result = oldPath.WithPart(LadderPathPart.BeforeElement);
+                result = oldPath.WithPart(LadderPathPart.Before);
                 return true;
             }
 
@@ -269,7 +269,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
 
         private static bool MaybeAdaptDropPathForEditOperationKind_Variant_B_HandleOperands(EditorState editorstate, ILadderPath oldPath, ref ILadderPath result)
         {
-            if (oldPath.Part == LadderPathPart.Operand)
+            if (oldPath.Part == LadderPathPart.OperandExpression)
             {
                 // The operand path, minus its part, has a parent; that parent is the element the
                 // operand belongs to.
@@ -279,7 +279,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 // if target is not an input variable, insert it before the parent object, otherwise keep original drop place, because inVariable is on the middle.
                 if (!(targetObject is InVariable))
                 {
-                    result = path.WithPart(LadderPathPart.BeforeElement);
+                    result = path.WithPart(LadderPathPart.Before);
                 }
 
                 return true;
@@ -327,7 +327,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 // the caller keeps looking.
                 if (sequence is Sequence)
                 {
-                    result = sequencePath.WithPart(LadderPathPart.RightGap);
+                    result = sequencePath.WithPart(LadderPathPart.Last);
                     return true;
                 }
             }

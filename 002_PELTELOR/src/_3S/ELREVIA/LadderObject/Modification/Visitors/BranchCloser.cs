@@ -471,12 +471,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
       public Traversal Visit(LadderDataModel model)
       {
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       public Traversal Visit(Network network)
       {
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       public Traversal Visit(Sequence seq)
@@ -497,7 +497,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         {
           SetOperationImpossible();
 
-          return Traversal.Canceled;
+          return Traversal.Stop;
         }
 
         // Change the area's kind?
@@ -525,7 +525,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
           if (_bOperationImpossible)
           {
-            return Traversal.Canceled;
+            return Traversal.Stop;
           }
 
           TweakArea(bAircut);
@@ -561,12 +561,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         // The flag is restored because nested visits overwrite it for their own elements.
         _bFirstInSequence = bak;
 
-        return Traversal.Normal;
+        return Traversal.Specific;
       }
 
       public Traversal Visit(Operand operand)
       {
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       /// <summary>
@@ -586,15 +586,15 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             if (_bInBeforeParallelOpen)
             {
                SetOperationImpossible();
-               return Traversal.Canceled;
+               return Traversal.Stop;
             }
             if (_bInParallelClosed)
             {
                SetOperationImpossible();
-               return Traversal.Canceled;
+               return Traversal.Stop;
             }
          }
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       /// <summary>
@@ -612,7 +612,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             // no checks required
          }
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       #region Visit block
@@ -641,7 +641,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             if (_bOperationImpossible)
             {
-               return Traversal.Canceled;
+               return Traversal.Stop;
             }
          }
 
@@ -657,7 +657,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             if (_bOperationImpossible)
             {
-               return Traversal.Canceled;
+               return Traversal.Stop;
             }
 
             Sequence seq;
@@ -707,7 +707,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             Area = areaBak;
          }
 
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       #endregion Visit block
@@ -728,7 +728,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
          if (_bOperationImpossible)
          {
-            return Traversal.Canceled;
+            return Traversal.Stop;
          }
 
          _bBlockInputSequence = true;
@@ -737,7 +737,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
          if (_bOperationImpossible)
          {
-            return Traversal.Canceled;
+            return Traversal.Stop;
          }
 
          // Book a new network?
@@ -757,7 +757,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
          }
 
 
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       #endregion Structured text
@@ -769,7 +769,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
       public Traversal Visit(Jump jump)
       {
          _newLadderElement = jump;
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       /// <summary>
@@ -778,7 +778,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
       public Traversal Visit(Return ret)
       {
          _newLadderElement = ret;
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       /// <summary>
@@ -787,7 +787,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
       public Traversal Visit(InVariable inVariable)
       {
          _newLadderElement = inVariable;
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       /// <summary>
@@ -796,7 +796,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
       public Traversal Visit(OutVariable outVariable)
       {
          _newLadderElement = outVariable;
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       #region ParallelClosed
@@ -812,7 +812,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             if (_bInBeforeParallelOpen)
             {
                SetOperationImpossible();
-               return Traversal.Canceled;
+               return Traversal.Stop;
             }
          }
 
@@ -874,7 +874,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
          _bInParallelClosed = bInParallelClosedBak;
 
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       #endregion ParallelClosed
@@ -892,13 +892,13 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             {
                SetOperationImpossible();
 
-               return Traversal.Normal;
+               return Traversal.Specific;
             }
          }
 
          _lvs.AcceptVisitor(this, input.Sequence);
 
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       public Traversal Visit(Output output)
@@ -910,10 +910,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             if (output.OutVariable != null)
             {
                SetOperationImpossible();
-               return Traversal.Normal;
+               return Traversal.Specific;
             }
          }
-         return Traversal.Pruned;
+         return Traversal.Specific;
       }
 
       public Traversal Visit(ParallelOpen parallelOpen)
@@ -948,11 +948,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
          if (_bOperationImpossible)
          {
-            return Traversal.Canceled;
+            return Traversal.Stop;
          }
 
          _bInRelevantParallelOpen = bInRelevantParallelOpenBak;
-         return Traversal.Normal;
+         return Traversal.Specific;
       }
 
       private void VisitRelevantParallelOpen(ParallelOpen parallelOpen)

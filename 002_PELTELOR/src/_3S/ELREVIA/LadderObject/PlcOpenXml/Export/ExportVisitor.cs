@@ -51,7 +51,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
             WriteRightPowerRail();
 
             _writer.WriteEndElement();
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Network network)
@@ -72,7 +72,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
             // elements of all branches.
             HandleFirstParallel();
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Sequence seq)
@@ -97,7 +97,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
             _indexStack.RemoveAt(0);
             _sequenceStack.RemoveAt(0);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Operand operand)
@@ -112,7 +112,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 
             WriteContact(refLocalId, contact.Operand, refLocalIds);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Coil coil)
@@ -122,7 +122,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 
             WriteCoil(refLocalId, coil.Operand, refLocalIds);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Block block)
@@ -152,7 +152,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
                 block.Outputs,
                 null);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(StructuredTextBlock structuredTextBlock)
@@ -174,7 +174,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
                 new[] { structuredTextBlock.Output },
                 structuredTextBlock.Code);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(Jump jump)
@@ -186,7 +186,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 
             // Jump and return end the rung, so any later siblings in the same sequence are not
             // exported.
-            return Traversal.SkipSiblings;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Return ret)
@@ -196,7 +196,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 
             WriteReturn(refLocalId, ret.Negation, refLocalIds);
 
-            return Traversal.SkipSiblings;
+            return Traversal.Default;
         }
 
         public Traversal Visit(InVariable inVariable)
@@ -205,7 +205,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 
             WriteInVariable(refLocalId, inVariable.Operand);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(OutVariable outVariable)
@@ -215,7 +215,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
 
             WriteOutVariable(refLocalId, outVariable.Operand, refLocalIds);
 
-            return Traversal.SkipChildren;
+            return Traversal.Specific;
         }
 
         public Traversal Visit(ParallelOpen parallelOpen)
@@ -225,14 +225,14 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
             // sequence, once every branch element has been emitted.
             VisitParallelIfFirstInTopLevelSequence(parallelOpen);
 
-            return Traversal.SkipSiblings;
+            return Traversal.Default;
         }
 
         public Traversal Visit(ParallelClosed parallelClosed)
         {
             VisitParallelIfFirstInTopLevelSequence(parallelClosed);
 
-            return Traversal.SkipSiblings;
+            return Traversal.Default;
         }
 
         public Traversal Visit(Input input)

@@ -1,7 +1,4 @@
-using PELTELOR.ELREVIA.LadderObject.Layout.Axis;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
-using PELTELOR.ELREVIA.LadderObject.Layout.Padding;
-using PELTELOR.ELREVIA.LadderObject.Layout.Size;
 using System;
 using System.Diagnostics.CodeAnalysis;
 
