@@ -28,5 +28,17 @@ namespace PELTELOR.ELREVIA.LadderObject
 		/// <summary>The block is a method call.</summary>
 		[ReleasedEnumMember]
 		Method,
+
+		/// <summary>The block is a function block instance whose type is checked.</summary>
+		[ReleasedEnumMember]
+		FunctionBlockWithType,
+
+		/// <summary>The block is a function block instance whose type is not given.</summary>
+		[ReleasedEnumMember]
+		FunctionBlockWithoutType,
+
+		/// <summary>The block is a method call whose type is checked.</summary>
+		[ReleasedEnumMember]
+		MethodWithType,
 	}
 }

@@ -11,7 +11,7 @@ namespace PELTELOR.ELREVIA.LadderObject
 	{
 		/// <summary>Constructor.</summary>
 		/// <param name="branches">Sparse array of sequences.</param>
-		public ParallelOpen(Sequence[] branches)
+		public ParallelOpen(params Sequence[] branches)
 		{
 			// Null branches are removed, so the stored indices can differ from the indices in the
 			// array passed in.

@@ -13,7 +13,7 @@ namespace PELTELOR.ELREVIA.LadderObject
 	{
 		/// <summary>Constructor.</summary>
 		/// <param name="elements">Array of ladder elements. null results in empty element array instance.</param>
-		public Sequence(ILadderElement[] elements)
+		public Sequence(params ILadderElement[] elements)
 		{
 			// Null elements are dropped and a null array becomes empty, so Elements is never null.
 			Elements = ArraySanitizer.SanitizeArray(elements);

@@ -17,7 +17,15 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 		[ReleasedEnumMember]
 		ReportErrors = 1,
 		[ReleasedEnumMember]
-		Surface = 2
+		Surface = 2,
+
+		/// <summary>Function block calls are not generated.</summary>
+		[ReleasedEnumMember]
+		SuppressFunctionBlockInvocation = 4,
+
+		/// <summary>Expressions are only quick-parsed.</summary>
+		[ReleasedEnumMember]
+		QuickModel = 8,
 	}
 
 	/// <summary>
@@ -39,6 +47,10 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 		[ReleasedEnumMember]
 		Transition = 4,
         [ReleasedEnumMember]
-        PropertyAccessor = 5
+        PropertyAccessor = 5,
+
+		/// <summary>A function block called from structured text.</summary>
+		[ReleasedEnumMember]
+		FunctionBlockForSt = 6,
     }
 }

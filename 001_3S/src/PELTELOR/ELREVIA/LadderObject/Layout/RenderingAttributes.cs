@@ -77,6 +77,27 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout
 			/// Bookmark (e.g. placed before sequence)
 			/// </summary>
 			Bookmark,
+
+			/// <summary>Vertical connection line of an operand</summary>
+			VerticalLine,
+
+			/// <summary>Vertical connection line of an operand connected on the left</summary>
+			VerticalLinePartedIn,
+
+			/// <summary>Horizontal line</summary>
+			LineHorizontal,
+
+			/// <summary>Insertion position before a network</summary>
+			NetworkBefore,
+
+			/// <summary>Placeholder of an empty model</summary>
+			PhantomBox,
+
+			/// <summary>End of the power rail of a network</summary>
+			RailEnd,
+
+			/// <summary>Right power rail that terminates a branch</summary>
+			RightPowerRail,
 		};
 
 		/// <summary>
@@ -209,6 +230,66 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout
 			/// Information about modification of an element
 			/// </summary>
 			Modification,
+
+			/// <summary>Draws a line to the end of the branch</summary>
+			AddEndLine,
+
+			/// <summary>Marks the code of a structured text block</summary>
+			Code,
+
+			/// <summary>Coil output may be negated online</summary>
+			CoilMayNegateOutputPin,
+
+			/// <summary>Shown as online for debugging</summary>
+			DebugForceOnline,
+
+			/// <summary>Description text of a pin</summary>
+			Description,
+
+			/// <summary>Optional text that may be left out</summary>
+			IsOptional,
+
+			/// <summary>Drawn concatenated with its neighbours</summary>
+			IsOrConcatenated,
+
+			/// <summary>Text may be truncated</summary>
+			IsTruncated,
+
+			/// <summary>Text in a network label</summary>
+			LaDEInLabel,
+
+			/// <summary>Modification marker stretched over the text</summary>
+			LaDETextElementModificationStretch,
+
+			/// <summary>Margin of a network</summary>
+			LaDOMargin,
+
+			/// <summary>Network container</summary>
+			LaDONetwork,
+
+			/// <summary>Padding of the symbol area</summary>
+			LaDOPadding,
+
+			/// <summary>Separator line (parameter: the color name)</summary>
+			LaDOSeparator,
+
+			/// <summary>Navigation has no sibling on the x axis</summary>
+			NavigationHasNotSibling,
+
+			/// <summary>Navigation has a sibling on the x axis</summary>
+			NavigationHasSibling,
+
+			/// <summary>Navigation leads to the top element</summary>
+			NavigationToTop,
+
+			/// <summary>Closes the network on the right</summary>
+			NetworkIsClosed,
+
+			/// <summary>Overrides the on-top placement of a branch</summary>
+			OverrideIsOnTop,
+
+			/// <summary>Name shown top left in a block</summary>
+			TopLeftName,
 		};
 
 		/// <summary>
@@ -269,7 +350,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout
 			/// <summary>
 			/// NotEqual has no Accepted counterpart.
 			/// </summary>
-			NotEqual
+			NotEqual,
+
+			/// <summary>Switched on</summary>
+			SwitchOn,
+
+			/// <summary>Switched off</summary>
+			SwitchOff,
+
+			/// <summary>Breakpoint</summary>
+			BreakPoint,
 		}
 
 		/// <summary>
@@ -293,7 +383,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout
 			/// Display text as a Value Monitoring (like the expressions) 
 			/// (will be colored different than expression in later version)
 			/// </summary>
-			Monitoring
+			Monitoring,
+
+			/// <summary>Address</summary>
+			Address,
+
+			/// <summary>Title</summary>
+			Title,
+
+			/// <summary>Type information</summary>
+			TypeInfo,
 		}
 
 		/// <summary>
@@ -312,7 +411,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout
 			/// <summary>
 			/// Align right.
 			/// </summary>
-			Right
+			Right,
+
+			/// <summary>Stretched</summary>
+			Stretch,
 		}
 
 		/// <summary>

@@ -36,7 +36,15 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification
 		/// Toolbox item's insertion command was executed
 		/// </summary>
 		[ReleasedEnumMember]
-		Command
+		Command,
+
+		/// <summary>Paste at the end.</summary>
+		[ReleasedEnumMember]
+		PasteLast,
+
+		/// <summary>A selection without gaps.</summary>
+		[ReleasedEnumMember]
+		NoGaps,
 	}
 
 	/// <summary>

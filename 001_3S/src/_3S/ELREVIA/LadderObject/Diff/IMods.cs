@@ -59,5 +59,17 @@ namespace PELTELOR.ELREVIA.LadderObject.Diff
 		/// <summary>Item is not changed, but element/block under it.</summary>
 		[ReleasedEnumMember]
 		ChangedContents,
+
+		/// <summary>Object was switched on.</summary>
+		[ReleasedEnumMember]
+		SwitchOn,
+
+		/// <summary>Object was switched off.</summary>
+		[ReleasedEnumMember]
+		SwitchOff,
+
+		/// <summary>Object holds a breakpoint.</summary>
+		[ReleasedEnumMember]
+		BreakPoint,
 	}
 }

@@ -86,7 +86,7 @@ namespace PELTELOR.ELREVIA.LadderObject.FindReplace
             if (path != null)
             {
                 // The edit state is scoped to this single path, so only that element is modified.
-                EditorState editorState = new EditorState(dataModel, identificationModel, locus, new ILadderPath[] { path });
+                EditorState editorState = new EditorState(dataModel, identificationModel, locus, new ILadderPath[] { path }, EditorState.NoDropPath);
                 ModificationService modifier = new ModificationService();
                 // A null promise means the change could not be applied; then the model is returned
                 // unchanged, as it is when the id does not convert.

@@ -15,7 +15,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification
         public ushort[] ElementPath { get; }
         public LadderPathPart Part { get; }
 
-        public LadderPath(string networkId, ushort[] elementPath, LadderPathPart part)
+        public LadderPath(string networkId, ushort[] elementPath, LadderPathPart part = LadderPathPart.None)
         {
             ExceptionUtil.VerifyNotNull(networkId, "networkId");
             ExceptionUtil.VerifyNotNull(elementPath, "elementPath");

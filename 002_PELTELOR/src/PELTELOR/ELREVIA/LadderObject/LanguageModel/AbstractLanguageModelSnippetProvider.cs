@@ -7,7 +7,6 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
     using PELTELOR.ELREVIA.LadderObject.Util;
     using PELTELOR.ELREVIA.LadderObject.Visitor;
     using PELTELOR.ElreVia.Core.LanguageModel;
-    using Attribute = PELTELOR.ELREVIA.LadderObject.LanguageModel.Attribute;
 
     public class ImplVarList
     {
@@ -250,10 +249,10 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             {
                 // Default values used when no parameters are given: no owner type, empty object
                 // name and default model parameters.
-                _ownerObjectType = OwnerObjectType.NOK;
+                _ownerObjectType = OwnerObjectType.Default;
                 ObjectName = string.Empty;
                 IsParentAFunctionBlock = false;
-                _modelParams = LanguageModelParams.Default;
+                _modelParams = LanguageModelParams.None;
                 _locus = null;
             }
             _identificationModel = identificationModel;
@@ -719,7 +718,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             // for operators the EN and ENO is only defined for SUB and MUL
             // in case all other operators would set en and have no ENO, then the would also be valid
-            if ((stOperatorInformation.Operator != KgOperator.Subtract) && (stOperatorInformation.Operator != KgOperator.Multiply))
+            if ((stOperatorInformation.Operator != Operator.Subtract) && (stOperatorInformation.Operator != Operator.Multiply))
             {
                 return false;
             }

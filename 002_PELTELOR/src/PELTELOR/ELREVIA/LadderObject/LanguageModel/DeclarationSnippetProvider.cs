@@ -44,7 +44,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 			{
 				// variable declaration
 				if (_implVars.List.Any())
-					Res.AddStatement(Builder.CreateImplicitVariableDeclarations(_implVars.List, _ownerObjectType == OwnerObjectType.PouObject ? ObjectName : null));
+					Res.AddStatement(Builder.CreateImplicitVariableDeclarations(_implVars.List, _ownerObjectType == OwnerObjectType.Default ? ObjectName : null));
 				if (_implStaticVars.List.Any())
 					Res.AddStatement(Builder.CreateStaticImplicitVariableDeclarationSnippet(_implStaticVars.List));
 				return Res;
@@ -260,9 +260,9 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 		{
 			get
 			{
-				return _ownerObjectType == OwnerObjectType.ActionObject ||
-					   _ownerObjectType == OwnerObjectType.MethodObject ||
-					   _ownerObjectType == OwnerObjectType.PropertyGet;
+				return _ownerObjectType == OwnerObjectType.Action ||
+					   _ownerObjectType == OwnerObjectType.POUMethod ||
+					   _ownerObjectType == OwnerObjectType.PropertyAccessor;
 			}
 		}
 		protected override void Trigger(Operand operand)
@@ -271,17 +271,17 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 			{
 				long id = GetId(operand);
 				// Trigger owners declare no edge variables at all.
-				if (_ownerObjectType != OwnerObjectType.Trigger)
+				if (_ownerObjectType != OwnerObjectType.Transition)
 				{
 					// Actions, methods and property getters keep their edge memory in static
 					// variables so the previous value survives between calls.
 					if (OwnerRequiresVarStaticScope)
 					{
 						// The flag passed is true for a rising edge and false for a falling edge.
-						_implStaticVars.AddTrigger(id, operand.Modifier.Edge == Edge.RisingEdge);
+						_implStaticVars.AddTrigger(id, operand.Modifier.Edge == Edge.Rising);
 						return;
 					}
-					_implVars.AddTrigger(id, operand.Modifier.Edge == Edge.RisingEdge);
+					_implVars.AddTrigger(id, operand.Modifier.Edge == Edge.Rising);
 				}
 			}
 		}
@@ -301,15 +301,15 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 			if (modifier.Edge == Edge.None)
 				return;
 			var id = GetId(input);
-			if (_ownerObjectType != OwnerObjectType.Trigger)
+			if (_ownerObjectType != OwnerObjectType.Transition)
 			{
 				if (OwnerRequiresVarStaticScope)
 				{
 					// trigger has to be evaluated again when the section is called again
-					_implStaticVars.AddTrigger(id, modifier.Edge == Edge.RisingEdge);
+					_implStaticVars.AddTrigger(id, modifier.Edge == Edge.Rising);
 					return;
 				}
-				_implVars.AddTrigger(id, modifier.Edge == Edge.RisingEdge);
+				_implVars.AddTrigger(id, modifier.Edge == Edge.Rising);
 			}
 		}
 

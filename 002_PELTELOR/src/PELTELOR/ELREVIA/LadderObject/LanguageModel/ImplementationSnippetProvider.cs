@@ -51,7 +51,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
         private bool QuickModel
         {
-            get { return (ModelParameters & LanguageModelSnippetProviderParams.QuickModel) != 0; }
+            get { return (ModelParameters & LanguageModelParams.QuickModel) != 0; }
         }
 
         public Dictionary<ILadderPath, IExpression> MonitoringExpressions { get; }
@@ -1895,7 +1895,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 return;
             }
 
-            if (_ownerObjectType == OwnerObjectType.Function)
+            if (_ownerObjectType == OwnerObjectType.POUFunction)
             {
                 // Functions cannot trigger on edges; the error is emitted and _expression is left
                 // as it was.
@@ -1940,7 +1940,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 return expression;
             }
 
-            if (_ownerObjectType == OwnerObjectType.Function)
+            if (_ownerObjectType == OwnerObjectType.POUFunction)
             {
                 IStatement error = Builder.CreateErrorStatement(Resource.LM_Error_TriggerInFunction);
                 AddStatement(error);
@@ -1989,7 +1989,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             if (input.Pin.Modifier.Edge != Edge.None)
             {
-                if (_ownerObjectType == OwnerObjectType.Function)
+                if (_ownerObjectType == OwnerObjectType.POUFunction)
                 {
                     IStatement error = Builder.CreateErrorStatement(Resource.LM_Error_TriggerInFunction);
                     AddStatement(error);

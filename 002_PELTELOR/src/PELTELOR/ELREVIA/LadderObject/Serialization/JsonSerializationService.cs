@@ -165,7 +165,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Serialization
                             var modifier = (instance.GetType().GetProperty(member.Name).GetValue(instance, null) as Modifier);
                             // A modifier is written only when it carries negation, an edge or a
                             // storage kind other than Plain.
-                            return (modifier != null) && (modifier.Negation || (modifier.Edge != Edge.Plain) || (modifier.Storage != Storage.Plain));
+                            return (modifier != null) && (modifier.Negation || (modifier.Edge != Edge.None) || (modifier.Storage != Storage.None));
                         };
                     break;
 

@@ -10,5 +10,6 @@ namespace PELTELOR.ELREVIA.LadderObject.Util
       ParallelOpenBranch,
       ParallelClosedBranch,
       BlockInput,
+      None,
     }
 }

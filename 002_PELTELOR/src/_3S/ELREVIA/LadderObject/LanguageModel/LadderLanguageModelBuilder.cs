@@ -266,11 +266,11 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             Operator op;
             // SRS maps to a set assignment and SRR to a reset assignment; every other storage
             // value produces a plain := assignment.
-            if (storage == Storage.SRS)
+            if (storage == Storage.Set)
             {
                 op = Operator.RefSet;
             }
-            else if (storage == Storage.SRR)
+            else if (storage == Storage.Reset)
             {
                 op = Operator.RefReset;
             }

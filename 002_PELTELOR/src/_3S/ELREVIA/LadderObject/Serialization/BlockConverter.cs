@@ -96,7 +96,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Serialization
             }
             // Instance is always written, while ReadJson accepts it as optional.
             jObject.Add("Instance", JToken.FromObject(block.Instance, serializer));
-            if (block.CallType != CallType.NotDefined)
+            if (block.CallType != CallType.None)
             {
                 jObject.Add("CallType", JToken.FromObject(block.CallType, serializer));
             }

@@ -62,15 +62,15 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var textType = string.IsNullOrEmpty(_setup.Type) ? (LayoutElementBase)new EmptyTextPlaceholderElement(2, 1, pathType)
                                                              : CreateUnrestrictedText(_setup.Type, AxisAlignment.Center, null, pathType);
 
-            textType.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
+            textType.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
             textType.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TopLeftName, null);
             textType.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NavigationHasNotSibling); // block has no next item on x-axis
             var lbeInstance = _setup.PreBuiltInstance ?? _setup.Instance.Build();
             // The output operands are given the input operands, and the output name texts the
             // input name texts, because each builder depends on what was built before it.
-            var varIn       = CreateOperands(textType, _setup.Inputs, RenderingAttributes.Glyph.LeftPowerRail, 
+            var varIn       = CreateOperands(textType, _setup.Inputs, RenderingAttributes.Glyph.InputConnection, 
                                              LadderPathPart.BlockInput, _options, null);
-            var varOut      = CreateOperands(textType, _setup.Outputs, RenderingAttributes.Glyph.NoOutputVariable, 
+            var varOut      = CreateOperands(textType, _setup.Outputs, RenderingAttributes.Glyph.OutputConnection, 
                                              LadderPathPart.BlockOutput, _options, varIn);
             var varInTexts  = CreateVarTexts(true, _setup.Inputs, varIn, LadderPathPart.BlockInputPinName, 1, null);
             var varOutTexts = CreateVarTexts(false, _setup.Outputs, varOut, LadderPathPart.BlockOutputPinName, 1, varInTexts);
@@ -80,9 +80,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var inner       = new StackElement(new LayoutElementBase[] { textType, new StretchShelfElement([ varInTexts, bitmap, varOutTexts], new[] { 1 }) }, 
                                                 1, 1, 0, 0, null, pathOuter);
 
-            inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.BorderEdges, RenderingAttributes.BorderEdges.Full);
-            inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ForegroundColor, "standarditemforeground");
-            inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.BackgroundColor, "standarditembackground");
+            inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderEdges, RenderingAttributes.BorderEdges.All);
+            inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderColor, "standarditemforeground");
+            inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBackgroundColor, "standarditembackground");
             inner.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NavigationHasSibling, null);
 
             // Index 1 makes the box, not the operands, take any extra width.
@@ -138,7 +138,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // VarDown.
             LayoutElementBase bitmap = new PlainElement(2, 2, null, pathBitmap);
 
-            bitmap.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.VisualizationResult, "", opt.ShowIcon);
+            bitmap.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ContainerBitmap, "", opt.ShowIcon);
             bitmap.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NavigationHasNotSibling);
             return LayoutHelper.BuildInsertionStack(null, bitmap, pathDown, true, setup.IsOnlineLayout);
         }

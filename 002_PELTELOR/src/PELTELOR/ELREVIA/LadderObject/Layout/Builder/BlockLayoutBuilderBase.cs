@@ -110,7 +110,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             bool isInput;
             if (isInOutVar)
             {
-                if (connectionGlyph == RenderingAttributes.Glyph.VerticalLine)
+                if (connectionGlyph == RenderingAttributes.Glyph.InputConnection)
                 {
                     stretchIndex = 0;
                     isInput = true;
@@ -125,7 +125,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             }
             else
             {
-                if (connectionGlyph == RenderingAttributes.Glyph.VerticalLine)
+                if (connectionGlyph == RenderingAttributes.Glyph.InputConnection)
                 {
                     stretchIndex = 0;
                     isInput = true;
@@ -183,7 +183,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         /// Builds the pin name column. startoffSet must match the operand stack offset, so that
         /// name i takes its height from operand i at index i plus startoffSet.
         /// </summary>
-        internal StackElement CreateVarTexts(bool left, InputsOutputsSetupData inputsOutputs, StackElement operands, LadderPathPart part, int startoffSet, StackElement otherVarTexts = null)
+        internal StackElement CreateVarTexts(bool left, InputsOutputsSetupData inputsOutputs, StackElement operands, LadderPathPart part, int startoffSet = 0, StackElement otherVarTexts = null)
         {
             var varTexts = new ContainerElementBase[inputsOutputs.List.Count];
             for (var i = 0; i < varTexts.Length; ++i)
@@ -194,14 +194,14 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 var varText = CreateUnrestrictedText(inOut.Name, AxisAlignment.Bottom, GetChildAt(operands, i + startoffSet), curVarTextPath);
                 // Left-side names are left-aligned and right-side names right-aligned, so text
                 // sits next to the block edge.
-                varText.RenderingAttributes.AddIf(_Ge.TextHorizontalAlignment, _Tha.Left, left);
-                varText.RenderingAttributes.AddIf(_Ge.TextHorizontalAlignment, _Tha.Right, !left);
-                varText.RenderingAttributes.Add(_Ge.TextVerticalAlignment, _Tva.Bottom);
+                varText.RenderingAttributes.AddIf(_Ge.TextElementHorizontalAlignment, _Tha.Left, left);
+                varText.RenderingAttributes.AddIf(_Ge.TextElementHorizontalAlignment, _Tha.Right, !left);
+                varText.RenderingAttributes.Add(_Ge.TextElementVerticalAlignment, _Tva.Bottom);
                 varText.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Description, null);
 
                 if (IsBreakPointPossible(inOut.Path))
                 {
-                    var breakpoint = new FixedPlainElement(widthAlignment: 1, heightAlignment: 1, path: inOut.Path?.WithPart(LadderPathPart.MonitoringBreakpoint));
+                    var breakpoint = new FixedPlainElement(width: 1, height: 1, path: inOut.Path?.WithPart(LadderPathPart.MonitoringBreakpoint));
                     breakpoint.RenderingAttributes.Add(_Ge.Glyph, RenderingAttributes.Glyph.LineHorizontal);
 
                     var afterBreakpoint = new PlainElement();
@@ -407,8 +407,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         internal static StaticTextElement CreateUnrestrictedText(string content, AxisAlignment axisAlignment, LayoutElementBase heightSyncElement, ILadderPath path)
         {
             var result = new StaticTextElement(content,
-              horizontalTextMaximum: null, verticalTextMaximum: null,
-              restrictions: null, horizontalAlignment: axisAlignment,
+              maxAvgCharsPerLine: null, maxLineCount: null,
+              canBreakLineAtPosition: null, axisAlignment: axisAlignment,
               sizeSyncInfo: SizeSyncInfo.ForHeight(heightSyncElement),
               path: path);
 

@@ -68,26 +68,26 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ILadderPath path_Down = _path?.WithPart(LadderPathPart.Below);
 
            StackElement leftConnectorsStack =
-                CreateOperands(null, _setup.Inputs, RenderingAttributes.Glyph.InputConnector, LadderPathPart.BlockInput, _options);
+                CreateOperands(null, _setup.Inputs, RenderingAttributes.Glyph.InputConnection, LadderPathPart.BlockInput, _options);
 
             // The left stack is passed in so the right connectors can be laid out against it.
             StackElement rightConnectorsStack =
-                CreateOperands(null, _setup.Outputs, RenderingAttributes.Glyph.OutputConnector, LadderPathPart.BlockOutput, _options, leftConnectorsStack);
+                CreateOperands(null, _setup.Outputs, RenderingAttributes.Glyph.OutputConnection, LadderPathPart.BlockOutput, _options, leftConnectorsStack);
 
             StackElement leftTextsStack =
                 CreateVarTexts(true, _setup.Inputs, leftConnectorsStack,
                     LadderPathPart.BlockInputPinName);
             StackElement rightTextsStack =
                 CreateVarTexts(false, _setup.Outputs, rightConnectorsStack,
-                    LadderPathPart.BlockOutputPinName, contentList: leftTextsStack);
+                    LadderPathPart.BlockOutputPinName, otherVarTexts: leftTextsStack);
 
             StackElement codeContent = CreateCodeWithPosition(path_Code, path_Up, path_Down);
 
 
             var frame = new StackElement(new[] { new StretchShelfElement(new LayoutElementBase[] { leftTextsStack, codeContent, rightTextsStack }) }, path: path_CenterShelf);
-            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.FrameMask, (RenderingAttributes.BorderEdges)(RenderingAttributes.BorderEdges.Left | RenderingAttributes.BorderEdges.Right | RenderingAttributes.BorderEdges.Bottom | RenderingAttributes.BorderEdges.Top));
-            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.FrameStyle, "standarditemforeground");
-            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.FrameFillStyle, "standarditembackground");
+            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderEdges, (RenderingAttributes.BorderEdges)(RenderingAttributes.BorderEdges.Left | RenderingAttributes.BorderEdges.Right | RenderingAttributes.BorderEdges.Bottom | RenderingAttributes.BorderEdges.Top));
+            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderColor, "standarditemforeground");
+            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBackgroundColor, "standarditembackground");
             // The Code attribute is added with a null value, so the attribute is present but
             // carries nothing.
             frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Code, null);
@@ -149,7 +149,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 textElement = CreateCodeText(_setup.Code, AxisAlignment.Center, null, pathCode);
             }
 
-            textElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextStyle_HorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Center);
+            textElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Center);
             textElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.DebugForceOnline);
 
             // The up slot has no path and its arrow is always hidden; the down arrow is hidden
@@ -163,7 +163,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // Height is one unit per line, so "a\nb\nc" has two line breaks and gets height 3; an
             // empty string still gets height 1.
             int linesCount = content.Count(c => c == '\n') + 1;
-            return new StaticTextElement(content, height: linesCount, axisAlignment: axisAlignment, sizeSyncInfo: SizeSyncInfo.ForHeight(heightSyncElement), path: path);
+            return new StaticTextElement(content, maxAvgCharsPerLine: null, maxLineCount: linesCount, canBreakLineAtPosition: null, axisAlignment: axisAlignment, sizeSyncInfo: SizeSyncInfo.ForHeight(heightSyncElement), path: path);
         }
 
         private void RegisterNavigation()

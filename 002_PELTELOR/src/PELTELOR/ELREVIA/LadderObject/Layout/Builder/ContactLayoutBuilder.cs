@@ -19,6 +19,6 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
         }
 
-        protected override RenderingAttributes.Glyph Glyph => RenderingAttributes.Glyph.NormallyOpenContact;
+        protected override RenderingAttributes.Glyph Glyph => RenderingAttributes.Glyph.Contact;
     }
 }

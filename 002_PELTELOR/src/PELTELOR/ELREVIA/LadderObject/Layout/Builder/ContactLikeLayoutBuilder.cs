@@ -63,11 +63,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var networkPositionElement = networkPositionPath.BuildPlainPositionElement();
 
             var insertionStack = LayoutHelper.BuildInsertionStack(
-              networkBlockElement: null,
-              positionElement: networkPositionElement,
-              logicStackPath: glyphAndOperandPath,
-              insertAtCurrentPosition: true,
-              onlineLayout: _setup.IsOnlineLayout);
+              path_Up: null,
+              centerElement: networkPositionElement,
+              path_Down: glyphAndOperandPath,
+              hideUpArrow: true,
+              hideDownArrow: _setup.IsOnlineLayout);
 
             // The insertion stack comes first so the position element sits ahead of the symbol;
             // the index array passed alongside refers to that first child.
@@ -96,12 +96,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // attribute on the glyph.
             var symbolElement = new PlainElement(7, 1.5f, path: pathGlyph);
             symbolElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph);
-            symbolElement.RenderingAttributes.AddIf(GraphicalElement.Negation, _setup.Negated);
-            symbolElement.RenderingAttributes.AddIf(GraphicalElement.Set, _setup.StorageClassSet);
-            symbolElement.RenderingAttributes.AddIf(GraphicalElement.Reset, _setup.StorageClassReset);
-            symbolElement.RenderingAttributes.AddIf(GraphicalElement.EdgeDetectionRising, _setup.EdgeDetectionRising);
-            symbolElement.RenderingAttributes.AddIf(GraphicalElement.EdgeDetectionFalling, _setup.EdgeDetectionFalling);
-            symbolElement.RenderingAttributes.Add(GraphicalElement.Selectable);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.ModifierNegated, _setup.Negated);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.ModifierSet, _setup.StorageClassSet);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.ModifierReset, _setup.StorageClassReset);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.ModifierEdgeRising, _setup.EdgeDetectionRising);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.ModifierEdgeFalling, _setup.EdgeDetectionFalling);
+            symbolElement.RenderingAttributes.Add(GraphicalElement.ContainerSelectable);
             symbolElement.RenderingAttributes.AddIf(GraphicalElement.LineMonitoring, _setup.LineMonitoring);
 
             // The operand is listed before the symbol, so it is the first element of the stack.

@@ -48,24 +48,24 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var networkPositionElement = networkPositionPath.BuildPlainPositionElement();
 
             var insertionStack = LayoutHelper.BuildInsertionStack(
-              networkBlockElement: null,
-              positionElement: networkPositionElement,
-              logicStackPath: symbolStackPath,
-              insertAtCurrentPosition: true,
-              onlineLayout: _setup.IsOnlineLayout);
+              path_Up: null,
+              centerElement: networkPositionElement,
+              path_Down: symbolStackPath,
+              hideUpArrow: true,
+              hideDownArrow: _setup.IsOnlineLayout);
 
             var symbolElement = new PlainElement(1, 2, path: symbolPath);
-            symbolElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.JumpGlyph);
-            symbolElement.RenderingAttributes.Add(GraphicalElement.Selectable);
-            symbolElement.RenderingAttributes.AddIf(GraphicalElement.Negation, _setup.Negated);
+            symbolElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.Jump);
+            symbolElement.RenderingAttributes.Add(GraphicalElement.ContainerSelectable);
+            symbolElement.RenderingAttributes.AddIf(GraphicalElement.ModifierNegated, _setup.Negated);
             symbolElement.Hint = "jump symbol";
 
             var labelPath = _path?.WithPart(LadderPathPart.JumpTarget);
             // An empty label is replaced by one space so the text element does not render empty; a
             // null label is passed on as is.
             var staticTextElement = new StaticTextElement(_setup.Label == string.Empty ? " ": _setup.Label, null, 1f, null, AxisAlignment.Center, null, labelPath);
-            staticTextElement.RenderingAttributes.Add(GraphicalElement.HorizontalTextAlignment, TextElementHorizontalAlignment.Center);
-            staticTextElement.RenderingAttributes.Add(GraphicalElement.Selectable);
+            staticTextElement.RenderingAttributes.Add(GraphicalElement.TextElementHorizontalAlignment, TextElementHorizontalAlignment.Center);
+            staticTextElement.RenderingAttributes.Add(GraphicalElement.ContainerSelectable);
             staticTextElement.Hint = "jump target text";
 
             // The child order gives the left-to-right order: insertion stack, glyph, label.

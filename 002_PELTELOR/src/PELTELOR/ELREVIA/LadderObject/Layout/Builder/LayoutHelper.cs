@@ -22,11 +22,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             var upElement = new PlainElement(stackElementWidth, stackElementHeight, null, path_Up) { Hint = "up"};
             if (!hideUpArrow)
-                upElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, RenderingAttributes.Glyph.ArrowUp);
+                upElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.PositionUp);
 
             var downElement = new PlainElement(stackElementWidth, stackElementHeight, null, path_Down) { Hint = "down" };
             if (!hideDownArrow)
-                downElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, RenderingAttributes.Glyph.ArrowDown);
+                downElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.PositionDown);
 
             return new StackElement(new LayoutElementBase[]
                                     {
@@ -39,7 +39,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         /// <summary>
         /// Makes a fixed-size slot that shows the position glyph and is marked as a debug position.
         /// </summary>
-        public static LayoutElementBase BuildPlainPositionElement(ILadderPath pathBefore)
+        public static LayoutElementBase BuildPlainPositionElement(this ILadderPath pathBefore)
         {
             var pos = new FixedPlainElement(
                         stackElementWidth,
@@ -49,12 +49,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 RenderingAttributes =
                 {
                     {
-                        RenderingAttributes.GraphicalElement.Graphic,
-                        RenderingAttributes.Glyph.Position
+                        RenderingAttributes.GraphicalElement.Glyph,
+                        RenderingAttributes.Glyph.PositionPoint
                     }
                 }
             };
-            pos.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.DebugPosition);
+            pos.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.DebugElement);
             return pos;
         }
 

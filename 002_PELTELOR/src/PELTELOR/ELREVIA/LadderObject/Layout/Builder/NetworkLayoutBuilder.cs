@@ -34,12 +34,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			// of the number and of empty title, comment and label texts, so these all line up.
 			PlainElement nwSpacingConstraint = LayoutHelper.NetworkSpacingConstraint();
 			ContainerElementBase symbolArea = Build_SymbolArea(this._path);
-			ILadderPath numberPath = _path?.WithPart(LadderPathParts.NETWORK_NUMBER);
+			ILadderPath numberPath = _path?.WithPart(LadderPathPart.NetworkNumber);
 			DynamicTextElement networkNumber = CreateNetworkNumberTextElement(nwSpacingConstraint, numberPath);
 			networkNumber.RenderingAttributes
-				.Add(RenderingAttributes.GraphicalElement.LaDOTextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Left);
+				.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Left);
 			networkNumber.RenderingAttributes
-				.Add(RenderingAttributes.GraphicalElement.LaDOTextElementVerticalAlignment, RenderingAttributes.TextElementVerticalAlignment.Top);
+				.Add(RenderingAttributes.GraphicalElement.TextElementVerticalAlignment, RenderingAttributes.TextElementVerticalAlignment.Top);
 			networkNumber.RenderingAttributes
 				.Add(RenderingAttributes.GraphicalElement.LaDOMargin);
 			networkNumber.Hint = "number";
@@ -53,38 +53,38 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			// The filler and hard constraint both point at the last element, the spacing
 			// constraint, so it takes the slack while the number keeps its size.
 			StackElement topLine = new StackElement(
-				elements: networkStackElements.ToArray(),
-				filler: networkStackElements.Count - 1,
-				hardConstraint: networkStackElements.Count - 1)
+				children: networkStackElements.ToArray(),
+				leftAxisIndex: networkStackElements.Count - 1,
+				rightAxisIndex: networkStackElements.Count - 1)
 			{
 				Hint = "network number stack"
 			};
 
 			PlainElement rail = new PlainElement(0.2f, 1);
-			rail.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOGlyph, RenderingAttributes.Glyph.RailEnd);
+			rail.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.RailEnd);
 			rail.Hint = "rail";
 
 			StretchShelfElement networkShelf = new StretchShelfElement(
-				elements: new LayoutElementBase[]
+				children: new LayoutElementBase[]
 				{
 					topLine,               // network number
 					symbolArea,
 					rail,                   // network rail
 					this.BuildNetworkStack(nwSpacingConstraint)
 				},
-				identifier: null,
+				childIndicesForWidthDistribution: null,
 				path: _path);
-			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.LaDOBorder, RenderingAttributes.BorderEdges.Bottom, this._options.Network.ShowNetworkSeparators);
+			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ContainerBorderEdges, RenderingAttributes.BorderEdges.Bottom, this._options.Network.ShowNetworkSeparators);
 			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.LaDOSeparator, "networkseparator", this._options.Network.ShowNetworkSeparators);
-			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.LaDOOutComment, this._setup.IsOutCommented);
+			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ModifierCommentedOut, this._setup.IsOutCommented);
 			networkShelf.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDONetwork, null);
 			// Edited, Marked and their combination all draw as Set; the three Delete states draw
 			// as Selected. Any other value adds no modification attribute to the shelf, although
 			// the symbol area still gets the raw value.
-			var isSetModif = _setup.Modification == RenderingAttributes.Modification.Edited || _setup.Modification == RenderingAttributes.Modification.Marked || _setup.Modification == RenderingAttributes.Modification.EditedMarked;
-			var isRemovedModif = _setup.Modification == RenderingAttributes.Modification.DeleteEdited || _setup.Modification == RenderingAttributes.Modification.DeleteMarked || _setup.Modification == RenderingAttributes.Modification.DeleteMarkedEdited;
-			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.LaDOModification, RenderingAttributes.Modification.Selected, isRemovedModif);
-			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.LaDOModification, RenderingAttributes.Modification.Set, isSetModif);
+			var isSetModif = _setup.Modification == RenderingAttributes.Modification.Changed || _setup.Modification == RenderingAttributes.Modification.Accepted || _setup.Modification == RenderingAttributes.Modification.ChangedAccepted;
+			var isRemovedModif = _setup.Modification == RenderingAttributes.Modification.Deleted || _setup.Modification == RenderingAttributes.Modification.DeletedAccepted || _setup.Modification == RenderingAttributes.Modification.DeletedAccepted;
+			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.Modification, RenderingAttributes.Modification.Deleted, isRemovedModif);
+			networkShelf.RenderingAttributes.AddIf(RenderingAttributes.GraphicalElement.Modification, RenderingAttributes.Modification.Changed, isSetModif);
 			// With no path the hint reads "network " followed by nothing.
 			networkShelf.Hint = "network " + _path?.NetworkId;
 
@@ -97,10 +97,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 		{
 			List<LayoutElementBase> elements = new List<LayoutElementBase>();
 
-			ILadderPath beforePath = basePath?.WithPart(LadderPathParts.NETWORK_BEFORE);
+			ILadderPath beforePath = basePath?.WithPart(LadderPathPart.Before);
 
 			FixedPlainElement before = new FixedPlainElement(1.5f, 1, beforePath);
-			before.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOGlyph, RenderingAttributes.Glyph.NetworkBefore);
+			before.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.NetworkBefore);
 			before.Hint = "before";
 
 			elements.Add(before);
@@ -109,18 +109,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			// area's element count varies.
 			if (this._setup.DrawBreakpoints)
 			{
-				ILadderPath bpPath = basePath?.WithPart(LadderPathParts.NETWORK_ON_BREAKPOINT);
+				ILadderPath bpPath = basePath?.WithPart(LadderPathPart.MonitoringBreakpoint);
 				LayoutElementBase bp = new FixedPlainElement(1, 1, bpPath);
-				bp.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOGlyph, RenderingAttributes.Glyph.Breakpoint);
+				bp.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.Breakpoint);
 				bp.Hint = "breakpoint glyph";
 				elements.Add(bp);
 			}
 
-			ILadderPath bookmarkPath = basePath?.WithPart(LadderPathParts.NETWORK_BOOKMARK);
+			ILadderPath bookmarkPath = basePath?.WithPart(LadderPathPart.NetworkSymbolArea);
 			// The bookmark is a stretchable PlainElement, unlike the fixed-size before and
 			// breakpoint markers.
 			PlainElement bookmark = new PlainElement(1.25f, 1.25f, null, bookmarkPath);
-			bookmark.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOGlyph, RenderingAttributes.Glyph.Bookmark);
+			bookmark.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.Bookmark);
 			bookmark.Hint = "bookmark glyph";
 			elements.Add(bookmark);
 
@@ -128,12 +128,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			{
 				RenderingAttributes =
 				{
-					{ RenderingAttributes.GraphicalElement.LaDOBorder, RenderingAttributes.BorderEdges.Right }
+					{ RenderingAttributes.GraphicalElement.ContainerBorderEdges, RenderingAttributes.BorderEdges.Right }
 				}
 			};
 			symbols.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOPadding);
 			symbols.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOSeparator, "symbolareaseparator");
-			symbols.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOModification, this._setup.Modification);
+			symbols.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Modification, this._setup.Modification);
 			symbols.Hint = "network symbols";
 
 			return symbols;
@@ -148,38 +148,38 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			// label navigation has an element to target.
 			if (this._options.Network.ShowNetworkTitle)
 			{
-				ILadderPath titlePath = this._path?.WithPart(LadderPathParts.NETWORK_TITLE);
+				ILadderPath titlePath = this._path?.WithPart(LadderPathPart.NetworkTitle);
 				StaticTextElement networkTitle = CreateNetworkTextElement(
 					content: this._setup.Title, 
 					syncHeightElem: !string.IsNullOrEmpty(this._setup.Title) ? (LayoutElementBase)null : nwSpacingConstraint,
 					path: titlePath);
-				networkTitle.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOTextElementType, RenderingAttributes.TextElementType.Title);
-				networkTitle.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOTextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
+				networkTitle.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementType, RenderingAttributes.TextElementType.Title);
+				networkTitle.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
 				networkTitle.Hint = "network title";
 				titleElements.Add(networkTitle);
 			}
 
 			if (this._options.Network.ShowNetworkComment)
 			{
-				ILadderPath networkCommentPath = this._path?.WithPart(LadderPathParts.NETWORK_COMMENT);
+				ILadderPath networkCommentPath = this._path?.WithPart(LadderPathPart.NetworkComment);
 				StaticTextElement commentElement = CreateNetworkTextElement(
 					content: this._setup.Comment, 
 					syncHeightElem: !string.IsNullOrEmpty(this._setup.Comment) ? (LayoutElementBase)null : nwSpacingConstraint,
 					path: networkCommentPath);
-				commentElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOTextElementType, RenderingAttributes.TextElementType.Comment);
-				commentElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOTextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
+				commentElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementType, RenderingAttributes.TextElementType.Comment);
+				commentElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
 				commentElement.Hint = "network comment";
 				titleElements.Add(commentElement);
 			}
 
-			ILadderPath labelPath = this._path?.WithPart(LadderPathParts.NETWORK_LABEL);
+			ILadderPath labelPath = this._path?.WithPart(LadderPathPart.NetworkLabel);
 			StaticTextElement labelElement = CreateNetworkTextElement(
 				content: this._setup.Label, 
 				syncHeightElem: !string.IsNullOrEmpty(this._setup.Label) ? (LayoutElementBase)null : nwSpacingConstraint,
 				path: labelPath
 			);
-			labelElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOTextElementType, RenderingAttributes.TextElementType.Title);
-			labelElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDOTextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
+			labelElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementType, RenderingAttributes.TextElementType.Title);
+			labelElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Stretch);
 			labelElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDEInLabel, null);
 			labelElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.LaDETextElementModificationStretch, null);
 			labelElement.Hint = "network label";
@@ -221,8 +221,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 		{
 			return new StaticTextElement(
 				content: content, 
-				lineBreakStrategyForWrapping: s_lineBreakStrategyForComments, 
-				horizontalAlignment: AxisAlignment.Center, 
+				maxAvgCharsPerLine: null, maxLineCount: null,
+				canBreakLineAtPosition: s_lineBreakStrategyForComments, 
+				axisAlignment: AxisAlignment.Center, 
 				sizeSyncInfo: SizeSyncInfo.ForHeight(syncHeightElem),
 				path: path);
 		}
@@ -245,7 +246,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 					return $"{networkIndex + 1}";
 				},
 				4f,
-				horizontalAlignment: AxisAlignment.Center,
+				axisAlignment: AxisAlignment.Center,
 				sizeSyncInfo: SizeSyncInfo.ForHeight(syncHeightElem),
 				path: path);
 		}
@@ -267,13 +268,13 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			// into one dictionary fails here.
 			if (this._path != null && this._registeredPathNavs != null)
 			{
-				ILadderPath basePath = this._path.WithPart(LadderPathParts.NETWORK_BEFORE);
-				ILadderPath beforePath = this._path.WithPart(LadderPathParts.NETWORK_ON_BREAKPOINT);
-				ILadderPath bookmarkPath = this._path.WithPart(LadderPathParts.NETWORK_BOOKMARK);
-				ILadderPath titlePath = this._path.WithPart(LadderPathParts.NETWORK_TITLE);
-				ILadderPath networkCommentPath = this._path.WithPart(LadderPathParts.NETWORK_COMMENT);
-				ILadderPath labelPath = this._path.WithPart(LadderPathParts.NETWORK_LABEL);
-				ILadderPath localPath = this._path.WithPart(LadderPathParts.NETWORK);
+				ILadderPath basePath = this._path.WithPart(LadderPathPart.Before);
+				ILadderPath beforePath = this._path.WithPart(LadderPathPart.MonitoringBreakpoint);
+				ILadderPath bookmarkPath = this._path.WithPart(LadderPathPart.NetworkSymbolArea);
+				ILadderPath titlePath = this._path.WithPart(LadderPathPart.NetworkTitle);
+				ILadderPath networkCommentPath = this._path.WithPart(LadderPathPart.NetworkComment);
+				ILadderPath labelPath = this._path.WithPart(LadderPathPart.NetworkLabel);
+				ILadderPath localPath = this._path.WithPart(LadderPathPart.Network);
 				ILadderPath global = localPath;
 				 
 				// The three symbol-area entries form a horizontal chain before, breakpoint,

@@ -67,7 +67,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // With a connection the empty placeholder is drawn with a full border, so the free
             // slot stays visible next to the line.
             if (hasConnection)
-                operand.RenderingAttributes.Add(GraphicalElement.ElementBorderEdges, (BorderEdges.Left | BorderEdges.Right | BorderEdges.Bottom | BorderEdges.Top));
+                operand.RenderingAttributes.Add(GraphicalElement.ContainerBorderEdges, (BorderEdges.Left | BorderEdges.Right | BorderEdges.Bottom | BorderEdges.Top));
             StackElement operandWithPlaceholder;
             if (!string.IsNullOrEmpty(_setup.MonitoringValuePlaceholder))
             {
@@ -114,7 +114,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 ILadderPath symbolCommentPath = _setup.Path?.WithPart(m.OperandSymbolComment);
                 var symbolCommentElem = CreateTextElement(_setup.SymbolComment, s_lineBreakStrategyForComments, symbolCommentPath);
-                symbolCommentElem.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.TypeInfo);
+                symbolCommentElem.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.TypeInfo);
                 symbolCommentElem.RenderingAttributes.Add(GraphicalElement.IsTruncated);
                 symbolCommentElem.RenderingAttributes.Add(GraphicalElement.IsOptional);
                 ModifyTextAlignmentForConnections(symbolCommentElem);
@@ -125,7 +125,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 ILadderPath addressPath = _setup.Path?.WithPart(m.OperandAddress);
                 var addressElem = CreateTextElement(_setup.Address, s_lineBreakStrategyForExpressions, addressPath);
-                addressElem.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.Address);
+                addressElem.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.Address);
                 addressElem.RenderingAttributes.Add(GraphicalElement.IsTruncated);
                 addressElem.RenderingAttributes.Add(GraphicalElement.IsOptional);
                 ModifyTextAlignmentForConnections(addressElem);
@@ -146,7 +146,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // indexes, so the stack aligns on the expression row. For example, with comment,
             // address and expression, both indexes are 2.
             StackElement operandWithPlaceholder = new StackElement(elements.ToArray(), elements.Count - 1, elements.Count - 1, 0, 0, null, _setup.Path);
-            operandWithPlaceholder.RenderingAttributes.AddIf(GraphicalElement.ShowLineMonitoring, _setup.LineMonitoring);
+            operandWithPlaceholder.RenderingAttributes.AddIf(GraphicalElement.LineMonitoring, _setup.LineMonitoring);
 
             if (_setup.RightConnection || _setup.LeftConnection)
                 return CreateOperandWithConnection(operandWithPlaceholder);
@@ -218,11 +218,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         private void AddModificationAttributes(LayoutElementBase connection)
         {
             ExceptionUtil.VerifyNotNull(connection, nameof(connection));
-            connection.RenderingAttributes.AddIf(GraphicalElement.Negated, _setup.Negated);
-            connection.RenderingAttributes.AddIf(GraphicalElement.StorageClassSet, _setup.StorageClassSet);
-            connection.RenderingAttributes.AddIf(GraphicalElement.StorageClassReset, _setup.StorageClassReset);
-            connection.RenderingAttributes.AddIf(GraphicalElement.EdgeDetectionFalling, _setup.EdgeDetectionFalling);
-            connection.RenderingAttributes.AddIf(GraphicalElement.EdgeDetectionRising, _setup.EdgeDetectionRising);
+            connection.RenderingAttributes.AddIf(GraphicalElement.ModifierNegated, _setup.Negated);
+            connection.RenderingAttributes.AddIf(GraphicalElement.ModifierSet, _setup.StorageClassSet);
+            connection.RenderingAttributes.AddIf(GraphicalElement.ModifierReset, _setup.StorageClassReset);
+            connection.RenderingAttributes.AddIf(GraphicalElement.ModifierEdgeFalling, _setup.EdgeDetectionFalling);
+            connection.RenderingAttributes.AddIf(GraphicalElement.ModifierEdgeRising, _setup.EdgeDetectionRising);
         }
 
         private StaticTextElement CreateTextElement(string content, CanBreakLineAtPositionDelegate lineBreakStrategy, ILadderPath path)
@@ -239,7 +239,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 //Create an placeholder element with the same expansion like an empty statictextelement
                 var placeholder = new EmptyTextPlaceholderElement(2, 1, path);
-                placeholder.RenderingAttributes.AddIf(GraphicalElement.TextType, TextElementType.TypeInfo, isComment);
+                placeholder.RenderingAttributes.AddIf(GraphicalElement.TextElementType, TextElementType.TypeInfo, isComment);
                 return placeholder;
             }
 
@@ -251,7 +251,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 breakItStrategy = s_lineBreakStrategyForExpressions;
 
             var textElement = CreateTextElement(content, breakItStrategy, path);
-            textElement.RenderingAttributes.AddIf(GraphicalElement.TextType, TextElementType.TypeInfo, isComment);
+            textElement.RenderingAttributes.AddIf(GraphicalElement.TextElementType, TextElementType.TypeInfo, isComment);
             return textElement;
         }
 
@@ -260,7 +260,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // No line-break strategy is passed, so monitoring values are not broken at any
             // character.
             StaticTextElement monitoringElem = CreateTextElement(content, null, path);
-            monitoringElem.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.Monitoring);
+            monitoringElem.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.Monitoring);
             monitoringElem.RenderingAttributes.Add(GraphicalElement.IsTruncated, null);
             return monitoringElem;
         }

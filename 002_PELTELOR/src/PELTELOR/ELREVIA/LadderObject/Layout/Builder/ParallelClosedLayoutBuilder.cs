@@ -21,7 +21,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         protected override Glyph Glyph
         {
-            get { return Glyph.JointParallelClosed; }
+            get { return Glyph.ParallelClosed; }
         }
 
         protected override bool EndGlyphWithConnection

@@ -110,7 +110,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                     if (lastBranchSequenceItem != null && shouldEndInConnector)
                     {
                         var plainEl = new PlainElement(1, 1, null, null);
-                        plainEl.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, RenderingAttributes.Glyph.InputConnector);
+                        plainEl.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.InputConnection);
                         var axisEl = new AxisShelfElement(new LayoutElementBase[] { branch, plainEl }, new[] { 1 }, null, null);
                         newContentList.Add(axisEl);
                     }
@@ -123,7 +123,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             }
 
             var stackElement = new StackElement(list.ToArray(), 0, 0, 1f, 0f, null, _path);
-            stackElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, Glyph);
+            stackElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, Glyph);
 
             var posPath = _path?.WithPart(LadderPathPart.Before);
 
@@ -134,7 +134,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 LayoutElementBase insertArrow = LayoutHelper.BuildPlainPositionElement(posPath);
                 LayoutElementBase breakpoint = new FixedPlainElement(1, 1f, _path?.WithPart(LadderPathPart.MonitoringBreakpoint));
-                breakpoint.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Graphic, RenderingAttributes.Glyph.Breakpoint);
+                breakpoint.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.Breakpoint);
                 
                 insertionStack = new StackElement(new LayoutElementBase[] { breakpoint, insertArrow }, 1, 1);
             }

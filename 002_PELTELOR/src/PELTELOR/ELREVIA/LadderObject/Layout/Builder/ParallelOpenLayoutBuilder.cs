@@ -21,7 +21,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         protected override Glyph Glyph
         {
-            get { return Glyph.JointParallel; }
+            get { return Glyph.ParallelOpen; }
         }
 
         protected override bool EndGlyphWithConnection

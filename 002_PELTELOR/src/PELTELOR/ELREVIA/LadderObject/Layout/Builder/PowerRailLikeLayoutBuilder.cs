@@ -41,7 +41,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             var ple = new PlainElement(1, 1, null, _path);
             
-            ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TypeX1, RenderingAttributes.Glyph.LeftPowerRail);
+            ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.PowerRail);
             ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NetworkIsClosed, null);
 
             var selRoot = new StretchShelfElement(new LayoutElementBase[] { ple }, new[] { 0 })

@@ -49,9 +49,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // The circle and the flag share the return path, so selecting either selects the whole
             // return block.
             PlainElement graphicalElement = new PlainElement(1, 2, null, parentPath);
-            graphicalElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.ReturnCircle);
+            graphicalElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.ReturnStart);
             graphicalElement.RenderingAttributes.Add(GraphicalElement.IsOrConcatenated);
-            graphicalElement.RenderingAttributes.AddIf(GraphicalElement.Negated, _setup.Negated);
+            graphicalElement.RenderingAttributes.AddIf(GraphicalElement.ModifierNegated, _setup.Negated);
 
             //Build the element for the border of the prefix/postfix-operand
             ILadderPath plainPath = _path?.WithPart(m.Before);
@@ -62,7 +62,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ILadderPath textPath = _path?.WithPart(m.ReturnText);
             // The title is held to a single line with no width limit, so it is never wrapped.
             StaticTextElement returnText = new StaticTextElement(RETURNTEXT, default(float?), 1, null, AxisAlignment.Center, null, textPath);
-            returnText.RenderingAttributes.Add(GraphicalElement.TextType, TextElementType.Address);
+            returnText.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.Address);
             returnText.RenderingAttributes.Add(GraphicalElement.IsTruncated);
             returnText.RenderingAttributes.Add(GraphicalElement.TextElementHorizontalAlignment, TextElementHorizontalAlignment.Center);
             returnText.RenderingAttributes.Add(GraphicalElement.TextElementVerticalAlignment, TextElementVerticalAlignment.Center);
@@ -70,7 +70,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             //Build the element for the graphical representation of the right border
             PlainElement rightBorder = new PlainElement(1, 2, null, parentPath);
-            rightBorder.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.ReturnFlag);
+            rightBorder.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.ReturnEnd);
             rightBorder.RenderingAttributes.Add(GraphicalElement.IsOrConcatenated);
 
             //Insert the elements into an AxisShelfElement

@@ -47,8 +47,8 @@ public sealed partial class SequenceLayoutBuilder :
         var finalPath = _path?.WithPart(LadderPathPart.Last);
         var finalPlainElement = new FixedPlainElement(1.5f, 1.0f, finalPath);
         finalPlainElement.RenderingAttributes.Add(
-            RenderingAttributes.GraphicalElement.Symbol,
-            RenderingAttributes.Glyph.EndSequenceShort);
+            RenderingAttributes.GraphicalElement.Glyph,
+            RenderingAttributes.Glyph.PositionLast);
         finalPlainElement.Hint = "seq last";
         elements.Add(finalPlainElement);
 

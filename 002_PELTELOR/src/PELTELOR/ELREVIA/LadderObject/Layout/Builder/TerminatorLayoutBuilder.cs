@@ -27,7 +27,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // the network.
             var ple = new PlainElement(1, 1, null, _path);
 
-            ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TypeX1, RenderingAttributes.Glyph.RightPowerRail);
+            ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.RightPowerRail);
             ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NetworkIsClosed, null);
 
             // Index 0 marks the only child as the one that stretches.

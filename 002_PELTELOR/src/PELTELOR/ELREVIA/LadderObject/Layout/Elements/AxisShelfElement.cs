@@ -18,7 +18,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Elements
         /// <param name="sizeSyncInfo">The information about which elements have to get the same size as this one. May be
         /// <c>null</c> or <see cref="SizeSyncInfo.None"/> if none should.</param>
         /// <param name="path">The layout element path for <see cref="ILayoutElementBase.Path"/>.</param>
-        public AxisShelfElement(LayoutElementBase[] children, int[]? childIndicesForWidthDistribution, SizeSyncInfo sizeSyncInfo, Identification.ILadderPath path)
+        public AxisShelfElement(LayoutElementBase[] children, int[]? childIndicesForWidthDistribution = null, SizeSyncInfo sizeSyncInfo = null, Identification.ILadderPath path = null)
             : base(children, childIndicesForWidthDistribution, sizeSyncInfo, path)
         { }
 

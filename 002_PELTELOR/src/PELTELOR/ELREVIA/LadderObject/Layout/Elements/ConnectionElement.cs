@@ -23,7 +23,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Elements
         /// <c>null</c> or <see cref="SizeSyncInfo.None"/> if none should.</param>
         /// <param name="path">The layout element path for <see cref="ILayoutElementBase.Path"/>.</param>
         public ConnectionElement(LayoutElementBase[] leaves, SocketElement root,
-            SizeSyncInfo sizeSyncInfo, Identification.ILadderPath path)
+            SizeSyncInfo sizeSyncInfo = null, Identification.ILadderPath path = null)
             : base(sizeSyncInfo, path)
         {
             ExceptionUtil.VerifyNotNullOrEmpty(leaves, nameof(leaves));

@@ -17,7 +17,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Elements
         /// <param name="sizeSyncInfo">The information about which elements have to get the same size as this one. May be
         /// <c>null</c> or <see cref="SizeSyncInfo.None"/> if none should.</param>
         /// <param name="path">The layout element path for <see cref="ILayoutElementBase.Path"/>.</param>
-        public PlainElement(float width, float height, SizeSyncInfo sizeSyncInfo, Identification.ILadderPath path)
+        public PlainElement(float width = 0, float height = 0, SizeSyncInfo sizeSyncInfo = null, Identification.ILadderPath path = null)
             : base(sizeSyncInfo, path)
         {
             _width = width;

@@ -124,7 +124,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 				_lvs.AcceptVisitor(this, elem);
 				// Sink state is overwritten by every element, so only the last element of the
 				// sequence decides whether the trailing horizontal line is suppressed.
-				sequenceContainedSink = elem.IsSink() || _lastBuiltElement.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.PreventTrailingHorizontalLine);
+				sequenceContainedSink = elem.IsSink() || _lastBuiltElement.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.BranchWithSink);
 				seqeunceBuilder = seqeunceBuilder.Setup(s => s.AddPrebuiltElement(_lastBuiltElement));
 			}
 			// Layout fix for empty sequences everywhere (desired for input blocks and top-level sequences, i. e. rungs)
@@ -157,7 +157,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			// or another deprecated format, e. g. a variable, or a block with EN but without ENO.
 			// This must be set, so a jump with negation can connect to those deprecated model sources.
 			_lastBuiltElement.RenderingAttributes.AddIf(
-				RenderingAttributes.GraphicalElement.PreventTrailingHorizontalLine,
+				RenderingAttributes.GraphicalElement.BranchWithSink,
 				sequenceContainedSink);
 
 			return Traversal.Specific;
@@ -295,7 +295,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 
 				// Only the first branch decides whether the whole parallel suppresses its trailing
 				// line.
-				if (i == 0 && _lastBuiltElement.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.PreventTrailingHorizontalLine))
+				if (i == 0 && _lastBuiltElement.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.BranchWithSink))
 				{
 					firstBranchHandledSink = true;
 				}
@@ -309,7 +309,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			// Added after Build() because Build() creates a new element whose attributes would not
 			// carry this flag.
 			if (firstBranchHandledSink)
-				_lastBuiltElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.PreventTrailingHorizontalLine);
+				_lastBuiltElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.BranchWithSink);
 
 			return Traversal.Specific;
 		}
@@ -739,11 +739,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 		// Used by VisitBlockInputs(), VisitBlockOutputs() and their structured text counterparts, which share most rendering
 		private void VisitBlockAddPinRenderingAttributes(IDictionary<RenderingAttributes.GraphicalElement, object> renderingAttributes, Modifier mod)
 		{
-			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.InputOutputPinNegated, mod.Negation);
-			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.InputOutputPinRisingEdge, mod.Edge == Edge.Rising);
-			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.InputOutputPinFallingEdge, mod.Edge == Edge.Falling);
-			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.InputOutputPinSet, mod.Storage == Storage.Set);
-			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.InputOutputPinReset, mod.Storage == Storage.Reset);
+			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ModifierNegated, mod.Negation);
+			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ModifierEdgeRising, mod.Edge == Edge.Rising);
+			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ModifierEdgeFalling, mod.Edge == Edge.Falling);
+			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ModifierSet, mod.Storage == Storage.Set);
+			renderingAttributes.AddIf(RenderingAttributes.GraphicalElement.ModifierReset, mod.Storage == Storage.Reset);
 		}
 
 		#endregion
@@ -838,7 +838,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 				// DO NOT add a power rail. The block input sequence will handle that.
 				sequenceLocalPowerrailAlreadyHandled = false;
 			}
-			else if (scParams.LastVisitedSequenceKind == KindOfSequence.None)
+			else if (scParams.LastVisitedSequenceKind == KindOfSequence.Network)
 			{
 				// Add a power rail because no element has already triggered the rendering of a powerrail.
 				sequenceBuilder = sequenceBuilder.Setup(s =>
@@ -894,8 +894,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 					return RenderingAttributes.Modification.Added;
 				case Mod.Changed:
 					return RenderingAttributes.Modification.Changed;
-				case Mod.Removed:
-					return RenderingAttributes.Modification.Removed;
+				case Mod.Deleted:
+					return RenderingAttributes.Modification.Deleted;
 				case Mod.SwitchOn:
 					return RenderingAttributes.Modification.SwitchOn;
 				case Mod.SwitchOff:

@@ -42,7 +42,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             if (MayBeAdaptPathForBP(identificationModel, currentPath, out adaptedCurrentPath))
             {
                 currentPath = adaptedCurrentPath;
-                navDirection = NavigationDirection.Current;
+                navDirection = NavigationDirection.None;
             }
 
             // With switchToParent the step leaves the current object through InterObjectNav, and
@@ -51,7 +51,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             if (switchToParent)
             {
                 currentPath = InterObjectNav(identificationModel, currentPath, navDirection);
-                navDirection = NavigationDirection.Current;
+                navDirection = NavigationDirection.None;
             }
 
             // Null here means no target was found, either because the adapted path was null or
@@ -575,7 +575,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             var newPath = currentPath.WithoutPart();
 
             var kindOfSeq = seq.GetKind(model);
-            if (kindOfSeq == KindOfSequence.Simple)
+            if (kindOfSeq == KindOfSequence.Network)
             {
                 if (navDirection == NavigationDirection.Left)
                 {
@@ -727,7 +727,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
         {
             var newPath = parentPath;
             var kindOfSeq = seq.GetKind(model);
-            if (kindOfSeq == KindOfSequence.Simple)
+            if (kindOfSeq == KindOfSequence.Network)
             {
                 newPath = null;
             }

@@ -18,19 +18,19 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
 
         public PathNavigationItem(
             Identification.ILadderPath defaultElementPath,
-            Identification.ILadderPath current,
-            Identification.ILadderPath nextLeft,
-            Identification.ILadderPath nextRight,
-            Identification.ILadderPath nextUp,
-            Identification.ILadderPath nextDown
+            Identification.ILadderPath mounted,
+            Identification.ILadderPath leadingItem = null,
+            Identification.ILadderPath parent = null,
+            Identification.ILadderPath followingItem = null,
+            Identification.ILadderPath enclosing = null
             )
         {
             _defaultElementPath = defaultElementPath;
-            _current = current;
-            _nextLeft = nextLeft;
-            _nextRight = nextRight;
-            _nextUp = nextUp;
-            _nextDown = nextDown;
+            _current = mounted;
+            _nextLeft = leadingItem;
+            _nextRight = parent;
+            _nextUp = followingItem;
+            _nextDown = enclosing;
         }
 
         public Identification.ILadderPath DefaultElementPath { get { return _defaultElementPath; } }

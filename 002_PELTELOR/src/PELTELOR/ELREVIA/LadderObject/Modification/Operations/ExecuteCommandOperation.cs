@@ -26,16 +26,16 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
 
             switch (command)
             {
-                case ModificationCommand.OpenParallelBranch:
-                case ModificationCommand.CloseParallelBranch:
+                case ModificationCommand.OpenBranch:
+                case ModificationCommand.CloseBranch:
                     if (!CanExecuteBranchCommand(editorState))
                         return null;
                     return ExecuteBranchCommand(command, editorState);
-                case ModificationCommand.UpdateParams:
+                case ModificationCommand.UpdateParameters:
                     return ExecuteUpdateParamsCommand(editorState);
                 case ModificationCommand.RemoveUnusedFBCallParameters:
                     return ExecuteRemoveUnusedFBCallParametersCommand(editorState);
-                case ModificationCommand.CreateConnectionVariable:
+                case ModificationCommand.LinkViaVariable:
                     return ExecuteCreateConnectionVariableCommand(editorState, args);
                 case ModificationCommand.SetOutputConnection:
                     return SetOutputConnectionOperation.SetOutputConnection(editorState);
@@ -486,7 +486,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 else
                     // Case nothing or a sequence of a non-boolean kind in front of the block input -> to delete, otherwise keep
                     deletedCondition = prevObj == null
-                        || prevObj is Sequence sequence && sequence.GetKind(identModel) != Kind.Boolean;
+                        || prevObj is Sequence sequence && sequence.GetKind(identModel) == KindOfSequence.BlockInput;
             }
 
             if (deletedCondition)
@@ -568,7 +568,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 // The close branch reassigns the captured dataModel, identificationModel,
                 // sourcePath and targetPath. The dry-run call therefore leaves them pointing at
                 // the sequentialized model, and the later execution call starts from there.
-                if (command == ModificationCommand.CloseParallelBranch)
+                if (command == ModificationCommand.CloseBranch)
                 {
                     // Instead of closing the source network itself we close it in the context of its owner,
                     // i.e. the parallel started in a previous network. This allows us to make use of the
@@ -600,7 +600,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                     return new ExecuteCloseBranchCommandVisitor(identificationModel, sourcePath, targetPath, LadderServices.Visitor, dryRun);
                 }
 
-                Debug.Assert(command == ModificationCommand.OpenParallelBranch);
+                Debug.Assert(command == ModificationCommand.OpenBranch);
                 return new ExecuteOpenBranchCommandVisitor(identificationModel, sourcePath, targetPath, LadderServices.Visitor, dryRun);
             };
 
@@ -651,7 +651,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 ILadderPath[] affectedPaths;
                 // When closing, the affected branches of the closed parallel are selected. When
                 // opening, the elements the visitor reports are selected.
-                if (command == ModificationCommand.CloseParallelBranch)
+                if (command == ModificationCommand.CloseBranch)
                 {
                     affectedPaths = GetPathsOfParallel(newParallel, executingVisitor.AffectedIndices, newIdentificationModel);
                 }

@@ -22,7 +22,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             IIdentificationModel identificationModel,
             ILadderPath targetPath,
             ILadderVisitorService lvs,
-            bool dryRun)
+            bool dryRun = false)
             : base(identificationModel, targetPath, lvs, dryRun)
         {
             // The operation runs on the parent, because removing an element means rebuilding the

@@ -67,7 +67,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         {
             switch (this._command)
             {
-                case ModificationCommand.MakeNetworkOutCommented:
+                case ModificationCommand.SetOutCommented:
                     // Returns null when the network is already commented out, so a repeated
                     // command counts as not applicable.
                     return existingNetwork.OutCommented
@@ -75,7 +75,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                         : new Network(existingNetwork.Id, existingNetwork.Title, existingNetwork.Comment,
                             existingNetwork.Label, true, existingNetwork.Sequence);
 
-                case ModificationCommand.MakeNetworkActive:
+                case ModificationCommand.UnsetOutCommented:
                     return existingNetwork.OutCommented
                         ? new Network(existingNetwork.Id, existingNetwork.Title, existingNetwork.Comment,
                             existingNetwork.Label, false, existingNetwork.Sequence)
@@ -130,22 +130,22 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         {
             switch (this._command)
             {
-                case ModificationCommand.SetENInput:
+                case ModificationCommand.SetEn:
                     // Adding EN is allowed only when the block has none yet.
                     return !existingBlock.En ? CreateBlockWithEN(existingBlock) : null;
 
-                case ModificationCommand.SetENOOutput:
+                case ModificationCommand.SetEno:
                     // Adding ENO also needs an EN, since ENO appears only on blocks that have an
                     // EN.
                     return (!existingBlock.Eno && existingBlock.En) ? CreateBlockWithENO(existingBlock) : null;
 
-                case ModificationCommand.RemoveENInput:
+                case ModificationCommand.UnsetEn:
                     // Removing EN is refused when the block's position in its sequence depends on
                     // the EN wiring; see CheckParentForbiddsExecution.
-                    return (existingBlock.En && !CheckParentForbiddsExecution(existingBlock, ModificationCommand.RemoveENInput)) ? CreateBlockRemoveEN(existingBlock) : null;
+                    return (existingBlock.En && !CheckParentForbiddsExecution(existingBlock, ModificationCommand.UnsetEn)) ? CreateBlockRemoveEN(existingBlock) : null;
 
-                case ModificationCommand.RemoveENOOutput:
-                    return (existingBlock.Eno && !CheckParentForbiddsExecution(existingBlock, ModificationCommand.RemoveENOOutput)) ? CreateBlockRemoveENO(existingBlock) : null;
+                case ModificationCommand.UnsetEno:
+                    return (existingBlock.Eno && !CheckParentForbiddsExecution(existingBlock, ModificationCommand.UnsetEno)) ? CreateBlockRemoveENO(existingBlock) : null;
 
                 default:
                     return null;
@@ -166,7 +166,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                     // flag is toggled directly. Any other command returns null.
                     return existingJump.Negation ? null : new Jump(existingJump.Target, true);
 
-                case ModificationCommand.RemoveNegation:
+                case ModificationCommand.UnsetNegation:
                     return existingJump.Negation ? new Jump(existingJump.Target, false) : null;
 
                 default:
@@ -181,7 +181,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 case ModificationCommand.SetNegation:
                     return existingReturn.Negation ? null : new Return(true);
 
-                case ModificationCommand.RemoveNegation:
+                case ModificationCommand.UnsetNegation:
                     return existingReturn.Negation ? new Return(false) : null;
 
                 default:
@@ -235,7 +235,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             switch (this._command)
             {
                 case ModificationCommand.SetNegation:
-                case ModificationCommand.RemoveNegation:
+                case ModificationCommand.UnsetNegation:
                     return HandleOperandNegationCommands(existingOperand);
 
                 case ModificationCommand.SetEdgeNone:
@@ -262,7 +262,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             switch (this._command)
             {
                 case ModificationCommand.SetNegation:
-                case ModificationCommand.RemoveNegation:
+                case ModificationCommand.UnsetNegation:
 
                     return HandlePinNegationCommands(existingPin);
 
@@ -595,11 +595,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             bool isLast  = !existingBlock.Equals(parent.Elements[parent.Elements.Length - 1]) && existingBlock.Outputs.Length == 1;
 
 
-            if (commandToCheck == ModificationCommand.RemoveENInput)
+            if (commandToCheck == ModificationCommand.UnsetEn)
             {
                 return isFirst || ((existingBlock.Eno) && isLast);
             }
-            if (commandToCheck == ModificationCommand.RemoveENOOutput)
+            if (commandToCheck == ModificationCommand.UnsetEno)
             {
                 return isLast;
             }
@@ -627,7 +627,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         #endregion  DetailFunctions
 
         #region Helper Functions
-        private bool IsNegationCommand() => this._command == ModificationCommand.SetNegation || this._command == ModificationCommand.RemoveNegation;
+        private bool IsNegationCommand() => this._command == ModificationCommand.SetNegation || this._command == ModificationCommand.UnsetNegation;
         private bool IsSetToNoneCommand() => this._command == ModificationCommand.SetStorageNone || this._command == ModificationCommand.SetEdgeNone;
         private bool IsStorageCommand() => this._command == ModificationCommand.SetStorageNone || this._command == ModificationCommand.SetStorageSet || this._command == ModificationCommand.SetStorageReset;
         private bool IsEdgeDetectionCommand() => this._command == ModificationCommand.SetEdgeNone || this._command == ModificationCommand.SetEdgeFalling || this._command == ModificationCommand.SetEdgeRising;

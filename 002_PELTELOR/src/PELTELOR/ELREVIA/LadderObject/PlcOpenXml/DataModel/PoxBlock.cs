@@ -195,7 +195,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
 
             if (callTypeText == null)
             {
-                return CallType.Default;
+                return CallType.None;
             }
             CallType callType;
             _fbd_to_callTypes.TryGetValue(callTypeText, out callType);

@@ -52,12 +52,12 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
             return _items[localId];
         }
 
-        public ulong[] GetPrimaryInputConnections(ulong localId, bool omitLeftPowerRail)
+        public ulong[] GetPrimaryInputConnections(ulong localId, bool omitLeftPowerRail = true)
         {
             return this.GetInputConnections(localId, 0, omitLeftPowerRail);
         }
 
-        public ulong[] GetInputConnections(ulong localId, int pinIndex, bool omitLeftPowerRail)
+        public ulong[] GetInputConnections(ulong localId, int pinIndex, bool omitLeftPowerRail = true)
         {
             var ic = _inputConnections[localId];
 
@@ -70,7 +70,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
             return ic.Lists[pinIndex].Where(rlid => !omitLeftPowerRail || !(_items[rlid] is PoxLeftPowerRail)).ToArray();
         }
 
-        public ulong[] GetOutputConnections(ulong localId, bool omitRightPowerRail)
+        public ulong[] GetOutputConnections(ulong localId, bool omitRightPowerRail = true)
         {
             return _outputConnections[localId].List.Where(rlid => !omitRightPowerRail || !(_items[rlid] is PoxRightPowerRail)).ToArray();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel;
 using PELTELOR.ELREVIA.LadderObject.Util;
 
 namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
@@ -68,7 +69,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
 						{
 							return ids;
 						}
-						PoxSequenceItem item = Sequentializer.GetLeftmostSequenceItem( branch );
+						PoxItemBase item = Sequentializer.GetLeftmostSequenceItem( branch );
 						ids = item.RefLocalIds;
 					}
 				}

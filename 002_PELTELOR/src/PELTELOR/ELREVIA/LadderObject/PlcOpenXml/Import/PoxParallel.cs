@@ -15,7 +15,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
 		public bool IntermediateAssignment { get; }
 
 		public PoxParallel(PoxSequence[] branches, bool closed,
-		                   bool intermediateAssignment)
+		                   bool intermediateAssignment = false)
 		{
 			ExceptionUtil.VerifyNotNull( branches, nameof(branches) );
 

@@ -227,8 +227,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
                     origInputSeq.Clear();
                 }
 
-                var newPar = new PoxParallel(seqItems.ToArray(), hasOpenInFirstBranch: false,
-                    hasOpenInLastBranch: false);
+                var newPar = new PoxParallel(seqItems.ToArray(), closed: false,
+                    intermediateAssignment: false);
                 // The parallel is always appended last, because everything from index n onwards
                 // was moved into its first branch.
                 sequenceItems.Add(newPar);
@@ -281,7 +281,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
 
                             firstParBranches.AddRange(additionalBranches);
                             var firstBlockPar = new PoxParallel(firstParBranches.ToArray(),
-                                hasOpenInFirstBranch: false, hasOpenInLastBranch: false);
+                                closed: false, intermediateAssignment: false);
 
                             newSeqItems.Add(firstBlockPar);
                             seqsAdded = true;
@@ -316,8 +316,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
         /// <param name="onSequence"><see cref="Action{T}"/> passing a list of <see cref="PoxItemBase"/>, called for
         /// all sequences plus the root sequence.</param>
         /// <param name="topLevel">If this is a top level (root) sequence.</param>
-        public void VisitRecursively(Action<PoxItemBase> onItem, Action<List<PoxItemBase>, bool> onSequence,
-            bool topLevel)
+        public void VisitRecursively(Action<PoxItemBase> onItem, Action<List<PoxItemBase>, bool> onSequence = null,
+            bool topLevel = true)
         {
             onSequence?.Invoke(Items, topLevel);
 
@@ -569,7 +569,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
 
             // The affected sequences become one parallel that is marked as open in its first
             // branch.
-            var b = new PoxParallel(v1.ToArray(), hasOpenInFirstBranch: true, hasOpenInLastBranch: false);
+            var b = new PoxParallel(v1.ToArray(), closed: true, intermediateAssignment: false);
 
             // create {4}
             // there is no predecessor sequence for {4} (which is an AND and not a PRE), but a sequence needs at least
@@ -580,8 +580,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
             var pAdd = openBranchMap.GetAndRemove(currentOpenBranchID);
             // The open branches for this id are consumed here, so they are not applied a second
             // time.
-            var c = new PoxParallel(pMin.Concat(pAdd).ToArray(), hasOpenInFirstBranch: false,
-                hasOpenInLastBranch: true);
+            var c = new PoxParallel(pMin.Concat(pAdd).ToArray(), closed: false,
+                intermediateAssignment: true);
 
             // [1\+-2\+-3\] {4}
             var v2 = new PoxSequence(new PoxParallel[] { b, c });

@@ -43,7 +43,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             var dropPath = MaybeAdaptDropPathForEditOperationKind(editorState, false);
             var newObjects = newSequence.Elements;
 
-            ModificationVisitorFactory constructVisitor;
+            Func<bool, ModificationVisitorBase> constructVisitor;
 
             // multi w/ parallel start -> has already been checked
             // multi w/ parallel end -> no visual good solution
@@ -183,14 +183,14 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             // IMPORTANT: RightGap Einfuegepunkte (z.B. unten rechts am Netzwerk) sind *exklusiv* dafuer da an das Ende des Netzwerks Elemente einzufuegen!    
 
             // --> These cases don't need special adaption: paste, paste last and "a selection without gaps" are handled properly
-            if ((editorstate.KindOfEdit == KindOfEdit.Menu) || (editorstate.KindOfEdit == KindOfEdit.PasteLast) || (editorstate.KindOfEdit == KindOfEdit.NoGaps))
+            if ((editorstate.KindOfEdit == KindOfEdit.Command) || (editorstate.KindOfEdit == KindOfEdit.PasteLast) || (editorstate.KindOfEdit == KindOfEdit.NoGaps))
             {
                 // Returning true with the unchanged path stops Variant B from adapting these edit
                 // kinds.
                 return true;
             }
 
-            if (editorstate.KindOfEdit == KindOfEdit.Paste)
+            if (editorstate.KindOfEdit == KindOfEdit.PasteExisting)
             {
                 var oldPath = editorstate.DropPath;
 
@@ -293,7 +293,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             result = editorstate.DropPath;
 
             // implicitly adaption by certain elements. also.. it's just a combining of variant A var variant B wich seems to be wrong.. 
-            if (editorstate.KindOfEdit != KindOfEdit.DragDrop)
+            if (editorstate.KindOfEdit != KindOfEdit.DnDExisting)
             {
                 return false;
             }

@@ -14,8 +14,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
         /// <param name="label">A <see cref="bodyFBDLabel"/> instance representing a 'label' element.</param>
         public PoxLabel(object label) : base(label,
             l => l.localId,
-            null,
-            null)
+            getConnectionPointIn: null,
+            getConnectionPointOut: null)
         {
         }
 

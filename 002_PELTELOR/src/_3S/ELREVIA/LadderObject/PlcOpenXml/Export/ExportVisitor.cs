@@ -168,7 +168,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
                 localId,
                 "EXECUTE",
                 Operand.Void,
-                CallType.Synchronous,
+                CallType.None,
                 new[] { structuredTextBlock.Input },
                 new[] { refLocalIds },
                 new[] { structuredTextBlock.Output },
@@ -679,7 +679,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
                 bool nextIsAddData = false;
 
                 if (code != null ||
-                    callType != CallType.Synchronous)
+                    callType != CallType.None)
                 {
                     _writer.WriteStartElement("addData");
                     nextIsAddData = true;
@@ -694,7 +694,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
                     _writer.WriteEndElement();
                 }
 
-                if (callType != CallType.Synchronous)
+                if (callType != CallType.None)
                 {
                     var callTypeStr = PoxBlock.GetFBDCallType(callType);
 
