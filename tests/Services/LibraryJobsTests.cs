@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.LadderObject.Compare;
+using PELTELOR.ELREVIA.LadderObject.FindReplace;
+using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.LanguageModel;
+using PELTELOR.ELREVIA.LadderObject.Visitor;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using Xunit;
+using static PELTELOR.ELREVIA.Tests.Models;
+
+namespace PELTELOR.ELREVIA.Tests.Services
+{
+	/// <summary>One test a job of the library, through LadderServices and the [TypeGuid] classes.</summary>
+	public class LibraryJobsTests
+	{
+		/// <summary>Records each visited node; Specific on a block keeps the walk out of its pins, Stop on "c" ends it.</summary>
+		internal sealed class RecordingVisitor : ILadderVisitor
+		{
+			public readonly List<string> Visited = new List<string>();
+
+			private Traversal Note(string what, Traversal result = Traversal.Default)
+			{
+				Visited.Add(what);
+				return result;
+			}
+
+			public Traversal Visit(LadderDataModel model) => Note("model");
+			public Traversal Visit(Network network) => Note("network " + network.Id);
+			public Traversal Visit(Sequence seq) => Note("sequence");
+			public Traversal Visit(Operand operand) => Note("operand " + operand.Expression);
+			public Traversal Visit(Contact contact) => Note("contact", contact.Operand.Expression == "c" ? Traversal.Stop : Traversal.Default);
+			public Traversal Visit(Coil coil) => Note("coil");
+			public Traversal Visit(Block block) => Note("block", Traversal.Specific);
+			public Traversal Visit(StructuredTextBlock structuredTextBlock) => Note("st");
+			public Traversal Visit(Jump jump) => Note("jump");
+			public Traversal Visit(Return ret) => Note("return");
+			public Traversal Visit(InVariable inVariable) => Note("invariable");
+			public Traversal Visit(OutVariable outVariable) => Note("outvariable");
+			public Traversal Visit(ParallelOpen parallelOpen) => Note("open");
+			public Traversal Visit(ParallelClosed parallelClosed) => Note("closed");
+			public Traversal Visit(Input input) => Note("input");
+			public Traversal Visit(Output output) => Note("output");
+		}
+
+		[Fact]
+		public void L1_TheWalkObeysTraversal()
+		{
+			var model = TwoNetworks();
+			var visitor = new RecordingVisitor();
+			LadderServices.Visitor.AcceptVisitor(visitor, model.Networks[1]);
+			Assert.Equal(new[] { "network n2", "sequence", "block", "coil", "operand lamp" }, visitor.Visited);
+
+			visitor = new RecordingVisitor();
+			LadderServices.Visitor.AcceptVisitor(visitor, model);
+			Assert.Equal(new[] { "model", "network n1", "sequence", "contact", "operand start", "closed", "sequence", "contact", "operand b", "sequence", "contact" },
+				visitor.Visited);
+		}
+
+		[Fact]
+		public void L2_ObjectsPathsAndPositionsConvertBothWays()
+		{
+			var model = TwoNetworks();
+			var identification = LadderServices.Identification;
+			var idModel = identification.CreateIdentificationModel(model);
+			var coil = model.Networks[0].Sequence.Elements[2];
+
+			var path = idModel.GetPath(coil);
+			Assert.Equal(identification.CreatePath("n1", 0, 2), path);
+			var position = idModel.Convert(path, 0);
+			Assert.Same(coil, idModel.GetObject(position));
+			Assert.Equal(path, idModel.Convert(position, out var offset));
+			Assert.Equal(0, offset);
+			Assert.Same(coil, idModel.GetObject(identification.ParsePath(path.ToString())));
+
+			var titlePath = idModel.GetPath(model.Networks[1]).WithPart(LadderPathPart.NetworkTitle);
+			var titlePosition = idModel.Convert(titlePath, 3);
+			Assert.Equal(titlePath, idModel.Convert(titlePosition, out offset));
+			Assert.Equal(3, offset);
+			Assert.Equal(titlePath, identification.ParsePath(titlePath.ToString()));
+		}
+
+		[Fact]
+		public void L3_AModelSurvivesJson()
+		{
+			var model = TwoNetworks();
+			var json = LadderServices.Serialization.Serialize(model);
+			var copy = LadderServices.Serialization.Deserialize<LadderDataModel>(json);
+			Assert.NotSame(model, copy);
+			Assert.True(new DataModelComparer().Equals(model, copy, false, false, false));
+			Assert.Equal(model.Networks[1].Sequence.ToString(), copy.Networks[1].Sequence.ToString());
+		}
+
+		[Fact]
+		public void L5_ComparerAndDiffTellChangesApart()
+		{
+			var comparer = new DataModelComparer();
+			Assert.True(comparer.Equals(TwoNetworks(), TwoNetworks(), false, false, false));
+			Assert.Empty(LadderServices.Diff.GetDifferences(TwoNetworks(), TwoNetworks()));
+
+			var changedOperand = TwoNetworks(firstContact: "stop");
+			Assert.False(comparer.Equals(TwoNetworks(), changedOperand, false, false, false));
+			var items = LadderServices.Diff.GetDifferences(TwoNetworks(), changedOperand);
+			Assert.NotEmpty(items);
+			Assert.Equal(0, items[0].LeftIndex);
+			Assert.Equal(0, items[0].RightIndex);
+
+			var changedComment = TwoNetworks(comment: "other text");
+			Assert.False(comparer.Equals(TwoNetworks(), changedComment, false, false, false));
+			Assert.True(comparer.Equals(TwoNetworks(), changedComment, false, true, false));
+			Assert.Empty(LadderServices.Diff.GetDifferences(TwoNetworks(), changedComment, false, true));
+		}
+
+		[Fact]
+		public void L6_FindsAndReplacesText()
+		{
+			var model = TwoNetworks();
+			var idModel = LadderServices.Identification.CreateIdentificationModel(model);
+			var service = new FindReplaceService();
+			var blocks = service.CollectSearchableTextBlocks(model, idModel);
+			var texts = blocks.Select(b => b.Text).ToArray();
+			Assert.Contains("Motor on", texts);
+			Assert.Contains("TON", texts);
+			Assert.Contains("elapsed", texts);
+
+			var start = blocks.Single(b => b.Text == "start");
+			var replaced = service.Replace(start.PositionIds[1], 3, "fini", null, idModel, model);
+			var contact = (Contact)replaced.Networks[0].Sequence.Elements[0];
+			Assert.Equal("finirt", contact.Operand.Expression);
+			Assert.Same(model.Networks[1], replaced.Networks[1]);
+		}
+
+		private sealed class Breakpoints : IBreakpointInformationService
+		{
+			public bool IsBreakpointPosition(ILocus onlineAppLocus, ILocus locus, long positionId) => false;
+		}
+
+		private sealed class SymbolInformation : ISymbolInformationService
+		{
+			public Block GetPrototypeBlock(string blockType, ILocus locus) => null;
+			public Operator GetBlockCallType(string blockType, ILocus locus) => Operator.And;
+			public IImageContent GetBlockImage(string blockType, bool outCommented, ILocus locus) => null;
+			public IBlockSymbolInformation GetBlockSymbolInformation(string blockType, ILocus locus) => null;
+			public IOperandSymbolInformation GetOperandSymbolInformation(string operandExpression, ILocus locus) => null;
+			public IOperatorInformation GetOperatorInformation(string op) => null;
+			public string GetTypeOfItem(string operandExpression, ILadderPath path, IIdentificationModel identModel, ILocus locus) => null;
+		}
+
+		private sealed class BuilderFactory : ILanguageModelBuilderFactory
+		{
+			public ILanguageModelBuilder6 CreateLanguageModelBuilder() => null;
+		}
+
+		[Fact]
+		public void L11_TheRegistryRoutesEachExternalService()
+		{
+			var saved = Tuple.Create(LadderServices.SymbolInformation, LadderServices.BreakpointInformation, LadderServices.LanguageModelBuilderFactory);
+			try
+			{
+				var registry = new LadderObjectExternalServiceRegistry();
+				var symbols = new SymbolInformation();
+				var breakpoints = new Breakpoints();
+				var factory = new BuilderFactory();
+				registry.RegisterExternalService(symbols);
+				registry.RegisterExternalService(breakpoints);
+				registry.RegisterExternalService(factory);
+				Assert.Same(symbols, LadderServices.SymbolInformation);
+				Assert.Same(breakpoints, LadderServices.BreakpointInformation);
+				Assert.Same(factory, LadderServices.LanguageModelBuilderFactory);
+				Assert.Throws<InvalidOperationException>(() => registry.RegisterExternalService("no service"));
+			}
+			finally
+			{
+				LadderServices.SymbolInformation = saved.Item1;
+				LadderServices.BreakpointInformation = saved.Item2;
+				LadderServices.LanguageModelBuilderFactory = saved.Item3;
+			}
+		}
+	}
+}
