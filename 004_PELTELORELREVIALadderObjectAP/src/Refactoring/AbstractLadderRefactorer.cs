@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Modification;
+using PELTELOR.ELREVIA.LadderObject.Util;
 using PELTELOR.ELREVIA.LadderObjectAP.Util;
 using PELTELOR.ElreVia.Refactoring;
 

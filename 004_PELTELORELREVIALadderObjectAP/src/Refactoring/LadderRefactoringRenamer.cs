@@ -191,8 +191,8 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
             int nInputNr = -1;
             int nOutputNr = -1;
 
-            bool bIsBlock = path.Part == LadderPathPart.KEY_BLOCK_TYPE;
-            bIsAssignment = path.Part == LadderPathPart.KEY_BLOCK_INSTANCE;
+            bool bIsBlock = path.Part == LadderPathPart.BlockType;
+            bIsAssignment = path.Part == LadderPathPart.OperandExpression;
             var obj = IdentificationModel.GetObject(path.WithoutPart());
 
             if (obj is Input)
@@ -327,17 +327,17 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
                 {
                     // The operand is a child of the block, so the parent path is used to reach the
                     // block type.
-                    path = path.GetParent().WithPart(LadderPathPart.KEY_BLOCK_TYPE);
+                    path = path.GetParent().WithPart(LadderPathPart.BlockType);
                     return block.BlockType;
                 }
 
-                path = path.WithPart(LadderPathPart.KEY_BLOCK_INSTANCE);
+                path = path.WithPart(LadderPathPart.OperandExpression);
                 return operand.Expression;
             }
 
             if (this.IsRelatedToBlockType(block, signToRename, ref nStart, ref nLength))
             {
-                path = path.WithPart(LadderPathPart.KEY_BLOCK_TYPE);
+                path = path.WithPart(LadderPathPart.BlockType);
                 return block.BlockType;
             }
 

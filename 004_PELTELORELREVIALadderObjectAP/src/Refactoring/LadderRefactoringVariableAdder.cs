@@ -57,11 +57,11 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
             // without touching Modified.
             if (newVarDeclaration.Scope == VarDeclarationScope.InOut || newVarDeclaration.Scope == VarDeclarationScope.Input)
             {
-                pathScopePart = LadderPathPart.KEY_BLOCK_INPUT;
+                pathScopePart = LadderPathPart.BlockInput;
             }
             else if (newVarDeclaration.Scope == VarDeclarationScope.Output)
             {
-                pathScopePart = LadderPathPart.KEY_BLOCK_OUTPUT;
+                pathScopePart = LadderPathPart.BlockOutput;
             }
             else
             {

@@ -33,9 +33,9 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
             {
                 ILadderPath path = op.Path;
                 object obj = IdentificationModel.GetObject(path);
-                // Anything that resolves to a block goes to pin removal, which includes operands
-                // and pins inside blocks.
-                if (GetBlockAtPath(path) != null)
+                // Pins go to pin removal, which takes inputs and outputs only; every other
+                // reference has its text replaced.
+                if (obj is Input || obj is Output)
                 {
                     blocksToRemove.Add(path);
                 }
@@ -43,8 +43,8 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
                 {
                     if (obj is Operand)
                     {
-                        // For an operand, the text change targets its conversion part.
-                        path = path.WithPart(Locatable.CONVERSION);
+                        // For an operand, the text change targets its expression part.
+                        path = path.WithPart(LadderPathPart.OperandExpression);
                     }
                     changeFuncTexts.Add(new ChangeTextsParameters(path, "_REFACTOR_", op.Node.PositionOffset, op.Node.Length));
                 }

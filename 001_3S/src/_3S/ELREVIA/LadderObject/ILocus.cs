@@ -1,3 +1,4 @@
+using System;
 using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ELREVIA.LadderObject
@@ -6,5 +7,10 @@ namespace PELTELOR.ELREVIA.LadderObject
 	[ReleasedInterface]
 	public interface ILocus
 	{
+		/// <summary>The handle of the project.</summary>
+		int ProjectHandle { get; }
+
+		/// <summary>The guid of the object within the project.</summary>
+		Guid ObjectGuid { get; }
 	}
 }

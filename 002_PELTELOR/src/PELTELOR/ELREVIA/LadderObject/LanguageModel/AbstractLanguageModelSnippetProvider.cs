@@ -718,7 +718,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             // for operators the EN and ENO is only defined for SUB and MUL
             // in case all other operators would set en and have no ENO, then the would also be valid
-            if ((stOperatorInformation.Operator != Operator.Subtract) && (stOperatorInformation.Operator != Operator.Multiply))
+            if ((stOperatorInformation.Operator != Operator.Sub) && (stOperatorInformation.Operator != Operator.Mul))
             {
                 return false;
             }
