@@ -13,7 +13,7 @@ using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Layout;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
-using PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 using PELTELOR.ELREVIA.LadderObject.LanguageModel;
 using PELTELOR.ELREVIA.LadderObjectAP;
 using PELTELOR.ELREVIA.LadderEditor.Paint;
@@ -201,7 +201,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 // attribute. Jump labels redirect to their jump box; everything else clears the
                 // selection.
                 if ((element.Path.Part != LadderPathPart.Root && !jumpLabel && !isJumpBox) || emptyPath || element.RenderingAttributes.ContainsKey(
-                    GraphicalElement.LDMode)) {
+                    GraphicalElement.ContainerSelectable)) {
                     // Clicking an element that is already part of a selection spanning more than
                     // one path keeps the other items selected instead of clearing them. canDrag is
                     // passed as multiSelection.

@@ -1,9 +1,10 @@
 using PELTELOR.ELREVIA.LadderEditor.Controls;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Layout;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using PELTELOR.ELREVIA.LadderObject.LanguageModel;
-using PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 using PELTELOR.ELREVIA.LadderObjectAP;
 using System;
 using System.Collections.Generic;
@@ -214,7 +215,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
 
             RectangleF elementRect = GetAbsoluteRect(element);
 
-            if (element.RenderingAttributes.ContainsKey(GraphicalElement.WatchExpressionLineId))
+            if (element.RenderingAttributes.ContainsKey(GraphicalElement.LineMonitoring))
             {
                 // The null-conditional chain passes a null parent when the element has no path.
                 ILadderPath parentPath = element.Path?.WithoutPart()?.GetParent();

@@ -67,18 +67,18 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
 
         public static bool OutCommentedNetwork(this RenderingAttributes self)
         {
-            return GetFlag(self, GraphicalElement.OutCommentedNetwork);
+            return GetFlag(self, GraphicalElement.ModifierCommentedOut);
         }
 
         public static LayoutAttributes.TextElementType TextElementType(this RenderingAttributes self)
         {
             // An element that names no text type is treated as static text.
-            return GetAttribute(self, GraphicalElement.TextElementType, LayoutAttributes.TextElementType.StaticText);
+            return GetAttribute(self, GraphicalElement.TextElementType, LayoutAttributes.TextElementType.Plain);
         }
 
         public static LayoutAttributes.TextElementHorizontalAlignment TextElementHorizonalAlignment(this RenderingAttributes self)
         {
-            return GetAttribute(self, GraphicalElement.TextElementHorizonalAlignment, LayoutAttributes.TextElementHorizontalAlignment.Left);
+            return GetAttribute(self, GraphicalElement.TextElementHorizontalAlignment, LayoutAttributes.TextElementHorizontalAlignment.Left);
         }
 
         public static LayoutAttributes.TextElementVerticalAlignment TextElementVerticalAlignment(this RenderingAttributes self)
@@ -103,17 +103,17 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
 
         public static bool TextElementBold(this RenderingAttributes self)
         {
-            return GetFlag(self, GraphicalElement.TextElementBold);
+            return GetFlag(self, GraphicalElement.TextElementStyleBold);
         }
 
         public static bool TextElementItalic(this RenderingAttributes self)
         {
-            return GetFlag(self, GraphicalElement.TextElementItalic);
+            return GetFlag(self, GraphicalElement.TextElementStyleItalic);
         }
 
         public static bool TextElementUnderline(this RenderingAttributes self)
         {
-            return GetFlag(self, GraphicalElement.TextElementUnderline);
+            return GetFlag(self, GraphicalElement.TextElementStyleUnderline);
         }
 
         public static string ContainerBorderColor(this RenderingAttributes self)

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using PELTELOR.ELREVIA.LadderEditor.Paint;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
-using PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 
 namespace PELTELOR.ELREVIA.LadderEditor.Printing
 {

@@ -80,7 +80,6 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		[ReleasedEnumMember] Above = 61,
 		[ReleasedEnumMember] Below = 62,
 		[ReleasedEnumMember] Last = 63,
-		[ReleasedEnumMember] Content = 64,
 		[ReleasedEnumMember] LeftGap = 65,
 		[ReleasedEnumMember] NetworkStack = 66,
 		[ReleasedEnumMember] InputPosition = 67,

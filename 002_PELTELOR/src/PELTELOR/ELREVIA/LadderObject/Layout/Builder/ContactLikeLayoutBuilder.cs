@@ -90,7 +90,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // build.
             var operand = _setup.PreBuiltOperand ?? _setup.OperandBuilder.Build();
 
-            var pathGlyph = _path?.WithPart(LadderPathPart.Content);
+            var pathGlyph = _path?.WithPart(LadderPathPart.None);
 
             // AddIf adds an attribute only when its flag is true, so unset modifiers leave no
             // attribute on the glyph.
@@ -125,7 +125,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var networkStackPath = _path.WithPart(LadderPathPart.NetworkStack);
             var networkPositionPath = _path.WithPart(LadderPathPart.Before);
             var stackPath = _path.WithPart(LadderPathPart.Below);
-            var glyphPath = _path.WithPart(LadderPathPart.Content);
+            var glyphPath = _path.WithPart(LadderPathPart.None);
 
             // Every item shares the glyph path as its layout path, so navigation to any part
             // resolves to the glyph.

@@ -42,7 +42,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             var networkPositionPath = _path?.WithPart(LadderPathPart.Before);
             var symbolStackPath = _path?.WithPart(LadderPathPart.Below);
-            var symbolPath = _path?.WithPart(LadderPathPart.Content);
+            var symbolPath = _path?.WithPart(LadderPathPart.None);
             // As in the contact-like builder, a null path gives null child paths and elements
             // without a path.
             var networkPositionElement = networkPositionPath.BuildPlainPositionElement();
@@ -90,7 +90,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var networkStackPath = _path.WithPart(LadderPathPart.NetworkStack);
             var networkPositionPath = _path.WithPart(LadderPathPart.Before);
             var symbolStackPath = _path.WithPart(LadderPathPart.Below);
-            var glyphPath = _path.WithPart(LadderPathPart.Content);
+            var glyphPath = _path.WithPart(LadderPathPart.None);
             var labelPath = _path.WithPart(LadderPathPart.JumpTarget);
 
             ILadderPath layoutPath = labelPath;

@@ -274,7 +274,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 				ILadderPath titlePath = this._path.WithPart(LadderPathPart.NetworkTitle);
 				ILadderPath networkCommentPath = this._path.WithPart(LadderPathPart.NetworkComment);
 				ILadderPath labelPath = this._path.WithPart(LadderPathPart.NetworkLabel);
-				ILadderPath localPath = this._path.WithPart(LadderPathPart.Network);
+				ILadderPath localPath = this._path.WithPart(LadderPathPart.None);
 				ILadderPath global = localPath;
 				 
 				// The three symbol-area entries form a horizontal chain before, breakpoint,

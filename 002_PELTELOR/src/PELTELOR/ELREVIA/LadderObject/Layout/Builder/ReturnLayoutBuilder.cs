@@ -44,7 +44,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         public AxisShelfElement Build()
         {
 
-            ILadderPath parentPath = _path?.WithPart(m.Content);
+            ILadderPath parentPath = _path?.WithPart(m.None);
 
             // The circle and the flag share the return path, so selecting either selects the whole
             // return block.
@@ -85,7 +85,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_path != null && _registeredPathNavs != null)
             {
-                var parentPath = _path?.WithPart(m.Content);
+                var parentPath = _path?.WithPart(m.None);
                 var negationPath = _path?.WithPart(m.Negation);
                 var glyphPath = _path?.WithPart(m.Before);
                 var exprPath = _path?.WithPart(m.Below);

@@ -53,7 +53,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             {
                 networkInsertIndex = existingModel.Networks.Length;
             }
-            else if (_targetPath.NetworkId != string.Empty && _targetPart == LadderPathPart.Network)
+            else if (_targetPath.NetworkId != string.Empty && _targetPart == LadderPathPart.None)
             {
                 // FindIndex returns -1 when no rung has the target id, which leaves the model
                 // unchanged.

@@ -54,7 +54,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             {
                 // single and multi w/ normal parallel -> replace element, complicated with parallel open structure
                 case LadderPathPart.LeftGap:
-                case LadderPathPart.Content:
+                case LadderPathPart.None:
                 case LadderPathPart.OperandExpression:
                     // Dropping onto an element, its left gap or an operand means replacing that
                     // element, so the part is stripped to address the element itself.
@@ -195,7 +195,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                 var oldPath = editorstate.DropPath;
 
                 // --> elements of a network are transformed into a parallel open structure
-                if ((oldPath.Part == LadderPathPart.Content) && isInsertNetwork)
+                if ((oldPath.Part == LadderPathPart.None) && isInsertNetwork)
                 {
                     result = oldPath.WithPart(LadderPathPart.Before);
                 }
@@ -214,7 +214,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
         {
             // when dealing with blocks: normalize drop path to parallel start or last element of parallel start input or output connection (even if adjusting drop location)
             // when dealing with networks: fallthrough to mapping network
-            if (oldPath.Part == LadderPathPart.Content || oldPath.Part == LadderPathPart.Network || oldPath.Part == LadderPathPart.LeftGap)
+            if (oldPath.Part == LadderPathPart.None || oldPath.Part == LadderPathPart.Network || oldPath.Part == LadderPathPart.LeftGap)
             {
                 var model = editorstate.IdentificationModel;
                 // The part is stripped to get the object under the drop, which decides how the
@@ -318,7 +318,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
         private static bool MaybeAdaptDropPathForEditOperationKind_HandleNetworkSelection(EditorState editorstate, ILadderPath oldPath, bool isInsertNetwork, ref ILadderPath result)
         {
             // When drop path is network, we have to move the drop to the right (last element). if it is not a network drop, return simply old drop path.
-            if ((oldPath.Part == LadderPathPart.Content && oldPath.ElementPath.Length == 0) && !isInsertNetwork)
+            if ((oldPath.Part == LadderPathPart.None && oldPath.ElementPath.Length == 0) && !isInsertNetwork)
             {
                 var sequencePath = oldPath.Descend(0);
                 var sequence = editorstate.IdentificationModel.GetObject(sequencePath);
