@@ -95,7 +95,6 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		/// <summary>
 		/// Parallel parts use the 80s.
 		/// </summary>
-		[ReleasedEnumMember] ConnectionIndexPath = 80,
 		[ReleasedEnumMember] Closing = 81,
 	}
 }

@@ -54,7 +54,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         public SocketElement Build()
         {
-            var pathOuter   = _path?.WithPart(LadderPathPart.BlockInner);
+            var pathOuter   = _path?.WithPart(LadderPathPart.None);
             var pathType    = _path?.WithPart(LadderPathPart.BlockType);
             var pathBitmap  = _path?.WithPart(LadderPathPart.BlockBitmap);
             var pathDown    = _path?.WithPart(LadderPathPart.Below);
@@ -151,7 +151,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_path is not null && _registeredPathNavs is not null)
             {
-                var pathOuter   = _path.WithPart(LadderPathPart.BlockInner);
+                var pathOuter   = _path.WithPart(LadderPathPart.None);
                 var pathType    = _path.WithPart(LadderPathPart.BlockType);
                 var pathBitmap  = _path.WithPart(LadderPathPart.BlockBitmap);
                 var pathVarUp   = _path.WithPart(LadderPathPart.Above);

@@ -444,7 +444,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                     if (isInOutVar)
                     {
                         _registeredPathNavs.Add(paramPath, new PathNavigationItem(paramPathWithPart, paramPath, null, varPath, defaultNavigationObj.GetPrevious().WithPart(LadderPathPart.BlockInput), defaultNavigationObj.GetNext().WithPart(LadderPathPart.BlockInput)));
-                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, paramPath, varPathNoPart.GetParent().WithPart(LadderPathPart.BlockInner), varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockInput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockInput)));
+                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, paramPath, varPathNoPart.GetParent().WithPart(LadderPathPart.None), varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockInput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockInput)));
                     }
                     else
                     {
@@ -452,7 +452,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                         // child's Variable part instead.
                         var operandPath = varPathNoPart.Descend(0).WithPart(LadderPathPart.OperandExpression);
 
-                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, operandPath, varPathNoPart.GetParent().WithPart(LadderPathPart.BlockInner), varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockInput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockInput)));
+                        _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, operandPath, varPathNoPart.GetParent().WithPart(LadderPathPart.None), varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockInput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockInput)));
                     }
                 }
                 else
@@ -460,7 +460,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                     // Outputs mirror inputs. The parameter entry has no right neighbour and goes
                     // left to the pin, and the pin entry goes left to the block instance.
                     _registeredPathNavs.Add(paramPath, new PathNavigationItem(paramPathWithPart, paramPath, varPath, null, defaultNavigationObj.GetPrevious().WithPart(LadderPathPart.BlockOutput), defaultNavigationObj.GetNext().WithPart(LadderPathPart.BlockOutput)));
-                    _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, varPathNoPart.GetParent().WithPart(LadderPathPart.BlockInner), paramPath, varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockOutput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockOutput)));
+                    _registeredPathNavs.Add(varPath, new PathNavigationItem(paramPathWithPart, varPath, varPathNoPart.GetParent().WithPart(LadderPathPart.None), paramPath, varPathNoPart.GetPrevious().WithPart(LadderPathPart.BlockOutput), varPathNoPart.GetNext().WithPart(LadderPathPart.BlockOutput)));
                 }
             }
         }

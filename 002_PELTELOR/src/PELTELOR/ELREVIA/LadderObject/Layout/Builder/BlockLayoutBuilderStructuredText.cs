@@ -59,7 +59,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         public SocketElement Build()
         {
-            ILadderPath path_CenterShelf = _path?.WithPart(LadderPathPart.BlockInner);
+            ILadderPath path_CenterShelf = _path?.WithPart(LadderPathPart.None);
             ILadderPath path_Code = _path?.WithPart(LadderPathPart.BlockSTCode);
             // The code stack reuses the path parts UnusedIndex_61 and UnusedIndex_62 for its up
             // and down slots, and RegisterNavigation uses the same parts, so both places must
@@ -172,7 +172,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // the same path is registered twice.
             if (_path != null && _registeredPathNavs != null)
             {
-                var path_CenterShelf = _path.WithPart(LadderPathPart.BlockInner);
+                var path_CenterShelf = _path.WithPart(LadderPathPart.None);
                 var path_Network = _path.WithPart(LadderPathPart.Network);
 
                 var path_CodeContent = _path.WithPart(LadderPathPart.Above);

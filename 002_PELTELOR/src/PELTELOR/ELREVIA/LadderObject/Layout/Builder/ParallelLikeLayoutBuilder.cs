@@ -172,7 +172,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 var posPath = _path.WithPart(LadderPathPart.MonitoringBreakpoint);
                 var insPath = _path.WithPart(LadderPathPart.Above);
                 var breakPointPath = _path.WithPart(LadderPathPart.Before);
-                var connPath = _path.WithPart(LadderPathPart.ConnectionIndexPath);
+                var connPath = _path.WithPart(LadderPathPart.None);
                 var networkPosPath = breakPointPath;
 
                 // All four entries share the same first target and point to the path descended by

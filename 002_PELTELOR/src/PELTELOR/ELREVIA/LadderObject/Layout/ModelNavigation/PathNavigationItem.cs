@@ -84,7 +84,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
 
             // Only ElementPath is compared, so two paths on the same element that differ in part
             // still count as the same object.
-            if (!pathToCheck.ElementPath.Equals(_current.ElementPath))
+            if (!System.Linq.Enumerable.SequenceEqual(pathToCheck.ElementPath, _current.ElementPath))
                 return false;
 
             return true;
