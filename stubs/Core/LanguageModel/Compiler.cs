@@ -22,6 +22,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		bool HasFlag(VarFlag flag);
 
 		bool HasAttribute(string attribute);
+
+		/// <summary>The value of an attribute pragma of the variable; null when it has no such attribute.</summary>
+		string GetAttributeValue(string attribute);
+
+		/// <summary>The declared type, e.g. an IUserdefType for a function block instance; null when not given.</summary>
+		ICompiledType OriginalType { get; }
 	}
 
 	/// <summary>The kinds of a signature.</summary>
@@ -31,6 +37,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		FunctionBlock,
 		Program,
 		Method,
+	}
+
+	public enum SignatureFlag
+	{
+		IsFB,
 	}
 
 	/// <summary>The signature of a POU: its name and its variables.</summary>
@@ -45,6 +56,42 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		SignatureKind Kind { get; }
 
 		IVariable[] Variables { get; }
+
+		bool GetFlag(SignatureFlag flag);
+
+		/// <summary>The value of an attribute pragma of the signature; null when it has no such attribute.</summary>
+		string GetAttributeValue(string attribute);
+	}
+
+	/// <summary>A scope of a compiled application: the signatures visible in it.</summary>
+	public interface IScope
+	{
+		/// <summary>The signature with the given id (its object guid), or null.</summary>
+		ISignature this[Guid signatureId] { get; }
+	}
+
+	/// <summary>The compiler's context of one application.</summary>
+	public interface ICompileContext
+	{
+		IScope CreateGlobalIScope();
+	}
+
+	/// <summary>The compile context of an application: its global scope holds the signatures given to it.</summary>
+	public sealed class CompileContext : ICompileContext, IScope
+	{
+		private readonly ISignature[] _signatures;
+
+		public CompileContext(params ISignature[] signatures)
+		{
+			_signatures = signatures ?? new ISignature[0];
+		}
+
+		public ISignature this[Guid signatureId] => _signatures.FirstOrDefault(s => s.ObjectGuid == signatureId);
+
+		public IScope CreateGlobalIScope()
+		{
+			return this;
+		}
 	}
 
 	public static class CompileAttributes
@@ -68,7 +115,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 	public sealed class Variable : IVariable
 	{
-		private readonly HashSet<string> _attributes;
+		private readonly Dictionary<string, string> _attributes;
 
 		public Variable(string name, string type, VarFlag flags, string comment = "", string address = "", params string[] attributes)
 		{
@@ -77,7 +124,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			Flags = flags;
 			Comment = comment ?? string.Empty;
 			Address = address ?? string.Empty;
-			_attributes = new HashSet<string>(attributes ?? new string[0], StringComparer.OrdinalIgnoreCase);
+			_attributes = (attributes ?? new string[0]).Distinct(StringComparer.OrdinalIgnoreCase)
+				.ToDictionary(a => a, a => string.Empty, StringComparer.OrdinalIgnoreCase);
 		}
 
 		public string OrgName { get; }
@@ -97,7 +145,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 		public bool HasAttribute(string attribute)
 		{
-			return _attributes.Contains(attribute);
+			return _attributes.ContainsKey(attribute);
+		}
+
+		public ICompiledType OriginalType { get; set; }
+
+		/// <summary>Gives the variable an attribute with a value, e.g. 'displaymode' := 'hex'.</summary>
+		public void SetAttributeValue(string attribute, string value)
+		{
+			_attributes[attribute] = value;
+		}
+
+		public string GetAttributeValue(string attribute)
+		{
+			return _attributes.TryGetValue(attribute, out var value) ? value : null;
 		}
 	}
 
@@ -121,6 +182,24 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		public SignatureKind Kind { get; }
 
 		public IVariable[] Variables { get; }
+
+		private readonly Dictionary<string, string> _attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+		public bool GetFlag(SignatureFlag flag)
+		{
+			return flag == SignatureFlag.IsFB && Kind == SignatureKind.FunctionBlock;
+		}
+
+		/// <summary>Gives the signature an attribute with a value, e.g. 'displaymode' := 'hex'.</summary>
+		public void SetAttributeValue(string attribute, string value)
+		{
+			_attributes[attribute] = value;
+		}
+
+		public string GetAttributeValue(string attribute)
+		{
+			return _attributes.TryGetValue(attribute, out var value) ? value : null;
+		}
 	}
 
 	/// <summary>Splits a text into identifier tokens and reads the IEC conversion names such as INT_TO_REAL.</summary>
@@ -177,12 +256,24 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 	/// <summary>
 	/// The IDE's language model manager: the signatures declared in each project, the positions of each compiled
-	/// application that take a breakpoint, and the factories of scanners and builders.
+	/// application that take a breakpoint, the variable references and compile contexts declared for the online
+	/// applications, and the factories of scanners, builders and value converters.
 	/// </summary>
 	public sealed class LanguageModelManager
 	{
 		private readonly Dictionary<int, List<ISignature>> _signatures = new Dictionary<int, List<ISignature>>();
 		private readonly HashSet<Tuple<Guid, Guid, long>> _breakpointPositions = new HashSet<Tuple<Guid, Guid, long>>();
+		private readonly List<DeclaredVarRef> _varRefs = new List<DeclaredVarRef>();
+		private readonly Dictionary<Guid, ICompileContext> _compileContexts = new Dictionary<Guid, ICompileContext>();
+
+		/// <summary>A declared variable reference: where it resolves (an instance path, or null for the whole
+		/// application) and, for flow control, the position it is bound to.</summary>
+		private sealed class DeclaredVarRef
+		{
+			public string InstancePath;
+			public long? FlowPosition;
+			public IVarRef VarRef;
+		}
 
 		/// <summary>The one manager of the running IDE.</summary>
 		public static LanguageModelManager Instance { get; } = new LanguageModelManager();
@@ -199,6 +290,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		{
 			_signatures.Clear();
 			_breakpointPositions.Clear();
+			_varRefs.Clear();
+			_compileContexts.Clear();
 		}
 
 		public ISignature FindSignature(int projectHandle, string name)
@@ -231,6 +324,62 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		public bool IsBreakpointPosition(Guid applicationGuid, Guid objectGuid, long position)
 		{
 			return _breakpointPositions.Contains(Tuple.Create(applicationGuid, objectGuid, position));
+		}
+
+		/// <summary>
+		/// Declares the variable reference that an expression (varRef.WatchExpression) gives in an instance path,
+		/// or, with a null instance path, in its whole application (varRef.ApplicationGuid).
+		/// </summary>
+		public void DeclareVarReference(string instancePath, IVarRef varRef)
+		{
+			_varRefs.Add(new DeclaredVarRef { InstancePath = instancePath, VarRef = varRef });
+		}
+
+		/// <summary>Declares the variable reference that an expression gives in an instance path at one position, for flow control.</summary>
+		public void DeclareFlowVarReference(string instancePath, long position, IVarRef varRef)
+		{
+			_varRefs.Add(new DeclaredVarRef { InstancePath = instancePath, FlowPosition = position, VarRef = varRef });
+		}
+
+		public void DeclareCompileContext(Guid applicationGuid, ICompileContext compileContext)
+		{
+			_compileContexts[applicationGuid] = compileContext;
+		}
+
+		/// <summary>The reference declared for the expression in the instance path, or null.</summary>
+		public IVarRef GetVarReference(string expression, string instancePath)
+		{
+			return FindVarRef(expression, d => d.FlowPosition == null && d.InstancePath != null
+				&& string.Equals(d.InstancePath, instancePath, StringComparison.OrdinalIgnoreCase));
+		}
+
+		/// <summary>The reference declared for the expression in the whole application, or null.</summary>
+		public IVarRef GetVarReference(Guid applicationGuid, string expression)
+		{
+			return FindVarRef(expression, d => d.FlowPosition == null && d.InstancePath == null && d.VarRef.ApplicationGuid == applicationGuid);
+		}
+
+		/// <summary>The reference declared for the expression in the instance path at the position, or null.</summary>
+		public IVarRef GetFlowVarReference(string expression, string instancePath, long position)
+		{
+			return FindVarRef(expression, d => d.FlowPosition == position
+				&& string.Equals(d.InstancePath, instancePath, StringComparison.OrdinalIgnoreCase));
+		}
+
+		public ICompileContext GetCompileContext(Guid applicationGuid)
+		{
+			return _compileContexts.TryGetValue(applicationGuid, out var context) ? context : null;
+		}
+
+		public IConverterToIEC GetConverterToIEC(bool bWithRadixPrefix, bool bUpperCase, DisplayMode displayMode)
+		{
+			return new ConverterToIEC(bWithRadixPrefix, bUpperCase, displayMode);
+		}
+
+		private IVarRef FindVarRef(string expression, Func<DeclaredVarRef, bool> where)
+		{
+			return _varRefs.LastOrDefault(d => where(d)
+				&& string.Equals(d.VarRef.WatchExpression?.ToString().Trim(), expression?.Trim(), StringComparison.OrdinalIgnoreCase))?.VarRef;
 		}
 	}
 }

@@ -18,6 +18,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		IExprementPosition Position { get; }
 	}
 
+	/// <summary>A compiled expression: its type, and whether it is a literal.</summary>
+	public interface IExpression2 : IExpression
+	{
+		ICompiledType Type { get; }
+
+		bool IsLiteral { get; }
+	}
+
+	public interface IExpression3 : IExpression2
+	{
+		/// <summary>The variable the expression names, seen from a scope; null for other expressions.</summary>
+		IVariable GetVariable(IScope scope);
+	}
+
 	public interface IStatement : IExprement { }
 
 	public interface ISequenceStatement : IStatement
@@ -72,6 +86,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	public interface ICompiledType
 	{
 		TypeClass Class { get; }
+
+		/// <summary>The base type of a reference or subrange type; null for other types.</summary>
+		ICompiledType DeRefType { get; }
+	}
+
+	/// <summary>A user defined type (a function block, a structure...): the signature that declares it.</summary>
+	public interface IUserdefType : ICompiledType
+	{
+		/// <summary>The object guid of the declaring signature (ISignature.ObjectGuid).</summary>
+		Guid SignatureId { get; }
 	}
 
 	/// <summary>The classes of the compiler's types.</summary>
@@ -100,6 +124,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		DateAndTime,
 		TimeOfDay,
 		Userdef,
+		Enum,
+		Bit,
+		Subrange,
+		Reference,
 	}
 
 	/// <summary>The kinds of a variable declaration.</summary>

@@ -353,6 +353,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			private readonly string _name;
 			public CompiledType(TypeClass typeClass, string name) { Class = typeClass; _name = name; }
 			public TypeClass Class { get; }
+			public ICompiledType DeRefType => null;
 			public override string ToString() => _name;
 		}
 

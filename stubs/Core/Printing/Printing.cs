@@ -1,0 +1,13 @@
+// Stand-in for the IDE framework: a view that the IDE can print, and the painter it hands out for that.
+namespace PELTELOR.ElreVia.Core.Printing
+{
+	/// <summary>Paints the pages of a print job.</summary>
+	public interface IPrintPainterEx
+	{
+	}
+
+	public interface IPrintableEx
+	{
+		IPrintPainterEx CreatePrintPainter(long nPosition, int nLength);
+	}
+}
