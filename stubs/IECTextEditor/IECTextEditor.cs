@@ -11,6 +11,12 @@ namespace PELTELOR.ElreVia.IECTextEditor
 	/// <summary>The items to offer for the text before the caret.</summary>
 	public delegate string[] IntelliSenseItemsCallback(string text, int caretPosition);
 
+	/// <summary>A multi-line IEC text editor, shown in one or more panes.</summary>
+	public interface IIECTextEditor
+	{
+		Control[] Panes { get; }
+	}
+
 	public interface ISingleLineIECTextEditor
 	{
 		Control Control { get; }

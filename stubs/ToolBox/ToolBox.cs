@@ -8,9 +8,14 @@ namespace PELTELOR.ElreVia.ToolBox
 		string Description { get; }
 	}
 
-	/// <summary>An item that the tool box shows.</summary>
+	/// <summary>An item that the tool box shows under its category; dragging it drags its data object.</summary>
 	public interface IToolBoxItem
 	{
+		IToolBoxCategory Category { get; }
+
+		string Text { get; }
+
+		System.Windows.Forms.IDataObject CreateDataObject();
 	}
 
 	public interface IHasToolBoxItems

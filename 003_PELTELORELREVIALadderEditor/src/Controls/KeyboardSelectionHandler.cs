@@ -30,8 +30,19 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 EditorId = _editorId,
                 SwitchToParent = false,
             };
-            var next = APEnvironment.LayoutService.GetPathOfNextNavigationElement(editor.GetImplementationObject(false).IdentificationModel,
-                navigationParams, out ILadderPath defaultElementPath, out bool _, out bool _);
+            var identificationModel = editor.GetImplementationObject(false).IdentificationModel;
+            var next = APEnvironment.LayoutService.GetPathOfNextNavigationElement(identificationModel,
+                navigationParams, out ILadderPath defaultElementPath, out bool _, out bool boundsReached);
+            if (next == null || boundsReached) {
+                // At the bounds of the element's own navigation, the step leaves it through its parent.
+                navigationParams.SwitchToParent = true;
+                var outer = APEnvironment.LayoutService.GetPathOfNextNavigationElement(identificationModel,
+                    navigationParams, out ILadderPath outerDefault, out bool _, out bool _);
+                if (outer != null) {
+                    next = outer;
+                    defaultElementPath = outerDefault;
+                }
+            }
             var path = next ?? defaultElementPath;
             return path == null ? null : new[] { path };
         }

@@ -192,15 +192,15 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             Focus();
 
             if (element != null) {
-                bool emptyPath = element.Path.Part == LadderPathPart.Root && element.Path.ElementPath.Length == 0;
-                bool jumpLabel = element.Path.Part == LadderPathPart.JumpLabel || element.Path.Part == LadderPathPart.JumpLabelDetail;
-                bool isJumpBox = element.Path.Part == LadderPathPart.JumpBox;
+                bool emptyPath = element.Path.Part == LadderPathPart.None && element.Path.ElementPath.Length == 0;
+                bool jumpLabel = element.Path.Part == LadderPathPart.JumpTarget || element.Path.Part == LadderPathPart.JumpTarget;
+                bool isJumpBox = element.Path.Part == LadderPathPart.None;
 
                 // Selectable directly are non-Root parts other than jump labels and jump boxes,
                 // the Root path with an empty element path, and elements carrying the LDMode
                 // attribute. Jump labels redirect to their jump box; everything else clears the
                 // selection.
-                if ((element.Path.Part != LadderPathPart.Root && !jumpLabel && !isJumpBox) || emptyPath || element.RenderingAttributes.ContainsKey(
+                if ((element.Path.Part != LadderPathPart.None && !jumpLabel && !isJumpBox) || emptyPath || element.RenderingAttributes.ContainsKey(
                     GraphicalElement.ContainerSelectable)) {
                     // Clicking an element that is already part of a selection spanning more than
                     // one path keeps the other items selected instead of clearing them. canDrag is
@@ -212,7 +212,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 }
                 else if (jumpLabel) {
                     // If it was a JumpLabel part we still select and scroll to corresponding Jump box element
-                    var path = element.Path.WithoutPart().GetParent().WithPart(LadderPathPart.LadderBox);
+                    var path = element.Path.WithoutPart().GetParent().WithPart(LadderPathPart.None);
 
                     var pathsToSelect = new[] { path };
                     // Path is being converted to proper element inside of this method
@@ -422,7 +422,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             return _primaryElement?.Item1;
         }
 
-        internal void SetSelectedPaths(IEnumerable<ILadderPath> pathsToSelect, bool fromKBNavigation, bool keepCurrentSelection) {
+        internal void SetSelectedPaths(IEnumerable<ILadderPath> pathsToSelect, bool fromKBNavigation = false, bool keepCurrentSelection = false) {
             // The single-element overwrite check only applies to mouse-driven selection.
             if (!fromKBNavigation && pathsToSelect.Count() == 1 && _selectedElements.Count == 1) {
                 var singleNewSelectionPath = pathsToSelect.First();
@@ -486,7 +486,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
         private IEnumerable<ILadderPath> MaybeOverwriteSelection(IEnumerable<ILadderPath> pathsToSelect, ILadderPath singleNewSelectionPath) {
             var current = _selectedElements.First().Key.Path;
             if (singleNewSelectionPath != null && singleNewSelectionPath.ElementPath.Equals(current.ElementPath) &&
-                singleNewSelectionPath.Part == LadderPathPart.Root && current.Part != LadderPathPart.Root) {
+                singleNewSelectionPath.Part == LadderPathPart.None && current.Part != LadderPathPart.None) {
                 pathsToSelect = new[] { current };
             }
 
@@ -560,7 +560,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
         }
 
         private void MaybePrepareVariable(ILadderPath elementPath) {
-            if (elementPath.Part != LadderPathPart.MonitoringValue) {
+            if (elementPath.Part != LadderPathPart.MonitoringText) {
                 return;
             }
             if (InlineMonitoring == null) {
@@ -599,8 +599,8 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             // The result holds only paths the identification model knows. Root paths stay as they
             // are. Operands map to their enclosing in/out variable. Jump and Return, LadderBox and
             // STBox lose their part, and all other parts are dropped.
-            var rootPathsToSelect = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.Root).Select(ele => ele.Path);
-            var remainingPathsToSelect = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.Operand).Select(ele => ele.Path);
+            var rootPathsToSelect = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.None).Select(ele => ele.Path);
+            var remainingPathsToSelect = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.OperandExpression).Select(ele => ele.Path);
             var impl = _parentEditor.GetImplementationObject();
             var inOutVarsToSelect = new List<ILadderPath>();
             foreach (var path in remainingPathsToSelect) {
@@ -608,14 +608,14 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             }
 
             var removeSpecialParts = new List<ILadderPath>();
-            foreach (var path in SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.Jump ||
-                ele.Path.Part == LadderPathPart.Return).Select(ele => ele.Path)) {
+            foreach (var path in SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.None ||
+                ele.Path.Part == LadderPathPart.None).Select(ele => ele.Path)) {
                 // we have to deselect paths to this position with the special parts, because they do not exist in the
                 // identification model
                 removeSpecialParts.Add(path.WithoutPart());
             }
-            var selectedElementPathsWithoutOffendingParts = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.LadderBox ||
-                ele.Path.Part == LadderPathPart.STBox)
+            var selectedElementPathsWithoutOffendingParts = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.None ||
+                ele.Path.Part == LadderPathPart.None)
                 .Select(ele => ele.Path.WithoutPart()).ToArray();
 
             return rootPathsToSelect.Concat(inOutVarsToSelect).Concat(removeSpecialParts).Concat(selectedElementPathsWithoutOffendingParts)
@@ -661,17 +661,17 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             }
 
             if (thingToCheckIfItHasSpecialPath is InVariable || thingToCheckIfItHasSpecialPath is OutVariable) {
-                pathsToSelect.Add(pathToCheck.Descend(new ushort[] { 0 }).WithPart(LadderPathPart.Operand));
+                pathsToSelect.Add(pathToCheck.Descend(new ushort[] { 0 }).WithPart(LadderPathPart.OperandExpression));
             }
             else if (thingToCheckIfItHasSpecialPath is StructuredTextBlock || thingToCheckIfItHasSpecialPath is Block) {
-                pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.LadderBox));
+                pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.None));
             }
-            else if (pathToCheck.Part == LadderPathPart.Root) {
+            else if (pathToCheck.Part == LadderPathPart.None) {
                 if (thingToCheckIfItHasSpecialPath is Operand) {
-                    pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.Operand));
+                    pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.OperandExpression));
                 }
                 else if (thingToCheckIfItHasSpecialPath is ParallelOpen || thingToCheckIfItHasSpecialPath is ParallelClosed) {
-                    pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.ParallelStub));
+                    pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.None));
                 }
             }
         }
@@ -714,7 +714,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
 
             // Scrolling cancels an open inline edit without committing it.
             if (InlineEditor.IsActive) {
-                InlineEditor.ExitTextEditMode(doCommit: false);
+                InlineEditor.ExitTextEditMode(cancel: true);
             }
             DoInvalidate(true);
         }
@@ -753,7 +753,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             base.OnDoubleClick(e);
 
             var element = GetElementFromMousePosition(e, true, out float _, out float _);
-            if (element?.Path?.Part == LadderPathPart.MonitoringValue && InlineMonitoring != null) {
+            if (element?.Path?.Part == LadderPathPart.MonitoringText && InlineMonitoring != null) {
                 InlineMonitoring.GetWatchBox(element)?.PrepareValue();
             }
         }

@@ -181,18 +181,18 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
             }
 
             //move elements
-            bool placingElements = path.Part == LadderObject.Identification.LadderPathPart.StartNode
-                  || path.Part == LadderObject.Identification.LadderPathPart.EndNode
-                  || path.Part == LadderObject.Identification.LadderPathPart.StartTraceNode
-                  || path.Part == LadderObject.Identification.LadderPathPart.EndTraceNode;
+            bool placingElements = path.Part == LadderObject.Identification.LadderPathPart.Before
+                  || path.Part == LadderObject.Identification.LadderPathPart.Last
+                  || path.Part == LadderObject.Identification.LadderPathPart.Above
+                  || path.Part == LadderObject.Identification.LadderPathPart.Below;
 
             //Link OpenClosed
             bool placingOpenClosed = path.Part == LadderObject.Identification.LadderPathPart.None
-                                 || path.Part == LadderObject.Identification.LadderPathPart.OpenClosedElement
-                                 || path.Part == LadderObject.Identification.LadderPathPart.OpenClosedTopRight
-                                 || path.Part == LadderObject.Identification.LadderPathPart.OpenClosedBottomLeft
-                                 || path.Part == LadderObject.Identification.LadderPathPart.OpenClosedBottomRight
-                                 || path.Part == LadderObject.Identification.LadderPathPart.FeedbackTrace;
+                                 || path.Part == LadderObject.Identification.LadderPathPart.Closing
+                                 || path.Part == LadderObject.Identification.LadderPathPart.Closing
+                                 || path.Part == LadderObject.Identification.LadderPathPart.Closing
+                                 || path.Part == LadderObject.Identification.LadderPathPart.Closing
+                                 || path.Part == LadderObject.Identification.LadderPathPart.Closing;
 
             // The service check runs first, even for parts that will be rejected, because it also
             // produces the effect.
@@ -338,7 +338,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
                     // A toolbox drop outside any element is ignored silently.
                     if (path != null)
                     {
-                        _editor.InsertItemByCommand(itemType, path, onlyEvaluate: false, forward: true);
+                        _editor.InsertItemByCommand(itemType, path, checkOnly: false, fromToolbox: true);
                     }
                     return;
                 }

@@ -33,7 +33,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
                 LadderEditor le = Common.LadderEditorInFront;
                 // Enabled when the front editor accepts any of the three edge states for the
                 // current selection; the true argument only evaluates and changes nothing.
-                return le != null && (le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionRising, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionDisable, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionFalling, null, true));
+                return le != null && (le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeRising, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeNone, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeFalling, null, true));
             }
         }
 
@@ -48,9 +48,9 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
             {
                 // All three states are evaluated first, without modifying, so the cycle target can
                 // be chosen from which commands the current item accepts.
-                bool rising = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionRising, null, true);
-                bool falling = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionFalling, null, true);
-                bool disable = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionDisable, null, true);
+                bool rising = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeRising, null, true);
+                bool falling = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeFalling, null, true);
+                bool disable = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeNone, null, true);
 
                 // A command that is already in effect is assumed to be unavailable, so the two
                 // available states identify the current one. With rising and disable available,
@@ -59,13 +59,13 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
                 // goes to falling. When only one state or none is available, the item is set to
                 // rising only if rising is available; otherwise nothing changes.
                 if (rising && disable)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionDisable, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeNone, null, false);
                 else if (rising && falling)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionRising, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeRising, null, false);
                 else if (falling && disable)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionFalling, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeFalling, null, false);
                 else if (rising)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.EdgeDetectionRising, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetEdgeRising, null, false);
             }
         }
     }
@@ -94,7 +94,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
             get
             {
                 LadderEditor le = Common.LadderEditorInFront;
-                return le != null && (le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageSet, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageReset, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageNone, null, true));
+                return le != null && (le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageSet, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageReset, null, true) || le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageNone, null, true));
             }
         }
 
@@ -109,20 +109,20 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
             {
                 // The storage cycle runs set, reset, none and back to set, chosen the same way
                 // from the two commands that are still available.
-                bool set = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageSet, null, true);
-                bool reset = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageReset, null, true);
-                bool none = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageNone, null, true);
+                bool set = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageSet, null, true);
+                bool reset = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageReset, null, true);
+                bool none = le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageNone, null, true);
 
                 // The non-short-circuit & gives the same result as && here because all three
                 // values are already computed bools.
                 if (set & none)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageNone, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageNone, null, false);
                 else if (set & reset)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageSet, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageSet, null, false);
                 else if (reset & none)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageReset, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageReset, null, false);
                 else if (set)
-                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.StorageSet, null, false);
+                    le.ModifyItemByCommand(LadderObject.Modification.ModificationCommand.SetStorageSet, null, false);
 
             }
         }
@@ -148,7 +148,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
         /// </summary>
         internal override LadderObject.Modification.ModificationCommand RelevantCommand
         {
-            get { return LadderObject.Modification.ModificationCommand.UpdateFBCallElements; }
+            get { return LadderObject.Modification.ModificationCommand.UpdateParameters; }
         }
 
         public override string Name
@@ -183,7 +183,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
 
         internal override LadderObject.Modification.ModificationCommand RelevantCommand
         {
-            get { return LadderObject.Modification.ModificationCommand.RemoveUnusedBlockPins; }
+            get { return LadderObject.Modification.ModificationCommand.RemoveUnusedFBCallParameters; }
         }
 
         public override string Name

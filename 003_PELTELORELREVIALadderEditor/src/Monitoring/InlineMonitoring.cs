@@ -5,8 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ELREVIA.LadderEditor.Help;
-using PELTELOR.ELREVIA.LadderEditor.Layout;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Identification;
 using PELTELOR.ELREVIA.LadderObject.Layout;
@@ -437,8 +435,8 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
         {
             // Only a right-hand ladder end, a parallel FB connector or a path without a part can
             // start a watch line; any other part yields null.
-            if (ladderPath == null || (ladderPath.Part != LadderPathPart.LdRight
-                && ladderPath.Part != LadderPathPart.FbXParallelConnector && ladderPath.Part != LadderPathPart.None))
+            if (ladderPath == null || (ladderPath.Part != LadderPathPart.NetworkPowerRail
+                && ladderPath.Part != LadderPathPart.None && ladderPath.Part != LadderPathPart.None))
                 return null;
             WatchLine watchLine;
             m_watchLines.TryGetValue(ladderPath, out watchLine);

@@ -193,7 +193,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
         {
             // Network identifier elements trigger expression generation for the whole network
             // once, when that element is visited.
-            if (element.Path?.ElementPath.Length == 0 && element.Path?.Part == LadderPathPart.NETWORK_ID)
+            if (element.Path?.ElementPath.Length == 0 && element.Path?.Part == LadderPathPart.None)
             {
                 var network = _impl.IdentificationModel.GetObject(element.Path) as Network;
                 if (network != null)

@@ -4,6 +4,8 @@ namespace PELTELOR.ElreVia.Core.Printing
 	/// <summary>Paints the pages of a print job.</summary>
 	public interface IPrintPainterEx
 	{
+		/// <summary>Paints page nPage (counted from 0) into bounds; true when more pages follow.</summary>
+		bool PaintPage(System.Drawing.Graphics g, System.Drawing.Rectangle bounds, int nPage);
 	}
 
 	public interface IPrintableEx

@@ -330,7 +330,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
         /// With bToModify set, this returns null while online, so no modifiable object is handed
         /// out during monitoring. It also returns null when the host editor yields no object.
         /// </summary>
-        public ILadderImplementationObject GetImplementationObject(bool bToModify)
+        public ILadderImplementationObject GetImplementationObject(bool bToModify = false)
         {
             IMetaObject pouObj;
             if (bToModify)
@@ -584,7 +584,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             }
 
 
-            var kindOfEdit = fromToolbox ? KindOfEdit.ToolboxDrop : KindOfEdit.Insert;
+            var kindOfEdit = fromToolbox ? KindOfEdit.DnDfromToolBox : KindOfEdit.Command;
             EditorState currentEditorState = GetCurrentEditorState(atPath, true, kindOfEdit);
             ModificationPromise promise;
 
@@ -641,8 +641,8 @@ namespace PELTELOR.ELREVIA.LadderEditor
             }
 
             // insertion at the ouput pin does not work: just append a new io pin at the end
-            if (promise == null &&(editorState.DropPath?.Part == LadderPathPart.ParameterOutput
-                    || editorState.DropPath?.Part == LadderPathPart.Image))
+            if (promise == null &&(editorState.DropPath?.Part == LadderPathPart.BlockOutput
+                    || editorState.DropPath?.Part == LadderPathPart.BlockBitmap))
             {
                 // The state is read again with parts kept, because AppendInputOperation checks the
                 // part of the selected path.
@@ -661,7 +661,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
         {
             if (block == null ||
                 editorStateWithParts.Selection.Length != 1 ||
-                editorStateWithParts.Selection[0].Part != LadderPathPart.ParameterOutput && editorStateWithParts.Selection[0].Part != LadderPathPart.Image)
+                editorStateWithParts.Selection[0].Part != LadderPathPart.BlockOutput && editorStateWithParts.Selection[0].Part != LadderPathPart.BlockBitmap)
             {
                 return null;
             }
@@ -688,7 +688,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             bool success;
             try
             {
-                EditorState currentEditorState = GetCurrentEditorState(atPath, true, KindOfEdit.CopyDrop);
+                EditorState currentEditorState = GetCurrentEditorState(atPath, true, KindOfEdit.DnDExisting);
                 bool atPathSelected = currentEditorState.Selection.Length == 1 && currentEditorState.Selection.FirstOrDefault() == atPath;
                 if (atPathSelected)
                     return false;
@@ -708,7 +708,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             bool success;
             try
             {
-                var currentEditorState = this.GetCurrentEditorState(atPath, true, KindOfEdit.MoveDrop);
+                var currentEditorState = this.GetCurrentEditorState(atPath, true, KindOfEdit.DnDExisting);
                 if (currentEditorState.Selection.Length == 1 && currentEditorState.Selection.FirstOrDefault() == atPath)
                     return false;
                 ModificationPromise promise = APEnvironment.Modification.Insert(networksToDrop, currentEditorState);
@@ -737,7 +737,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             { // We can only move from within the LadderEditor
                 if (_cachedEditorStateBeforeDelete == null)
                 {
-                    _cachedEditorStateBeforeDelete = GetCurrentEditorState(null, true, KindOfEdit.MoveDrop);
+                    _cachedEditorStateBeforeDelete = GetCurrentEditorState(null, true, KindOfEdit.DnDExisting);
                 }
                 // The path to where we want to move must currently not be selected
                 ModificationPromise deleteOperation;
@@ -765,7 +765,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             try
             { // We can only move from within the LadderEditor
                 if (_cachedEditorStateBeforeDelete == null)
-                    _cachedEditorStateBeforeDelete = GetCurrentEditorState(null, true, KindOfEdit.MoveDrop);
+                    _cachedEditorStateBeforeDelete = GetCurrentEditorState(null, true, KindOfEdit.DnDExisting);
                 // The path to where we want to move must currently not be selected
                 ModificationPromise deleteOperation;
                 EditorState stateAfterDelete;
@@ -872,7 +872,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 // Delete-Operation failed.
                 var selectionState = this.GetCurrentEditorState(EditorState.NoDropPath, false);
                 // we may want to delete multiple selected block pins
-                if (selectionState.Selection.Any(t => t.Part == LadderPathPart.BlockInput || t.Part == LadderPathPart.InoutPin))
+                if (selectionState.Selection.Any(t => t.Part == LadderPathPart.BlockInput || t.Part == LadderPathPart.BlockInput))
                 {
                     if (this.CheckPreconditionOfRemovePins(selectionState))
                         deleteOperation = APEnvironment.Modification.RemoveBlockPin(currentEditorState);
@@ -985,7 +985,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             var path = this.GetFocusedElementPath();
             if(path == null)
                 return false;
-            EditorState editorState = GetCurrentEditorState(path, true, KindOfEdit.CopyDrop);
+            EditorState editorState = GetCurrentEditorState(path, true, KindOfEdit.PasteExisting);
             ModificationPromise promise;
 
             // Networks on the clipboard take precedence over elements. Nothing is pasted without a
@@ -1022,7 +1022,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 GetLinkPreconditions(itemsToDrop, editorState, atPath, out var targetPartEqualsSelection, out var containsNoItemsToDrop);
                 if(!openBranch)
                 {
-                    if (!(!targetPartEqualsSelection && (atPath.Part == LadderPathPart.NetworkElement || atPath.Part == LadderPathPart.Model)) || containsNoItemsToDrop)
+                    if (!(!targetPartEqualsSelection && (atPath.Part == LadderPathPart.Network || atPath.Part == LadderPathPart.Model)) || containsNoItemsToDrop)
                         return false;
                 }
                 
@@ -1031,11 +1031,11 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 {
                     if (targetPartEqualsSelection || atPath.Part != LadderPathPart.Model|| containsNoItemsToDrop)
                         return false;
-                    promise = APEnvironment.Modification.ExecuteCommand(ModificationCommand.OpenModelBranch, editorState);
+                    promise = APEnvironment.Modification.ExecuteCommand(ModificationCommand.OpenBranch, editorState);
                 }
                 else
                 {
-                    promise = APEnvironment.Modification.ExecuteCommand(ModificationCommand.OpenNetworkBranch, editorState);
+                    promise = APEnvironment.Modification.ExecuteCommand(ModificationCommand.OpenBranch, editorState);
                 }
                 
                 success = promise != null;
@@ -1072,7 +1072,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
 
         /// <summary>
         /// With two selected paths, the first is the source and the second the drop target. With
-        /// one, only OpenModelBranch is allowed, and that path serves as both. Any other selection
+        /// one, only OpenBranch is allowed, and that path serves as both. Any other selection
         /// is rejected.
         /// </summary>
         public bool ModifyItemByBranchCommand(ModificationCommand command, bool checkonly)
@@ -1090,7 +1090,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 var dropPath = temp.Selection[1];
                 editorState = new EditorState(temp.DataModel, temp.IdentificationModel, new Locus(ProjectHandle, ObjectGuid),selection, dropPath);
             }
-            else if(temp.Selection.Length == 1 && command == ModificationCommand.OpenModelBranch)
+            else if(temp.Selection.Length == 1 && command == ModificationCommand.OpenBranch)
             {
                 var dropPath = temp.Selection[0];
                 editorState = new EditorState(temp.DataModel, temp.IdentificationModel, new Locus(ProjectHandle, ObjectGuid), temp.Selection, dropPath);
@@ -1149,7 +1149,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
 
         internal EditorState GetCurrentEditorState(ILadderPath atPath, bool selectionWithoutParts)
         {
-            return GetCurrentEditorState(atPath, selectionWithoutParts, KindOfEdit.Default);
+            return GetCurrentEditorState(atPath, selectionWithoutParts, KindOfEdit.Undefined);
         }
 
         /// <summary>
@@ -1452,7 +1452,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
         /// </summary>
         internal void UpdateDnDCache()
         {
-            _cachedEditorStateBeforeDelete = this.GetCurrentEditorState(null, true, KindOfEdit.MoveDrop);
+            _cachedEditorStateBeforeDelete = this.GetCurrentEditorState(null, true, KindOfEdit.DnDExisting);
             _cachedDeleteOperation = APEnvironment.Modification.Delete(_cachedEditorStateBeforeDelete);
             if (_cachedDeleteOperation != null)
                 _cachedDeleteResult = _cachedDeleteOperation.Invoke();
@@ -1805,7 +1805,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             {
                 // Only whole-network images, with a network id and an empty element path, have
                 // bookmarks to clear. A failure on one path is ignored and the loop continues.
-                if (path == null || String.IsNullOrEmpty(path.NetworkId) || path.Part != LadderPathPart.Image || path.ElementPath.Length > 0)
+                if (path == null || String.IsNullOrEmpty(path.NetworkId) || path.Part != LadderPathPart.None || path.ElementPath.Length > 0)
                     continue;
                 try
                 {

@@ -26,6 +26,10 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 		/// <summary>Expressions are only quick-parsed.</summary>
 		[ReleasedEnumMember]
 		QuickModel = 8,
+
+		/// <summary>Variables that a virtual path resolves get their initialization expression.</summary>
+		[ReleasedEnumMember]
+		VirtualPathResolutionGenerateInitializationExpression = 16,
 	}
 
 	/// <summary>

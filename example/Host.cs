@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.OnlineUI;
+using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.LadderObjectAP;
+using PELTELOR.ELREVIA.LadderObjectAP.LanguageModel;
+
+namespace PELTELOR.ELREVIA.Example
+{
+	/// <summary>
+	/// What the IDE does to show an LD object: it loads the AP layer, which registers its services, and opens
+	/// an LD editor on the object's implementation.
+	/// </summary>
+	public static class Host
+	{
+		public const int ProjectHandle = 1;
+
+		/// <summary>Registers the AP layer's external services, as the IDE does when it loads the layer.</summary>
+		public static void LoadApLayer()
+		{
+			var registry = new LadderObjectExternalServiceRegistry();
+			registry.RegisterExternalService(new SymbolInformationService());
+			registry.RegisterExternalService(new BreakpointInformationService());
+			registry.RegisterExternalService(new LanguageModelBuilderFactory());
+		}
+
+		/// <summary>The model of a JSON file as the JSON service saves it, or an empty model without a file.</summary>
+		public static LadderDataModel LoadModel(string jsonFile)
+		{
+			return jsonFile == null
+				? new LadderDataModel(new Network[0])
+				: LadderServices.Serialization.Deserialize<LadderDataModel>(File.ReadAllText(jsonFile));
+		}
+
+		/// <summary>Creates the LD object of a POU and an offline LD editor on it.</summary>
+		public static LadderEditor.LadderEditor OpenEditor(LadderDataModel model, string pouName)
+		{
+			var pou = new POUObject(pouName, new LadderImplementationObject(model));
+			var editor = new LadderEditor.LadderEditor();
+			editor.Initialize(new ObjectEditor(ProjectHandle, Guid.NewGuid(), pou), new LadderImplementationObjectProvider());
+			editor.OnlineState = new OnlineState();
+			return editor;
+		}
+	}
+}

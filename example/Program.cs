@@ -1,0 +1,116 @@
+using System;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Printing;
+using PELTELOR.ElreVia.OnlineUI;
+using PELTELOR.ELREVIA.LadderEditor;
+using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.LadderObjectAP;
+
+namespace PELTELOR.ELREVIA.Example
+{
+	/// <summary>
+	/// The example host: it plays the IDE for the LD editor. It opens the JSON file named on the command line, or
+	/// an empty LD object, and shows the editor beside its toolbox items, with the IDE commands the editor answers.
+	/// </summary>
+	internal static class Program
+	{
+		[STAThread]
+		private static void Main(string[] args)
+		{
+			Application.EnableVisualStyles();
+			Host.LoadApLayer();
+			var file = args.FirstOrDefault();
+			var editor = Host.OpenEditor(Host.LoadModel(file), file == null ? "PLC_PRG" : Path.GetFileNameWithoutExtension(file));
+			Application.Run(new HostForm(editor));
+		}
+	}
+
+	internal sealed class HostForm : Form
+	{
+		private readonly LadderEditor.LadderEditor _editor;
+
+		public HostForm(LadderEditor.LadderEditor editor)
+		{
+			_editor = editor;
+			Text = "LD editor - " + editor.GetObjectToRead().Name;
+			Width = 1000;
+			Height = 700;
+
+			editor.Dock = DockStyle.Fill;
+			var toolbox = new ListBox { Dock = DockStyle.Left, Width = 160 };
+			toolbox.Items.AddRange(editor.ToolBoxItems.Select(item => (object)new ToolboxEntry(item)).ToArray());
+			toolbox.MouseDown += (sender, e) =>
+			{
+				var index = toolbox.IndexFromPoint(e.Location);
+				if (index >= 0)
+					toolbox.DoDragDrop(((ToolboxEntry)toolbox.Items[index]).Item.CreateDataObject(), DragDropEffects.Copy);
+			};
+
+			var menu = new MenuStrip();
+			var fileMenu = new ToolStripMenuItem("&File");
+			fileMenu.DropDownItems.Add("Save as &JSON...", null, (sender, e) => SaveAsJson());
+			fileMenu.DropDownItems.Add("&Print...", null, (sender, e) => Print());
+			var editMenu = new ToolStripMenuItem("&Edit");
+			AddCommand(editMenu, "&Undo", Constants.GUID_EDITUNDO, Keys.Control | Keys.Z);
+			AddCommand(editMenu, "&Redo", Constants.GUID_EDITREDO, Keys.Control | Keys.Y);
+			AddCommand(editMenu, "Cu&t", Constants.GUID_EDITCUT, Keys.Control | Keys.X);
+			AddCommand(editMenu, "&Copy", Constants.GUID_EDITCOPY, Keys.Control | Keys.C);
+			AddCommand(editMenu, "&Paste", Constants.GUID_EDITPASTE, Keys.Control | Keys.V);
+			AddCommand(editMenu, "&Delete", Constants.GUID_EDITDELETE, Keys.Delete);
+			var online = new ToolStripMenuItem("&Online") { CheckOnClick = true };
+			online.CheckedChanged += (sender, e) =>
+				_editor.OnlineState = online.Checked ? new OnlineState { OnlineApplication = Guid.NewGuid() } : new OnlineState();
+			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu, online });
+
+			Controls.Add(editor);
+			Controls.Add(toolbox);
+			Controls.Add(menu);
+			MainMenuStrip = menu;
+			Shown += (sender, e) => _editor.OnVisibilityChanged(true);
+		}
+
+		private void AddCommand(ToolStripMenuItem menu, string text, Guid command, Keys keys)
+		{
+			var item = new ToolStripMenuItem(text, null, (sender, e) => _editor.ExecuteStandardCommand(command)) { ShortcutKeys = keys };
+			menu.DropDownItems.Add(item);
+			menu.DropDownOpening += (sender, e) => item.Enabled = _editor.CanExecuteStandardCommand(command);
+		}
+
+		private void SaveAsJson()
+		{
+			using (var dialog = new SaveFileDialog { Filter = "JSON (*.json)|*.json" })
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+					File.WriteAllText(dialog.FileName, LadderServices.Serialization.Serialize(_editor.GetImplementationObject(false).DataModel));
+			}
+		}
+
+		private void Print()
+		{
+			var painter = ((IPrintableEx)_editor).CreatePrintPainter(0, 0);
+			var page = 0;
+			using (var document = new PrintDocument())
+			using (var preview = new PrintPreviewDialog { Document = document, Width = 800, Height = 600 })
+			{
+				document.BeginPrint += (sender, e) => page = 0;
+				document.PrintPage += (sender, e) => e.HasMorePages = painter.PaintPage(e.Graphics, e.MarginBounds, page++);
+				preview.ShowDialog(this);
+			}
+		}
+
+		private sealed class ToolboxEntry
+		{
+			public ToolboxEntry(PELTELOR.ElreVia.ToolBox.IToolBoxItem item)
+			{
+				Item = item;
+			}
+
+			public PELTELOR.ElreVia.ToolBox.IToolBoxItem Item { get; }
+
+			public override string ToString() => Item.Text;
+		}
+	}
+}
