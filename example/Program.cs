@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderEditor;
 using PELTELOR.ELREVIA.LadderObject;
-using PELTELOR.ELREVIA.LadderObjectAP;
 
 namespace PELTELOR.ELREVIA.Example
 {

@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Compare;
 using PELTELOR.ELREVIA.LadderObject.FindReplace;
+using PELTELOR.ELREVIA.LadderEditor;
 using PELTELOR.ELREVIA.LadderObject.Identification;
+using PELTELOR.ELREVIA.LadderObject.Layout;
+using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
+using PELTELOR.ELREVIA.LadderObject.Layout.Options;
 using PELTELOR.ELREVIA.LadderObject.LanguageModel;
 using PELTELOR.ELREVIA.LadderObject.Visitor;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -130,6 +135,44 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			var contact = (Contact)replaced.Networks[0].Sequence.Elements[0];
 			Assert.Equal("finirt", contact.Operand.Expression);
 			Assert.Same(model.Networks[1], replaced.Networks[1]);
+		}
+
+		[Fact]
+		public void L9_LaysOutMeasuredRelaysOutAChangeFindsAndNavigates()
+		{
+			var model = TwoNetworks();
+			var service = new LayoutService();
+			using (var bitmap = new Bitmap(10, 10))
+			using (var graphics = Graphics.FromImage(bitmap))
+			using (var font = new Font(FontFamily.GenericSansSerif, 9f))
+			{
+				var tms = new TextMeasurementService(graphics, font);
+				var layout = service.GetLayout(model, LadderServices.Identification.CreateIdentificationModel(model), tms, null, new LayoutOptions(), null, "L9", null, true);
+
+				var changed = TwoNetworks(firstContact: "emergency_stop");
+				var idModel = LadderServices.Identification.CreateIdentificationModel(changed);
+				var relaid = service.GetLayout(changed, idModel, tms, new LayoutOptions(), model, layout, null, "L9");
+				var contactPath = idModel.GetPath(changed.Networks[0].Sequence.Elements[0]);
+				var text = service.Find(relaid, new[] { contactPath.Descend(0).WithPart(LadderPathPart.OperandExpression) }, true, out var positions)
+					.OfType<IStaticTextElement>().Single();
+				Assert.Equal(new[] { "emergency_stop" }, text.Lines);
+				tms.FitText("emergency_stop", null, null, null, out _, out var width, out _);
+				Assert.True(text.Width >= width);
+				Assert.True(positions[text].Y > 0);
+				var n2 = new[] { new LadderPath("n2") };
+				// The unchanged network is carried over as a laid-out copy.
+				var before = service.Find(layout, n2, true, out _).First();
+				var after = service.Find(relaid, n2, true, out _).First();
+				Assert.NotSame(before, after);
+				Assert.Equal(before.Height, after.Height);
+
+				var navigation = new NavigationParams { CurrentPath = contactPath, NavDirection = NavigationDirection.Right, EditorId = "L9" };
+				Assert.Null(service.GetPathOfNextNavigationElement(idModel, navigation, out _, out _, out var boundsReached));
+				Assert.True(boundsReached);
+				navigation.SwitchToParent = true;
+				Assert.Equal(idModel.GetPath(changed.Networks[0].Sequence.Elements[1]),
+					service.GetPathOfNextNavigationElement(idModel, navigation, out _, out _, out _));
+			}
 		}
 
 		private sealed class Breakpoints : IBreakpointInformationService
