@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
+using System.IO;
+using System.Xml;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Compare;
 using PELTELOR.ELREVIA.LadderObject.FindReplace;
@@ -96,6 +98,86 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			Assert.NotSame(model, copy);
 			Assert.True(new DataModelComparer().Equals(model, copy, false, false, false));
 			Assert.Equal(model.Networks[1].Sequence.ToString(), copy.Networks[1].Sequence.ToString());
+		}
+
+		/// <summary>TwoNetworks and two more: an edge contact before a jump to the label of the second, and a return.</summary>
+		internal static LadderDataModel FourNetworks()
+		{
+			var model = TwoNetworks();
+			var rising = new Contact(Op("x", null, new Modifier(false, Edge.Rising, Storage.None)));
+			var jump = new Network("n3", "Jump", "to the timer", null, false, new Sequence(rising, new Jump("L2", false)));
+			var ret = new Network("n4", "Return", "", null, false, new Sequence(Contact("done", negated: true), new Return(false)));
+			return new LadderDataModel(model.Networks.Concat(new[] { jump, ret }).ToArray());
+		}
+
+		internal static XmlElement ToElement(string xml)
+		{
+			var document = new XmlDocument();
+			document.LoadXml(xml);
+			return document.DocumentElement;
+		}
+
+		[Fact]
+		public void L4_AModelSurvivesPlcOpenXml()
+		{
+			AP.Ide.LoadApLayer();
+			var model = FourNetworks();
+			var text = new StringWriter();
+			using (var writer = XmlWriter.Create(text))
+				LadderServices.PlcOpenXml.Export(model, writer);
+			var ld = ToElement(text.ToString());
+			Assert.Equal("LD", ld.LocalName);
+			Assert.Equal("http://www.plcopen.org/xml/tc6_0200", ld.NamespaceURI);
+
+			var copy = LadderServices.PlcOpenXml.Import(ld);
+			Assert.True(new DataModelComparer().Equals(model, copy, false, false, false), copy.ToString());
+		}
+
+		/// <summary>An LD body as TC6 writes it: rails, a branch of two contacts, a timer whose ET output names its variable, a jump to a label.</summary>
+		internal const string HandWrittenLD = @"<LD xmlns='http://www.plcopen.org/xml/tc6_0200' xmlns:xhtml='http://www.w3.org/1999/xhtml'>
+  <leftPowerRail localId='1'><position x='10' y='10'/><connectionPointOut formalParameter='none'/></leftPowerRail>
+  <comment localId='2' height='20' width='200'><position x='10' y='0'/><content><xhtml:p>Pump</xhtml:p></content></comment>
+  <contact localId='3'><position x='40' y='10'/><connectionPointIn><connection refLocalId='1'/></connectionPointIn><connectionPointOut/><variable>level_low</variable></contact>
+  <contact localId='4' negated='true'><position x='40' y='40'/><connectionPointIn><connection refLocalId='1'/></connectionPointIn><connectionPointOut/><variable>manual</variable></contact>
+  <contact localId='5' edge='falling'><position x='80' y='10'/><connectionPointIn><connection refLocalId='3'/><connection refLocalId='4'/></connectionPointIn><connectionPointOut/><variable>ready</variable></contact>
+  <coil localId='6' storage='reset'><position x='120' y='10'/><connectionPointIn><connection refLocalId='5'/></connectionPointIn><connectionPointOut/><variable>pump</variable></coil>
+  <comment localId='8' height='20' width='200'><position x='10' y='60'/><content><xhtml:p>Timer</xhtml:p></content></comment>
+  <label localId='14' label='T'><position x='10' y='70'/></label>
+  <contact localId='9'><position x='40' y='80'/><connectionPointIn><connection refLocalId='1'/></connectionPointIn><connectionPointOut/><variable>start</variable></contact>
+  <inVariable localId='10'><position x='40' y='100'/><connectionPointOut/><expression>T#2S</expression></inVariable>
+  <block localId='11' typeName='TON' instanceName='t1'><position x='80' y='80'/>
+    <inputVariables>
+      <variable formalParameter='IN'><connectionPointIn><connection refLocalId='9'/></connectionPointIn></variable>
+      <variable formalParameter='PT'><connectionPointIn><connection refLocalId='10'/></connectionPointIn></variable>
+    </inputVariables>
+    <inOutVariables/>
+    <outputVariables>
+      <variable formalParameter='Q'><connectionPointOut/></variable>
+      <variable formalParameter='ET'><connectionPointOut><expression>et</expression></connectionPointOut></variable>
+    </outputVariables>
+  </block>
+  <coil localId='13'><position x='140' y='80'/><connectionPointIn><connection refLocalId='11' formalParameter='Q'/></connectionPointIn><connectionPointOut/><variable>lamp</variable></coil>
+  <contact localId='15'><position x='40' y='140'/><connectionPointIn><connection refLocalId='1'/></connectionPointIn><connectionPointOut/><variable>again</variable></contact>
+  <jump localId='16' label='T'><position x='80' y='140'/><connectionPointIn><connection refLocalId='15'/></connectionPointIn></jump>
+  <rightPowerRail localId='7'><position x='160' y='10'/><connectionPointIn><connection refLocalId='6'/><connection refLocalId='13'/></connectionPointIn></rightPowerRail>
+</LD>";
+
+		[Fact]
+		public void L4_AHandWrittenBodyImportsToTheModelItDescribes()
+		{
+			AP.Ide.LoadApLayer();
+			var pump = new Network(null, null, "Pump", null, false, new Sequence(
+				new ParallelClosed(new Sequence(Contact("level_low")), new Sequence(Contact("manual", negated: true))),
+				new Contact(Op("ready", null, new Modifier(false, Edge.Falling, Storage.None))),
+				Coil("pump", Storage.Reset)));
+			var timer = new Network(null, null, "Timer", "T", false, new Sequence(
+				new Block("TON", Op("t1"), CallType.None, new[] { In("IN", Contact("start")), In("PT", new InVariable(Op("T#2S"))) },
+					new[] { Out("Q"), Out("ET", "et") }, false, false),
+				Coil("lamp")));
+			var again = new Network(null, null, null, null, false, new Sequence(Contact("again"), new Jump("T", false)));
+
+			var imported = LadderServices.PlcOpenXml.Import(ToElement(HandWrittenLD));
+			Assert.True(new DataModelComparer().Equals(new LadderDataModel(new[] { pump, timer, again }), imported, false, false, false));
 		}
 
 		[Fact]

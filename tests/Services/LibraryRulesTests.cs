@@ -10,7 +10,7 @@ using static PELTELOR.ELREVIA.Tests.Models;
 
 namespace PELTELOR.ELREVIA.Tests.Services
 {
-	/// <summary>The rules and error paths that visiting, identification, JSON, compare and find rest on.</summary>
+	/// <summary>The rules and error paths that visiting, identification, JSON, PLCopen import, compare and find rest on.</summary>
 	public class LibraryRulesTests
 	{
 		private static readonly IIdentificationService Identification = LadderServices.Identification;
@@ -102,6 +102,26 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			Assert.Equal(new[] { "q" }, service.CollectSearchableTextBlocks(idModel.GetPositionId(coil.Operand), idModel).Select(b => b.Text));
 			Assert.Empty(service.CollectSearchableTextBlocks(idModel.GetPositionId(coil), idModel));
 			Assert.Same(model, service.Replace(98765L, 1, "y", null, idModel, model));
+		}
+
+		private const string Rail = "<leftPowerRail localId='1'><position x='0' y='0'/><connectionPointOut/></leftPowerRail>";
+
+		private static LadderDataModel ImportBody(string items)
+			=> LadderServices.PlcOpenXml.Import(LibraryJobsTests.ToElement("<LD xmlns='http://www.plcopen.org/xml/tc6_0200'>" + items + "</LD>"));
+
+		private static string ContactOn(int localId, int refLocalId)
+			=> $"<contact localId='{localId}'><position x='0' y='0'/><connectionPointIn><connection refLocalId='{refLocalId}'/></connectionPointIn><connectionPointOut/><variable>a</variable></contact>";
+
+		[Fact]
+		public void PlcOpenImportRefusesUnknownKindsBrokenConnectionsAndOtherBodies()
+		{
+			AP.Ide.LoadApLayer();
+			var connector = "<connector localId='3' name='c'><position x='0' y='0'/><connectionPointIn><connection refLocalId='2'/></connectionPointIn></connector>";
+			Assert.Throws<NotSupportedException>(() => ImportBody(Rail + ContactOn(2, 1) + connector));
+			Assert.Contains("refLocalId=9", Assert.Throws<InvalidOperationException>(() => ImportBody(Rail + ContactOn(2, 9))).Message);
+			Assert.Contains("localId=1", Assert.Throws<InvalidOperationException>(() => ImportBody(Rail + ContactOn(1, 1))).Message);
+			Assert.Throws<InvalidOperationException>(() => LadderServices.PlcOpenXml.Import(LibraryJobsTests.ToElement("<FBD xmlns='http://www.plcopen.org/xml/tc6_0200'/>")));
+			Assert.Empty(ImportBody(Rail).Networks);
 		}
 	}
 }

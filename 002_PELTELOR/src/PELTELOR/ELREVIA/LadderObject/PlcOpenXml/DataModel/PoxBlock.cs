@@ -184,7 +184,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
         }
 
         /// <summary>
-        /// With no call-type entry this returns CallType.Default; an unknown text returns
+        /// With no call-type entry this returns CallType.None; an unknown text returns
         /// default(CallType) from TryGetValue.
         /// </summary>
         private CallType GetCallType()

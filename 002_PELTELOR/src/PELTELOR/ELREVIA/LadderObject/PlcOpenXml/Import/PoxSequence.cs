@@ -567,8 +567,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
                 v1.Add(affectedItems[n].Item1);
             }
 
-            // The affected sequences become one parallel that is marked as open in its first
-            // branch.
+            // The affected sequences become one closed parallel: they join before the open
+            // parallel that follows.
             var b = new PoxParallel(v1.ToArray(), closed: true, intermediateAssignment: false);
 
             // create {4}
