@@ -268,8 +268,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
         #region UpdateParams
 
         /// <summary>
-        /// Points every selected path at its element's Inputs part. This means the later
-        /// normalization branch is always taken for this command.
+        /// Points every selected path at its block's type text, which is set again so that the
+        /// pins are rebuilt from the prototype. The later normalization branch is always taken.
         /// </summary>
         private static ModificationPromise ExecuteUpdateParamsCommand(EditorState editorState)
         {
@@ -281,7 +281,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             List<ILadderPath> pathsToUpdate = new List<ILadderPath>();
             foreach (ILadderPath path in editorState.Selection)
             {
-                pathsToUpdate.Add(path.WithoutPart().WithPart(LadderPathPart.BlockInput));
+                pathsToUpdate.Add(path.WithoutPart().WithPart(LadderPathPart.BlockType));
             }
 
             EditorState newEditorState = new EditorState(
@@ -335,7 +335,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                     Dictionary<ILadderPath, ILadderPath> oldToNewPathsMap = null;
                     // Normalization can renumber elements. The old-to-new map is used to report
                     // the element under its new path.
-                    if (modifiedPath.Part == LadderPathPart.BlockInput)
+                    if (modifiedPath.Part == LadderPathPart.BlockType)
                     {
                         newDataModel = LadderServices.Normalization.Normalize(newDataModel, modifiedPath,
                             out int[] affectedNetworkIdx, out oldToNewPathsMap);

@@ -74,7 +74,6 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 seq.Elements.OfType<ParallelClosed>().Any(pc => pc.Branches.Length <= 1) ||
                 Array.Exists(seq.Elements, DetectNormalizationVisitor.NeedsSequentialization) ||
                 Array.Exists(seq.Elements, DetectNormalizationVisitor.HasOutputsWithoutMainOutput) ||
-                this.SequenceContainsComplexElementInFirstBranchOfParallelOpen(seq) ||
                 this.SequenceContainsSimpleElementAfterParallelOpen(seq) ||
                 this.NonNetworkSequenceWithLeadingBlock(seq);
             // The sequence is reported before its children, so an outer sequence that needs
