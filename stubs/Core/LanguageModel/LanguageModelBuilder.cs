@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			[Operator.RefAssignment] = "REF=", [Operator.RefSet] = "S=", [Operator.RefReset] = "R=",
 		};
 
-		#region Parsing (the text is kept as given, trimmed)
+		#region Parsing (the text is kept as given, trimmed; an expression's position pragma becomes its position)
 
 		public ISequenceStatement ParseInterfaceSnippet(string snippet, bool quickParse)
 			=> ParseSTSnippet(snippet, quickParse);
@@ -60,8 +60,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		public IExpression ParseExpression(IExprementPosition position, string text, bool quickParse, bool allowEmpty, out string errors)
 		{
 			string kept = Trim(text);
+			// A leading position pragma "{p 123}" gives the expression its position, as the compiler's parser does.
+			if (kept.StartsWith("{p ", StringComparison.Ordinal) && kept.IndexOf('}') > 3
+				&& long.TryParse(kept.Substring(3, kept.IndexOf('}') - 3), NumberStyles.Integer, CultureInfo.InvariantCulture, out long pragmaPosition))
+			{
+				position = position ?? new ExprementPosition(pragmaPosition);
+				kept = kept.Substring(kept.IndexOf('}') + 1).Trim();
+			}
 			errors = kept.Length == 0 && !allowEmpty ? "An expression is expected." : null;
-			return errors == null ? new TextExpression(position, kept) : null;
+			if (errors != null)
+				return null;
+			// A boolean literal is a literal expression, which callers tell from other expressions.
+			return kept == "TRUE" || kept == "FALSE" ? new LiteralExpression(position, kept) : (IExpression)new TextExpression(position, kept);
 		}
 
 		public IExpression ParseExpression(string text, bool quickParse)
@@ -221,6 +231,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 			// A parsed text with a blank in it may hold operators, so an operator puts it in parentheses.
 			public bool IsCompound => _text.Any(char.IsWhiteSpace);
+			public override string ToString() => _text;
+		}
+
+		private sealed class LiteralExpression : Exprement, ILiteralExpression
+		{
+			private readonly string _text;
+			public LiteralExpression(IExprementPosition position, string text) : base(position) { _text = text; }
 			public override string ToString() => _text;
 		}
 

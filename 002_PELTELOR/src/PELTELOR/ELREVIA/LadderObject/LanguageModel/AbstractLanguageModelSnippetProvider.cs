@@ -454,7 +454,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
         #region Traversal primitives
 
-        protected virtual Traversal Process(LadderDataModel model) { return Traversal.Stop; }
+        protected virtual Traversal Process(LadderDataModel model) { return Traversal.Default; }
 
         protected virtual Traversal Process(Network network) { return Traversal.Stop; }
 

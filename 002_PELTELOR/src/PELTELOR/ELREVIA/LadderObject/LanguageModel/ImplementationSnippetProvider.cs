@@ -975,7 +975,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             // Operators allow one output, or two when ENO takes the first.
             if (bi.Outputs.Length > (bi.Eno ? 2 : 1))
             {
-                IssueError(string.Format(Resource.LM_Error_TooManyOperatorOutputs, bi.Type), bi.Id);
+                IssueError(string.Format(Resource.LM_Error_TooManyOperatorOutputs, bi.Type, bi.Outputs.Length, bi.Eno ? 2 : 1), bi.Id);
             }
         }
 
@@ -1554,12 +1554,12 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                     // a later sink.
                     if (!EnBlockValidUsage)
                     {
-                        IssueError(string.Format(Resource.LM_Error_EnWithoutEno, stOperator), bi.Id);
+                        IssueError(string.Format(Resource.LM_Error_EnWithoutEno, "EN", stOperator), bi.Id);
                     }
                 }
                 else
                 {
-                    IssueError(string.Format(Resource.LM_Error_EnWithoutEno, stOperator), bi.Id);
+                    IssueError(string.Format(Resource.LM_Error_EnWithoutEno, "EN", stOperator), bi.Id);
                     // EN is dropped after the error so the operator result still chains.
                     exprEn = null;
                 }
@@ -1594,11 +1594,11 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
         {
             if (exprInputs2.Count < opInfo.MinInputPinCount)
             {
-                IssueError(string.Format(Resource.LM_Error_TooFewOperatorInputs, stOperator), id);
+                IssueError(string.Format(Resource.LM_Error_TooFewOperatorInputs, stOperator, exprInputs2.Count, opInfo.MinInputPinCount), id);
             }
             if (exprInputs2.Count > opInfo.MaxInputPinCount)
             {
-                IssueError(string.Format(Resource.LM_Error_TooManyOperatorInputs, stOperator), id);
+                IssueError(string.Format(Resource.LM_Error_TooManyOperatorInputs, stOperator, exprInputs2.Count, opInfo.MaxInputPinCount), id);
             }
         }
 

@@ -207,7 +207,8 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
         #region ErrorStatement
         internal string PrepareAdmonitionText(string pattern, params object[] args)
         {
-            return  string.Format(pattern, args).Replace("'", "$'");
+            // A text given without arguments is used as it stands, placeholders included.
+            return (args.Length == 0 ? pattern : string.Format(pattern, args)).Replace("'", "$'");
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             ExceptionUtil.VerifyNotNull(parameters, nameof(parameters));
 
             // A copy is made so the caller's parameters are never changed; only the flag set
-            // differs.
+            // differs: the snippet provider records monitoring expressions in the quick model only.
             parameters = new LanguageModelServiceParams
             {
                 Builder = parameters.Builder,
@@ -38,7 +38,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 OwnerObjectType = parameters.OwnerObjectType,
                 ParentObjectIsFunctionBlock = parameters.ParentObjectIsFunctionBlock,
                 Locus = parameters.Locus,
-                LanguageModelParams = parameters.LanguageModelParams | LanguageModelParams.SuppressFunctionBlockInvocation
+                LanguageModelParams = parameters.LanguageModelParams | LanguageModelParams.SuppressFunctionBlockInvocation | LanguageModelParams.QuickModel
             };
             // The provider gathers one expression per ladder path while the visitor walks the
             // network.
