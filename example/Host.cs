@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.OnlineUI;
@@ -34,13 +35,16 @@ namespace PELTELOR.ELREVIA.Example
 				: LadderServices.Serialization.Deserialize<LadderDataModel>(File.ReadAllText(jsonFile));
 		}
 
-		/// <summary>Creates the LD object of a POU and an offline LD editor on it.</summary>
+		/// <summary>Creates the LD object of a POU and an offline LD editor on it, in front in the IDE's frame.</summary>
 		public static LadderEditor.LadderEditor OpenEditor(LadderDataModel model, string pouName)
 		{
 			var pou = new POUObject(pouName, new LadderImplementationObject(model));
 			var editor = new LadderEditor.LadderEditor();
 			editor.Initialize(new ObjectEditor(ProjectHandle, Guid.NewGuid(), pou), new LadderImplementationObjectProvider());
 			editor.OnlineState = new OnlineState();
+			// The IDE's frame shows the view in front, where the IDE's commands find it.
+			Engine.Instance.Frame.RegisterView(editor);
+			Engine.Instance.Frame.ActiveView = Engine.Instance.Frame.EditorViewInFront = editor;
 			return editor;
 		}
 	}

@@ -54,7 +54,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
 
         #region IDE services
 
-        public static IEngine Engine { get; set; } = new Engine();
+        public static IEngine Engine { get; set; } = PELTELOR.ElreVia.Core.Engine.Instance;
 
         /// <summary>Starts as the engine's message service, so both report into the same place.</summary>
         public static IMessageService MessageService { get; set; } = Engine.MessageService;

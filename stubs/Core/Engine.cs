@@ -26,6 +26,9 @@ namespace PELTELOR.ElreVia.Core
 	/// <summary>The engine: one message service and one frame. A lengthy operation shows no progress.</summary>
 	public sealed class Engine : IEngine
 	{
+		/// <summary>The engine of the running IDE.</summary>
+		public static Engine Instance { get; } = new Engine();
+
 		public MessageService MessageService { get; } = new MessageService();
 
 		public Frame Frame { get; } = new Frame();

@@ -212,7 +212,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 }
                 else if (jumpLabel) {
                     // If it was a JumpLabel part we still select and scroll to corresponding Jump box element
-                    var path = element.Path.WithoutPart().GetParent().WithPart(LadderPathPart.None);
+                    var path = element.Path.WithoutPart().GetParent().WithPart(LadderPathPart.BlockBitmap);
 
                     var pathsToSelect = new[] { path };
                     // Path is being converted to proper element inside of this method
@@ -596,9 +596,9 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 return SelectedElements().Select(ele => ele.Path).Distinct().ToArray();
             }
 
-            // The result holds only paths the identification model knows. Root paths stay as they
-            // are. Operands map to their enclosing in/out variable. Jump and Return, LadderBox and
-            // STBox lose their part, and all other parts are dropped.
+            // The result holds only paths the identification model knows. Paths without a part stay
+            // as they are. Operands map to their enclosing in/out variable. A block's image and an ST
+            // block's code lose their part, and all other parts are dropped.
             var rootPathsToSelect = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.None).Select(ele => ele.Path);
             var remainingPathsToSelect = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.OperandExpression).Select(ele => ele.Path);
             var impl = _parentEditor.GetImplementationObject();
@@ -614,8 +614,8 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 // identification model
                 removeSpecialParts.Add(path.WithoutPart());
             }
-            var selectedElementPathsWithoutOffendingParts = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.None ||
-                ele.Path.Part == LadderPathPart.None)
+            var selectedElementPathsWithoutOffendingParts = SelectedElements().Where(ele => ele.Path.Part == LadderPathPart.BlockBitmap ||
+                ele.Path.Part == LadderPathPart.BlockSTCode)
                 .Select(ele => ele.Path.WithoutPart()).ToArray();
 
             return rootPathsToSelect.Concat(inOutVarsToSelect).Concat(removeSpecialParts).Concat(selectedElementPathsWithoutOffendingParts)
@@ -649,9 +649,9 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
 
         /// <summary>
         /// This is the inverse of the mapping in GetSelectedElementPaths. In/out variables map to
-        /// the Operand part of their child 0, blocks to their LadderBox part, and Root operands and
-        /// parallel branches to their Operand or ParallelStub part. Type checks run before the Root
-        /// check, so a block on a Root path still gets LadderBox.
+        /// the operand part of their child 0, blocks to their image part, and operands and parallel
+        /// branches without a part to their operand part or to themselves. Type checks run before
+        /// the part check, so a block path without a part still gets its image part.
         /// </summary>
         private void MaybeGetSpecialSelectionPathAndAddToList(ILadderImplementationObject implObj, List<ILadderPath> pathsToSelect, ILadderPath pathToCheck) {
             var thingToCheckIfItHasSpecialPath = implObj.IdentificationModel.GetObject(pathToCheck);
@@ -664,7 +664,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 pathsToSelect.Add(pathToCheck.Descend(new ushort[] { 0 }).WithPart(LadderPathPart.OperandExpression));
             }
             else if (thingToCheckIfItHasSpecialPath is StructuredTextBlock || thingToCheckIfItHasSpecialPath is Block) {
-                pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.None));
+                pathsToSelect.Add(pathToCheck.WithPart(LadderPathPart.BlockBitmap));
             }
             else if (pathToCheck.Part == LadderPathPart.None) {
                 if (thingToCheckIfItHasSpecialPath is Operand) {

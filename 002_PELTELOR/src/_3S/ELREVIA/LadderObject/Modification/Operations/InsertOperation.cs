@@ -194,8 +194,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             {
                 var oldPath = editorstate.DropPath;
 
-                // --> elements of a network are transformed into a parallel open structure
-                if ((oldPath.Part == LadderPathPart.None) && isInsertNetwork)
+                // --> elements of a network are transformed into a parallel open structure; a
+                // network itself (no element path) takes the pasted networks before it
+                if ((oldPath.Part == LadderPathPart.None && oldPath.ElementPath.Length > 0) && isInsertNetwork)
                 {
                     result = oldPath.WithPart(LadderPathPart.Before);
                 }

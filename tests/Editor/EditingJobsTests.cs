@@ -1,0 +1,77 @@
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ELREVIA.LadderEditor;
+using PELTELOR.ELREVIA.LadderEditor.Editing.Toolbox;
+using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.Tests.Services;
+using Xunit;
+using static PELTELOR.ELREVIA.Tests.Editor.EditorDriver;
+using static PELTELOR.ELREVIA.Tests.Models;
+
+namespace PELTELOR.ELREVIA.Tests.Editor
+{
+	/// <summary>One test a job of editing (E2-E7), through the editor as the example host opens it.</summary>
+	public class EditingJobsTests
+	{
+		/// <summary>LibraryJobsTests.FourNetworks and a fifth network that adds two numbers.</summary>
+		internal static LadderDataModel FiveNetworks()
+		{
+			var add = new Block("ADD", null, CallType.None, new[] { In("", new InVariable(Op("1"))), In("", new InVariable(Op("2"))) }, new[] { Out("", "sum") }, false, false);
+			var model = LibraryJobsTests.FourNetworks();
+			return new LadderDataModel(model.Networks.Concat(new[] { new Network("n5", "Sum", null, null, false, new Sequence(add)) }).ToArray());
+		}
+
+		[Fact]
+		public void E2_ToolboxItemsInsertAndTheEditMenuDeletesCopiesPastesUndoesAndRedoes()
+		{
+			using (var ld = new EditorDriver(FiveNetworks()))
+			{
+				IDataObject Item(ItemType type) => ld.Editor.ToolBoxItems.Single(i => i.Text == type.ToString()).CreateDataObject();
+				void DropAndUndo(ItemType type, string at, string expected, int network = 0)
+				{
+					var before = ld.Sequence(network);
+					ld.Drop(Item(type), at);
+					Assert.Equal(expected, ld.Sequence(network));
+					ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITUNDO);
+					Assert.Equal(before, ld.Sequence(network));
+				}
+				DropAndUndo(ItemType.Contact, "n1/0/2#Before", "-|start|-{{-|b|,-|!c|}}-|???|-(+motor)");
+				DropAndUndo(ItemType.Coil, "n1/0/2#Below", "-|start|-{{-|b|,-|!c|}}-{-(+motor),-(???)}");
+				DropAndUndo(ItemType.Jump, "n1/0/2#Below", "-|start|-{{-|b|,-|!c|}}-{-(+motor),->???}");
+				DropAndUndo(ItemType.Return, "n1/0/2#Below", "-|start|-{{-|b|,-|!c|}}-{-(+motor),-<RETURN>}");
+				DropAndUndo(ItemType.OutVariable, "n1/0/2#Below", "-|start|-{{-|b|,-|!c|}}-{-(+motor),-!???}");
+				DropAndUndo(ItemType.InVariable, "n1/0/0#Before", "-????-|start|-{{-|b|,-|!c|}}-(+motor)");
+				DropAndUndo(ItemType.Block, "n1/0/2#Before", "-|start|-{{-|b|,-|!c|}}-[??? In::- In::-???? Out::]-(+motor)");
+				DropAndUndo(ItemType.StructuredTextBlock, "n1/0/2#Before", "-|start|-{{-|b|,-|!c|}}-[['' In:EN:- Out:ENO:]]-(+motor)");
+				ld.Select("n5/0/0#BlockBitmap");
+				DropAndUndo(ItemType.Blockinput, "n5/0/0#BlockBitmap", "-?1-[ADD In::- In::-?2 In::-? Out::]-!sum", 4);
+				ld.Drop(Item(ItemType.Network), "n2", rightEnd: true);
+				Assert.Equal(new[] { "n1", null, "n2", "n3", "n4", "n5" }, ld.Model.Networks.Select(n => n.Sequence.Elements.Length == 0 ? null : n.Id));
+				Assert.True(ld.Editor.InsertItemByCommand(ItemType.Contact, P("n3/0/1#Before"), false, false));
+				Assert.Equal("-|>x|-|???|->L2", ld.Sequence(3));
+
+				ld.Select("n1/0/0");
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITDELETE);
+				Assert.Equal("-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITUNDO);
+				Assert.Equal("-|start|-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITREDO);
+				Assert.Equal("-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+
+				ld.Select("n3/0/1");
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITCUT);
+				ld.Select("n4/0/1#Before");
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITPASTE);
+				Assert.Equal("-|>x|->L2", ld.Sequence(3));
+				Assert.Equal("-|!done|-|???|-<RETURN>", ld.Sequence(4));
+
+				ld.Select("n4");
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITCOPY);
+				ld.Select("n1");
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITPASTE);
+				Assert.Equal(7, ld.Model.Networks.Length);
+				Assert.Equal("-|!done|-|???|-<RETURN>", ld.Sequence(0));
+			}
+		}
+	}
+}
