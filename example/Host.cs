@@ -38,7 +38,9 @@ namespace PELTELOR.ELREVIA.Example
 		/// <summary>Creates the LD object of a POU and an offline LD editor on it, in front in the IDE's frame.</summary>
 		public static LadderEditor.LadderEditor OpenEditor(LadderDataModel model, string pouName)
 		{
-			var pou = new POUObject(pouName, new LadderImplementationObject(model));
+			var implementation = new LadderImplementationObject(model);
+			var pou = new POUObject(pouName, implementation);
+			implementation.OwnerObject = pou;
 			var editor = new LadderEditor.LadderEditor();
 			editor.Initialize(new ObjectEditor(ProjectHandle, Guid.NewGuid(), pou), new LadderImplementationObjectProvider());
 			editor.OnlineState = new OnlineState();

@@ -73,5 +73,80 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 				Assert.Equal("-|!done|-|???|-<RETURN>", ld.Sequence(0));
 			}
 		}
+
+		[Fact]
+		public void E3_InlineEditingChangesOperandsTitlesCommentsBlocksAndStCodeAndEscapeCancels()
+		{
+			var model = FiveNetworks();
+			var st = new Network("n6", null, null, null, false, new Sequence(Contact("e"), new StructuredTextBlock("y := 1;", In("EN"), Out("ENO")), Coil("f")));
+			using (var ld = new EditorDriver(new LadderDataModel(model.Networks.Concat(new[] { st }).ToArray())))
+			{
+				ld.Select("n1/0/0/0#OperandExpression");
+				ld.Type('g');
+				Assert.Equal("g", ld.InlineTextControl.Text);
+				ld.EditInline("go", '\r');
+				Assert.Equal("-|go|-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+
+				ld.Select("n1/0/0/0#OperandExpression");
+				ld.Type(' ');
+				ld.EditInline("stop", (char)27);
+				Assert.Equal("-|go|-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+
+				ld.Click("n1#NetworkTitle", clicks: 2);
+				Assert.Equal("Start", ld.InlineTextControl.Text);
+				ld.EditInline("Begin", '\r');
+				Assert.Equal("Begin", ld.Model.Networks[0].Title);
+
+				ld.Select("n1#NetworkComment");
+				ld.Type('\r');
+				ld.EditInline("Motor runs", '\r');
+				Assert.Equal("Motor runs", ld.Model.Networks[0].Comment);
+
+				ld.Select("n2/0/0/0#OperandExpression");
+				ld.Type(' ');
+				ld.EditInline("timer2", '\r');
+				Assert.Equal("-[TON ^timer2 *fb In:IN:-|run| In:PT:-?T#5S Out:Q: Out:ET:!elapsed]-(lamp)", ld.Sequence(1));
+
+				AP.Ide.DeclareProject();
+				ld.Select("n2/0/0#BlockType");
+				ld.Type(' ');
+				ld.EditInline("MyFb", Keys.Control | Keys.Return);
+				Assert.Equal("-[MyFb ^timer2 *fb In:IN:-|run| In:PV:-? Out:Q:]-(lamp)", ld.Sequence(1));
+
+				ld.Select("n6/0/1#BlockSTCode");
+				ld.Type(' ');
+				ld.EditInline("y := 2;", Keys.Control | Keys.Return);
+				Assert.Equal("-|e|-[['y := 2;' In:EN:- Out:ENO:]]-(f)", ld.Sequence(5));
+			}
+		}
+
+
+		[Fact]
+		public void E4_KeysAndTheMouseMoveTheSelection()
+		{
+			using (var ld = new EditorDriver(FiveNetworks()))
+			{
+				ld.Select("n1/0/0");
+				ld.Press(Keys.Right);
+				Assert.Equal(new[] { "n1/0/1" }, ld.Selected);
+				ld.Press(Keys.Right | Keys.Shift);
+				Assert.Equal(new[] { "n1/0/1", "n1/0/1/0/0" }, ld.Selected.Distinct());
+				ld.Press(Keys.Down);
+				Assert.Equal(new[] { "n1/0/1/1/0" }, ld.Selected);
+				ld.Press(Keys.Home);
+				Assert.Equal(new[] { "n1/0/0" }, ld.Selected);
+				ld.Press(Keys.End);
+				Assert.Equal(new[] { "n1/0#Last" }, ld.Selected);
+				ld.Press(Keys.Control | Keys.End);
+				Assert.Equal(new[] { "n5" }, ld.Selected);
+				ld.Press(Keys.Control | Keys.Home);
+				Assert.Equal(new[] { "n1" }, ld.Selected);
+				ld.Press(Keys.PageDown);
+				Assert.Equal(new[] { "n5" }, ld.Selected);
+				ld.Click("n1/0/1/0/0/0#OperandExpression");
+				Assert.Equal(new[] { "n1/0/1/0/0/0#OperandExpression" }, ld.Selected);
+			}
+		}
+
 	}
 }

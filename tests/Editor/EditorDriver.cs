@@ -99,10 +99,33 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 			Application.DoEvents();
 		}
 
-		private void Raise(string method, EventArgs args)
+		/// <summary>The text control of the open inline editor, or null.</summary>
+		public Control InlineTextControl => Control.Controls.OfType<Panel>().SelectMany(p => p.Controls.Cast<Control>())
+			.Select(c => c is UserControl snippet ? snippet.Controls[0] : c).FirstOrDefault(c => c is TextBox);
+
+		/// <summary>Types into the open inline editor: the text, then a key that ends the edit.</summary>
+		public void EditInline(string text, char endKey)
 		{
-			typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null)
-				.Invoke(Control, new object[] { args });
+			var box = InlineTextControl;
+			box.Text = text;
+			Raise(box, "OnKeyPress", new KeyPressEventArgs(endKey));
+			Application.DoEvents();
+		}
+
+		public void EditInline(string text, Keys endKeys)
+		{
+			var box = InlineTextControl;
+			box.Text = text;
+			Raise(box, "OnKeyDown", new KeyEventArgs(endKeys));
+			Application.DoEvents();
+		}
+
+		private void Raise(string method, EventArgs args) => Raise(Control, method, args);
+
+		private static void Raise(Control control, string method, EventArgs args)
+		{
+			control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null)
+				.Invoke(control, new object[] { args });
 		}
 
 		public void Dispose()

@@ -1617,9 +1617,9 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 var networkId = element.NetworkId;
                 if (networkId != String.Empty)
                 {
-                    // Element path {0} with the Model part in the network of the primary
-                    // selection.
-                    var path = APEnvironment.IdentificationService.CreatePath(networkId, new ushort[1]).WithPart(LadderPathPart.Model);
+                    // Element path {0} with the Last part, the end of the rung, in the network of
+                    // the primary selection.
+                    var path = APEnvironment.IdentificationService.CreatePath(networkId, new ushort[1]).WithPart(LadderPathPart.Last);
                     _control.SetSelectedPaths(new[] { path }, true);
                     return;
                 }
