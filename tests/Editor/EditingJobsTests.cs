@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ELREVIA.LadderEditor;
+using PELTELOR.ELREVIA.LadderEditor.Editing;
 using PELTELOR.ELREVIA.LadderEditor.Editing.Toolbox;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.Tests.Services;
@@ -145,6 +147,43 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 				Assert.Equal(new[] { "n5" }, ld.Selected);
 				ld.Click("n1/0/1/0/0/0#OperandExpression");
 				Assert.Equal(new[] { "n1/0/1/0/0/0#OperandExpression" }, ld.Selected);
+			}
+		}
+
+
+		[Fact]
+		public void E5_DragAndDropMovesAndCopiesElementsAndNetworksOverTheMarkersItShows()
+		{
+			using (var ld = new EditorDriver(FiveNetworks()))
+			{
+				var guid = ld.Editor.ObjectGuid;
+				IDataObject Elements(Guid source, params string[] paths) => CommonDataObjectHelper.CreateDataObject(
+					paths.Select(p => (ILadderElement)ld.Editor.GetImplementationObject(false).IdentificationModel.GetObject(P(p))).ToArray(), "LD_DragDropData", source);
+
+				var start = Elements(guid, "n1/0/0");
+				ld.Select("n1/0/0");
+				Assert.Equal(DragDropEffects.Move, ld.DragOver(start, "n3/0/1#Before"));
+				Assert.True(ld.Editor.ShowPositionMarkers(P("n3/0/1#Before")));
+				Assert.False(ld.Editor.ShowPositionMarkers(P("n1/0#Last")));
+				ld.Leave();
+				Assert.False(ld.Editor.ShowPositionMarkers(P("n3/0/1#Before")));
+
+				ld.Drop(start, "n3/0/1#Before");
+				Assert.Equal("-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+				Assert.Equal("-|>x|-|start|->L2", ld.Sequence(2));
+
+				// Data from another editor is copied.
+				ld.Drop(Elements(Guid.NewGuid(), "n4/0/0"), "n1/0/1#Before");
+				Assert.Equal("-{{-|b|,-|!c|}}-|!done|-(+motor)", ld.Sequence(0));
+				Assert.Equal("-|!done|-<RETURN>", ld.Sequence(3));
+
+				ld.Select("n5");
+				var network = CommonDataObjectHelper.CreateDataObject(new[] { ld.Model.Networks[4] }, "LD_NW_DragDropData_NW", guid);
+				ld.Drop(network, "n2", rightEnd: true);
+				Assert.Equal(new[] { "n1", "n5", "n2", "n3", "n4" }, ld.Model.Networks.Select(n => n.Id));
+				ld.Drop(CommonDataObjectHelper.CreateDataObject(new[] { ld.Model.Networks[4] }, "LD_NW_DragDropData_NW", Guid.NewGuid()), "n1", rightEnd: true);
+				Assert.Equal(6, ld.Model.Networks.Length);
+				Assert.Equal("-|!done|-<RETURN>", ld.Sequence(0));
 			}
 		}
 

@@ -72,6 +72,21 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 			return effect;
 		}
 
+		/// <summary>Drags data over the element at a path without dropping it; the drag stays on until Leave.</summary>
+		public DragDropEffects DragOver(IDataObject data, string path)
+		{
+			var point = ScreenPointOf(path);
+			var args = new DragEventArgs(data, 0, point.X, point.Y, DragDropEffects.All, DragDropEffects.None);
+			Raise("OnDragEnter", args);
+			Raise("OnDragOver", args);
+			return args.Effect;
+		}
+
+		public void Leave()
+		{
+			Raise("OnDragLeave", EventArgs.Empty);
+		}
+
 		/// <summary>A key pressed on the control, as Windows hands it over: first as a command key, then as a key down.</summary>
 		public void Press(Keys keys)
 		{

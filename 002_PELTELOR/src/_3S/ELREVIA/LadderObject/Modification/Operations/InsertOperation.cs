@@ -214,8 +214,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
         private static bool MaybeAdaptDropPathForEditOperationKind_Variant_B_HandleBlockLikesAndNetworks(EditorState editorstate, ILadderPath oldPath, bool isInsertNetwork, ref ILadderPath result)
         {
             // when dealing with blocks: normalize drop path to parallel start or last element of parallel start input or output connection (even if adjusting drop location)
-            // when dealing with networks: fallthrough to mapping network
-            if (oldPath.Part == LadderPathPart.None || oldPath.Part == LadderPathPart.Network || oldPath.Part == LadderPathPart.LeftGap)
+            // when dealing with networks: fallthrough to mapping network; networks dropped on a
+            // network (no element path) keep that target
+            if ((oldPath.Part == LadderPathPart.None && !(isInsertNetwork && oldPath.ElementPath.Length == 0)) || oldPath.Part == LadderPathPart.Network || oldPath.Part == LadderPathPart.LeftGap)
             {
                 var model = editorstate.IdentificationModel;
                 // The part is stripped to get the object under the drop, which decides how the
