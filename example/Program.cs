@@ -3,9 +3,11 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderEditor;
+using PELTELOR.ELREVIA.LadderEditor.Editing;
 using PELTELOR.ELREVIA.LadderObject;
 
 namespace PELTELOR.ELREVIA.Example
@@ -59,10 +61,18 @@ namespace PELTELOR.ELREVIA.Example
 			AddCommand(editMenu, "&Copy", Constants.GUID_EDITCOPY, Keys.Control | Keys.C);
 			AddCommand(editMenu, "&Paste", Constants.GUID_EDITPASTE, Keys.Control | Keys.V);
 			AddCommand(editMenu, "&Delete", Constants.GUID_EDITDELETE, Keys.Delete);
+			// The editor's element commands, as the IDE lists them; they act on the editor in front.
+			var commandsMenu = new ToolStripMenuItem("&Commands");
+			foreach (var command in new IStandardCommand[] { new SwitchEdgeDetectionCommand(), new SwitchStorageCommand(), new UpdateParametersCommand(), new RemoveUnusedFBCallParametersCommand() })
+			{
+				var item = new ToolStripMenuItem(command.Name, null, (sender, e) => command.ExecuteBatch(command.CreateBatchArguments()));
+				commandsMenu.DropDownItems.Add(item);
+				commandsMenu.DropDownOpening += (sender, e) => item.Enabled = command.Enabled;
+			}
 			var online = new ToolStripMenuItem("&Online") { CheckOnClick = true };
 			online.CheckedChanged += (sender, e) =>
 				_editor.OnlineState = online.Checked ? new OnlineState { OnlineApplication = Guid.NewGuid() } : new OnlineState();
-			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu, online });
+			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu, commandsMenu, online });
 
 			Controls.Add(editor);
 			Controls.Add(toolbox);

@@ -18,18 +18,22 @@ namespace PELTELOR.ElreVia.Core
 	{
 		IMessageService MessageService { get; }
 
+		MessageStorage MessageStorage { get; }
+
 		IFrame Frame { get; }
 
 		IProgressCallback StartLengthyOperation();
 	}
 
-	/// <summary>The engine: one message service and one frame. A lengthy operation shows no progress.</summary>
+	/// <summary>The engine: one message service, one message storage and one frame. A lengthy operation shows no progress.</summary>
 	public sealed class Engine : IEngine
 	{
 		/// <summary>The engine of the running IDE.</summary>
 		public static Engine Instance { get; } = new Engine();
 
 		public MessageService MessageService { get; } = new MessageService();
+
+		public MessageStorage MessageStorage { get; } = new MessageStorage();
 
 		public Frame Frame { get; } = new Frame();
 

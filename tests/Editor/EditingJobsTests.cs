@@ -5,6 +5,7 @@ using PELTELOR.ELREVIA.LadderEditor;
 using PELTELOR.ELREVIA.LadderEditor.Editing;
 using PELTELOR.ELREVIA.LadderEditor.Editing.Toolbox;
 using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ELREVIA.Tests.Services;
 using Xunit;
 using static PELTELOR.ELREVIA.Tests.Editor.EditorDriver;
@@ -184,6 +185,81 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 				ld.Drop(CommonDataObjectHelper.CreateDataObject(new[] { ld.Model.Networks[4] }, "LD_NW_DragDropData_NW", Guid.NewGuid()), "n1", rightEnd: true);
 				Assert.Equal(6, ld.Model.Networks.Length);
 				Assert.Equal("-|!done|-<RETURN>", ld.Sequence(0));
+			}
+		}
+
+
+		[Fact]
+		public void E6_TheElementCommandsSwitchEdgesAndStorageAndUpdateOrTrimBlockPins()
+		{
+			var model = FiveNetworks();
+			var fb = new Network("n6", null, null, null, false, new Sequence(Contact("go"),
+				new Block("MyFb", Op("fb1"), CallType.FunctionBlock, new[] { In("IN"), In("OLD", new InVariable(Op("5"))) }, new[] { Out("Q") }, false, false), Coil("done")));
+			using (var ld = new EditorDriver(new LadderDataModel(model.Networks.Concat(new[] { fb }).ToArray())))
+			{
+				AP.Ide.DeclareProject();
+				string Run(IStandardCommand command, int network)
+				{
+					Assert.True(command.Enabled);
+					command.ExecuteBatch(command.CreateBatchArguments());
+					return ld.Sequence(network);
+				}
+				var edge = new SwitchEdgeDetectionCommand();
+				Assert.Equal(new[] { "ladder", "modify", "switchedgedetection" }, edge.BatchCommand);
+				ld.Select("n1/0/0");
+				Assert.StartsWith("-|>start|-", Run(edge, 0));
+				ld.Select("n1/0/0");
+				Assert.StartsWith("-|<start|-", Run(edge, 0));
+				ld.Select("n1/0/0");
+				Assert.StartsWith("-|start|-", Run(edge, 0));
+
+				var storage = new SwitchStorageCommand();
+				ld.Select("n1/0/2");
+				Assert.EndsWith("-(-motor)", Run(storage, 0));
+				ld.Select("n1/0/2");
+				Assert.EndsWith("-(motor)", Run(storage, 0));
+				ld.Select("n1/0/2");
+				Assert.EndsWith("-(+motor)", Run(storage, 0));
+
+				ld.Select("n6/0/1#BlockBitmap");
+				Assert.Equal("-|go|-[MyFb ^fb1 *fb In:IN:- In:PV:-? Out:Q:]-(done)", Run(new UpdateParametersCommand(), 5));
+				ld.Select("n6/0/1#BlockBitmap");
+				Assert.Equal("-|go|-[MyFb ^fb1 *fb In:IN:- Out:Q:]-(done)", Run(new RemoveUnusedFBCallParametersCommand(), 5));
+			}
+		}
+
+
+		[Fact]
+		public void E7_FindAndReplaceRunThroughTheEditorAndMessagesShowOnTheirItems()
+		{
+			using (var ld = new EditorDriver(FiveNetworks()))
+			{
+				var identification = ld.Editor.GetImplementationObject(false).IdentificationModel;
+				long Position(string path, short offset = 0) => identification.Convert(P(path), offset);
+				var start = Position("n1/0/0/0#OperandExpression");
+				var lamp = Position("n2/0/1/0#OperandExpression");
+				Assert.True(ld.Editor.ComparePositions(start, lamp) < 0);
+				Assert.True(ld.Editor.ComparePositions(lamp, start) > 0);
+				Assert.Equal(0, ld.Editor.ComparePositions(start, start));
+
+				ld.Editor.Select(Position("n1/0/0/0#OperandExpression", 1), 3);
+				Assert.Equal(new[] { "n1/0/0/0#OperandExpression" }, ld.Selected);
+				ld.Editor.GetSelection(out var position, out var length);
+				Assert.Equal(start, position);
+				Assert.Equal(5, length);
+
+				Assert.True(ld.Editor.UndoableReplace(Position("n1/0/0/0#OperandExpression", 1), 3, "XYZ"));
+				Assert.Equal("-|sXYZt|-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITUNDO);
+				Assert.Equal("-|start|-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
+
+				var operand = identification.GetPositionId(identification.GetObject(P("n1/0/1/0/0/0")));
+				PELTELOR.ElreVia.Core.Engine.Instance.MessageStorage.Add(ld.Editor.ProjectHandle, ld.Editor.ObjectGuid,
+					new PELTELOR.ElreVia.Core.Messages.CompilerMessage("Identifier 'b' not defined", operand, true, "C", 77));
+				ld.Hover("n1/0/1/0/0/0#OperandExpression");
+				Assert.Equal("Identifier 'b' not defined", ld.Tooltip.Trim());
+				ld.Hover("n1/0/0");
+				Assert.Equal(string.Empty, ld.Tooltip.Trim());
 			}
 		}
 

@@ -104,6 +104,17 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 			Application.DoEvents();
 		}
 
+		/// <summary>Moves the mouse over the element at a path.</summary>
+		public void Hover(string path)
+		{
+			var point = Control.PointToClient(ScreenPointOf(path));
+			Raise("OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 0));
+			Application.DoEvents();
+		}
+
+		/// <summary>The text of the editor's tooltip.</summary>
+		public string Tooltip => (string)typeof(LadderEditor.LadderEditor).GetField("_lasttoolTipText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Editor);
+
 		public void Click(string path, Keys modifiers = Keys.None, int clicks = 1)
 		{
 			var point = Control.PointToClient(ScreenPointOf(path));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ELREVIA.LadderObject.Identification;
 
 namespace PELTELOR.ELREVIA.LadderEditor.Controls {
@@ -26,13 +27,12 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
     }
 
     /// <summary>
-    /// Holds the messages that the editor indicates on its items. The IDE's compiler delivers them; the
-    /// messages of a model go stale when the model changes, so a change drops them until the next
-    /// language model update delivers new ones.
+    /// Gives the messages that the IDE holds for the editor's object as indications on its items. The
+    /// messages of a model go stale when the model changes; the IDE's compiler renews them once the
+    /// language model has been updated.
     /// </summary>
     public sealed class MessageIndicationController {
         private readonly LadderEditor _editor;
-        private readonly List<MessageIndication> _indications = new List<MessageIndication>();
 
         internal MessageIndicationController(LadderEditor editor) {
             _editor = editor;
@@ -45,17 +45,22 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
         }
 
         internal void Uninitialize() {
-            _indications.Clear();
+            UpdateLanguageModelRequired = false;
         }
 
         internal void SetUpdateLanguageModelRequired() {
-            _indications.Clear();
             UpdateLanguageModelRequired = true;
             _editor.Invalidate(true);
         }
 
         internal IEnumerable<MessageIndication> GetMessageIndications(Func<MessageIndication, bool> predicate) {
-            return _indications.Where(predicate).ToArray();
+            return APEnvironment.Engine.MessageStorage.GetMessages(_editor.ProjectHandle, _editor.ObjectGuid)
+                .Select(message => {
+                    PositionHelper.SplitPosition(message.Position, out long itemId, out short _);
+                    return new MessageIndication(itemId, message, message.Text, message.IsError);
+                })
+                .Where(predicate)
+                .ToArray();
         }
 
         /// <summary>

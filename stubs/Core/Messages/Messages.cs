@@ -1,11 +1,19 @@
-// Stand-in for the IDE framework: the compiler's messages and the message service that reports to the user. The
-// service records what it is given in a list.
+// Stand-in for the IDE framework: the compiler's messages, the storage that holds them for each object, and the
+// message service that reports to the user. The service records what it is given in a list.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PELTELOR.ElreVia.Core.Messages
 {
+	/// <summary>A message of the compiler about a position of an object.</summary>
 	public interface IMessage
 	{
+		string Text { get; }
+
+		long Position { get; }
+
+		bool IsError { get; }
 	}
 
 	public interface IMessage4 : IMessage
@@ -13,6 +21,49 @@ namespace PELTELOR.ElreVia.Core.Messages
 		string Prefix { get; }
 
 		int Number { get; }
+	}
+
+	public sealed class CompilerMessage : IMessage4
+	{
+		public CompilerMessage(string text, long position, bool isError, string prefix, int number)
+		{
+			Text = text;
+			Position = position;
+			IsError = isError;
+			Prefix = prefix;
+			Number = number;
+		}
+
+		public string Text { get; }
+
+		public long Position { get; }
+
+		public bool IsError { get; }
+
+		public string Prefix { get; }
+
+		public int Number { get; }
+	}
+
+	/// <summary>The messages the compiler left for each object, as they were added.</summary>
+	public sealed class MessageStorage
+	{
+		private readonly List<Tuple<int, Guid, IMessage>> _messages = new List<Tuple<int, Guid, IMessage>>();
+
+		public void Add(int nProjectHandle, Guid objectGuid, IMessage message)
+		{
+			_messages.Add(Tuple.Create(nProjectHandle, objectGuid, message));
+		}
+
+		public void Clear()
+		{
+			_messages.Clear();
+		}
+
+		public IMessage[] GetMessages(int nProjectHandle, Guid objectGuid)
+		{
+			return _messages.Where(m => m.Item1 == nProjectHandle && m.Item2 == objectGuid).Select(m => m.Item3).ToArray();
+		}
 	}
 
 	public interface IMessageService
