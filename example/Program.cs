@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderEditor;
 using PELTELOR.ELREVIA.LadderEditor.Editing;
 using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.LadderObject.Modification;
 
 namespace PELTELOR.ELREVIA.Example
 {
@@ -69,6 +70,9 @@ namespace PELTELOR.ELREVIA.Example
 				commandsMenu.DropDownItems.Add(item);
 				commandsMenu.DropDownOpening += (sender, e) => item.Enabled = command.Enabled;
 			}
+			// The branch commands take the end of the branch to move, then (Ctrl+click) where it goes.
+			commandsMenu.DropDownItems.Add("&Open branch", null, (sender, e) => _editor.ModifyItemByBranchCommand(ModificationCommand.OpenBranch, false));
+			commandsMenu.DropDownItems.Add("&Close branch", null, (sender, e) => _editor.ModifyItemByBranchCommand(ModificationCommand.CloseBranch, false));
 			var online = new ToolStripMenuItem("&Online") { CheckOnClick = true };
 			online.CheckedChanged += (sender, e) =>
 				_editor.OnlineState = online.Checked ? new OnlineState { OnlineApplication = Guid.NewGuid() } : new OnlineState();

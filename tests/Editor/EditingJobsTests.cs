@@ -6,6 +6,7 @@ using PELTELOR.ELREVIA.LadderEditor.Editing;
 using PELTELOR.ELREVIA.LadderEditor.Editing.Toolbox;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ELREVIA.LadderObject.Modification;
 using PELTELOR.ELREVIA.Tests.Services;
 using Xunit;
 using static PELTELOR.ELREVIA.Tests.Editor.EditorDriver;
@@ -220,6 +221,16 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 				Assert.EndsWith("-(motor)", Run(storage, 0));
 				ld.Select("n1/0/2");
 				Assert.EndsWith("-(+motor)", Run(storage, 0));
+
+				// The branch commands take the end of the branch to move and where it goes.
+				ld.Select("n1/0/1/1#Last");
+				ld.AddToSelection("n1/0/1/0#Last");
+				Assert.True(ld.Editor.ModifyItemByBranchCommand(ModificationCommand.OpenBranch, false));
+				Assert.Equal("-|start|-{-|b|-(+motor),-|!c|}", ld.Sequence(0));
+				ld.Select("n1/0/1/1#Last");
+				ld.AddToSelection("n1/0/1/0/1#Before");
+				Assert.True(ld.Editor.ModifyItemByBranchCommand(ModificationCommand.CloseBranch, false));
+				Assert.Equal("-|start|-{{-|b|,-|!c|}}-(+motor)", ld.Sequence(0));
 
 				ld.Select("n6/0/1#BlockBitmap");
 				Assert.Equal("-|go|-[MyFb ^fb1 *fb In:IN:- In:PV:-? Out:Q:]-(done)", Run(new UpdateParametersCommand(), 5));

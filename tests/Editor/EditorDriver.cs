@@ -46,6 +46,12 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 			Control.SetSelectedPaths(paths.Select(P));
 		}
 
+		/// <summary>Adds to the selection, as a Ctrl+click does.</summary>
+		public void AddToSelection(string path)
+		{
+			Control.SetSelectedPaths(new[] { P(path) }, false, true);
+		}
+
 		public string[] Selected => Control.SelectedElements().Select(e => e.Path.ToString()).ToArray();
 
 		/// <summary>The centre of the element at a path (or the middle of its right end), in screen coordinates.</summary>

@@ -106,9 +106,9 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			Assert.Equal("-[TON ^timer1 *fb EN In:EN:-|run| In:IN:-???? In:PT:-?T#5S Out:Q: Out:ET:!elapsed]-(lamp)", Command(ModificationCommand.SetEn, "n2/0/0", 1));
 			Assert.True(Service.ExecuteCommand(ModificationCommand.SetOutCommented, State(model, new[] { "n1" }))().DataModel.Networks[0].OutCommented);
 
-			var opened = Service.ExecuteCommand(ModificationCommand.OpenBranch, State(model, new[] { "n1/0/1/1#BlockOutput" }, "n1/0/1/0#BlockOutput"))().DataModel;
+			var opened = Service.ExecuteCommand(ModificationCommand.OpenBranch, State(model, new[] { "n1/0/1/1#Last" }, "n1/0/1/0#Last"))().DataModel;
 			Assert.Equal("-|start|-{-|b|-(+motor),-|!c|}", opened.Networks[0].Sequence.ToString());
-			Assert.Equal("-|start|-{{-|b|,-|!c|}}-(+motor)", Run(Service.ExecuteCommand(ModificationCommand.CloseBranch, State(opened, new[] { "n1/0/1/1#BlockOutput" }, "n1/0/1/0/1#BlockInput"))));
+			Assert.Equal("-|start|-{{-|b|,-|!c|}}-(+motor)", Run(Service.ExecuteCommand(ModificationCommand.CloseBranch, State(opened, new[] { "n1/0/1/1#Last" }, "n1/0/1/0/1#Before"))));
 
 			// MyFb is declared with IN, PV and Q: updating puts PV in place of OLD, removing the unused pins drops PV again.
 			var fb = new LadderDataModel(new[] { new Network("n5", "FB", null, null, false, new Sequence(

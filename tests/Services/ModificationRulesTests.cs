@@ -33,8 +33,8 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			Assert.Null(Service.ExecuteCommand(ModificationCommand.UnsetNegation, Four(new[] { "n1/0/0" })));
 			Assert.Null(Service.ExecuteCommand(ModificationCommand.SetEno, Four(new[] { "n2/0/0" })));
 			Assert.Null(Service.ExecuteCommand(ModificationCommand.UnsetOutCommented, Four(new[] { "n1" })));
-			Assert.Null(Service.ExecuteCommand(ModificationCommand.OpenBranch, Four(new[] { "n1/0/1/1#BlockOutput" })));
-			Assert.Null(Service.ExecuteCommand(ModificationCommand.OpenBranch, Four(new[] { "n1/0/0#BlockOutput" }, "n1/0/1/0#BlockOutput")));
+			Assert.Null(Service.ExecuteCommand(ModificationCommand.OpenBranch, Four(new[] { "n1/0/1/1#Last" })));
+			Assert.Null(Service.ExecuteCommand(ModificationCommand.OpenBranch, Four(new[] { "n1/0/0#Last" }, "n1/0/1/0#Last")));
 			Assert.Null(Service.ExecuteCommand(ModificationCommand.UpdateParameters, Four(new[] { "n1/0/0" })));
 		}
 

@@ -230,13 +230,13 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                     return true;
                 }
 
-                // Only input or output targets and output sources are meaningful connection points
-                // here.
-                if (_targetPart != LadderPathPart.BlockInput && _targetPart != LadderPathPart.BlockOutput)
+                // Only input targets (the slot before an element) or output targets (the end of a
+                // sequence) and output sources are meaningful connection points here.
+                if (_targetPart != LadderPathPart.Before && _targetPart != LadderPathPart.Last)
                 {
                     return true;
                 }
-                if (_sourcePart != LadderPathPart.BlockOutput)
+                if (_sourcePart != LadderPathPart.Last)
                 {
                     return true;
                 }
@@ -402,7 +402,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             {
                 if (path.ElementPath.Any())
                 {
-                    if (part == LadderPathPart.BlockInput)
+                    if (part == LadderPathPart.Before)
                     {
                         // Input parts refer to the slot before the element, hence one less than
                         // the element step.

@@ -34,7 +34,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 return null;
             }
 
-            if (_targetPart != LadderPathPart.BlockOutput)
+            if (_targetPart != LadderPathPart.Last)
             {
                 return null;
             }
@@ -127,7 +127,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 return false;
             }
 
-            if (_targetPart != LadderPathPart.BlockOutput || _sourcePart != LadderPathPart.BlockOutput)
+            if (_targetPart != LadderPathPart.Last || _sourcePart != LadderPathPart.Last)
             {
                 return false;
             }
