@@ -1,5 +1,5 @@
 using System;
-using System.Drawing.Printing;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -54,7 +54,7 @@ namespace PELTELOR.ELREVIA.Example
 			var menu = new MenuStrip();
 			var fileMenu = new ToolStripMenuItem("&File");
 			fileMenu.DropDownItems.Add("Save as &JSON...", null, (sender, e) => SaveAsJson());
-			fileMenu.DropDownItems.Add("&Print...", null, (sender, e) => Print());
+			fileMenu.DropDownItems.Add("&Print to PNG pages...", null, (sender, e) => Print());
 			var editMenu = new ToolStripMenuItem("&Edit");
 			AddCommand(editMenu, "&Undo", Constants.GUID_EDITUNDO, Keys.Control | Keys.Z);
 			AddCommand(editMenu, "&Redo", Constants.GUID_EDITREDO, Keys.Control | Keys.Y);
@@ -101,16 +101,31 @@ namespace PELTELOR.ELREVIA.Example
 			}
 		}
 
+		/// <summary>
+		/// The IDE's print loop: it asks the editor's print painter for page after page, here onto A4 pages at
+		/// 100 dpi with a margin of half an inch, and saves each page as a PNG file.
+		/// </summary>
 		private void Print()
 		{
-			var painter = ((IPrintableEx)_editor).CreatePrintPainter(0, 0);
-			var page = 0;
-			using (var document = new PrintDocument())
-			using (var preview = new PrintPreviewDialog { Document = document, Width = 800, Height = 600 })
+			using (var dialog = new SaveFileDialog { Filter = "PNG pages (*.png)|*.png", FileName = "page.png" })
 			{
-				document.BeginPrint += (sender, e) => page = 0;
-				document.PrintPage += (sender, e) => e.HasMorePages = painter.PaintPage(e.Graphics, e.MarginBounds, page++);
-				preview.ShowDialog(this);
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+					return;
+				var painter = ((IPrintableEx)_editor).CreatePrintPainter(0, 0);
+				var bounds = new Rectangle(50, 50, 727, 1069);
+				var more = true;
+				for (var page = 0; more; page++)
+				{
+					using (var bitmap = new Bitmap(827, 1169))
+					{
+						using (var g = Graphics.FromImage(bitmap))
+						{
+							g.Clear(Color.White);
+							more = painter.PaintPage(g, bounds, page);
+						}
+						bitmap.Save(Path.Combine(Path.GetDirectoryName(dialog.FileName), Path.GetFileNameWithoutExtension(dialog.FileName) + "-" + (page + 1) + ".png"));
+					}
+				}
 			}
 		}
 

@@ -61,9 +61,12 @@ namespace PELTELOR.ELREVIA.LadderEditor.Printing
             return new Font(font.FontFamily, font.Size * TEXT_SCALE * ScaleFactor);
         }
 
+        /// <summary>
+        /// The part of the layout on the page: the window before it is shrunk by ScaleFactor.
+        /// </summary>
         internal override RectangleF GetWindowRect()
         {
-            return _visitor.Window;
+            return new RectangleF(_visitor.Window.Location, new SizeF(_visitor.Window.Width / ScaleFactor, _visitor.Window.Height / ScaleFactor));
         }
 
         internal override void PaintConditionalSelectionOverlay(RectangleF rect, bool selectable)
