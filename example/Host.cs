@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderObject;
+using PELTELOR.ELREVIA.LadderObject.FindReplace;
 using PELTELOR.ELREVIA.LadderObjectAP;
 using PELTELOR.ELREVIA.LadderObjectAP.LanguageModel;
 
@@ -48,6 +52,28 @@ namespace PELTELOR.ELREVIA.Example
 			Engine.Instance.Frame.RegisterView(editor);
 			Engine.Instance.Frame.ActiveView = Engine.Instance.Frame.EditorViewInFront = editor;
 			return editor;
+		}
+
+		/// <summary>
+		/// Logs in to an application: the IDE's compiler knows the variables the LD object uses (the operands of
+		/// contacts and coils as BOOL, the others as INT), and the editor goes online with it.
+		/// </summary>
+		public static Guid GoOnline(LadderEditor.LadderEditor editor)
+		{
+			var application = Guid.NewGuid();
+			var implementation = editor.GetImplementationObject(false);
+			var identification = implementation.IdentificationModel;
+			var operands = new FindReplaceService().CollectSearchableTextBlocks(implementation.DataModel, identification)
+				.Select(block => identification.GetObject(block.PositionIds[0]) as Operand)
+				.Where(operand => operand != null && Regex.IsMatch(operand.Expression, "^[A-Za-z_][A-Za-z0-9_.]*$"));
+			foreach (var operand in operands)
+			{
+				var owner = identification.GetObject(identification.GetPath(operand).GetParent());
+				var type = owner is Contact || owner is Coil ? new CompiledType(TypeClass.Bool, "BOOL") : new CompiledType(TypeClass.Int, "INT");
+				LanguageModelManager.Instance.DeclareVarReference("Application." + editor.GetObjectToRead().Name, new VarRef(application, new WatchExpression(operand.Expression, type)));
+			}
+			editor.OnlineState = new OnlineState { OnlineApplication = application, InstancePath = "Application." + editor.GetObjectToRead().Name };
+			return application;
 		}
 	}
 }

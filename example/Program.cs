@@ -3,7 +3,10 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Bookmarks;
+using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderEditor;
@@ -73,9 +76,22 @@ namespace PELTELOR.ELREVIA.Example
 			// The branch commands take the end of the branch to move, then (Ctrl+click) where it goes.
 			commandsMenu.DropDownItems.Add("&Open branch", null, (sender, e) => _editor.ModifyItemByBranchCommand(ModificationCommand.OpenBranch, false));
 			commandsMenu.DropDownItems.Add("&Close branch", null, (sender, e) => _editor.ModifyItemByBranchCommand(ModificationCommand.CloseBranch, false));
-			var online = new ToolStripMenuItem("&Online") { CheckOnClick = true };
-			online.CheckedChanged += (sender, e) =>
-				_editor.OnlineState = online.Checked ? new OnlineState { OnlineApplication = Guid.NewGuid() } : new OnlineState();
+			// Online: log in and out, write or force the prepared values, and set breakpoints and bookmarks at the
+			// network of the selection.
+			var online = new ToolStripMenuItem("&Online");
+			var login = new ToolStripMenuItem("&Logged in") { CheckOnClick = true };
+			login.CheckedChanged += (sender, e) =>
+			{
+				if (login.Checked)
+					Host.GoOnline(_editor);
+				else
+					_editor.OnlineState = new OnlineState();
+			};
+			online.DropDownItems.Add(login);
+			online.DropDownItems.Add(new ToolStripMenuItem("&Write values", null, (sender, e) => OnlineManager.Instance.WritePreparedValues(false)) { ShortcutKeys = Keys.Control | Keys.F7 });
+			online.DropDownItems.Add(new ToolStripMenuItem("&Force values", null, (sender, e) => OnlineManager.Instance.WritePreparedValues(true)) { ShortcutKeys = Keys.F7 });
+			online.DropDownItems.Add(new ToolStripMenuItem("Toggle &breakpoint", null, (sender, e) => ToggleAtSelection(true)) { ShortcutKeys = Keys.F9 });
+			online.DropDownItems.Add("Toggle book&mark", null, (sender, e) => ToggleAtSelection(false));
 			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu, commandsMenu, online });
 
 			Controls.Add(editor);
@@ -90,6 +106,28 @@ namespace PELTELOR.ELREVIA.Example
 			var item = new ToolStripMenuItem(text, null, (sender, e) => _editor.ExecuteStandardCommand(command)) { ShortcutKeys = keys };
 			menu.DropDownItems.Add(item);
 			menu.DropDownOpening += (sender, e) => item.Enabled = _editor.CanExecuteStandardCommand(command);
+		}
+
+		private void ToggleAtSelection(bool breakpoint)
+		{
+			_editor.GetSelection(out long position, out int _);
+			if (position < 0)
+				return;
+			position = _editor.ModifyPositionForBookmark(position);
+			if (!breakpoint)
+			{
+				if (BookmarkManager.Instance.GetBookmark(_editor.ProjectHandle, _editor.ObjectGuid, position) != null)
+					BookmarkManager.Instance.ClearBookmark(_editor.ProjectHandle, _editor.ObjectGuid, position);
+				else
+					BookmarkManager.Instance.SetBookmark(_editor.ProjectHandle, _editor.ObjectGuid, position);
+				return;
+			}
+			var application = _editor.OnlineState.OnlineApplication;
+			var set = BPManager.Instance.GetBreakpoints(application, _editor.ProjectHandle, _editor.ObjectGuid).FirstOrDefault(bp => bp.Position == position);
+			if (set != null)
+				BPManager.Instance.ClearBreakpoint(set);
+			else if (application != Guid.Empty)
+				BPManager.Instance.SetBreakpoint(application, _editor.ProjectHandle, _editor.ObjectGuid, position);
 		}
 
 		private void SaveAsJson()

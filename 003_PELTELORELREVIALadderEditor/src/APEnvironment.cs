@@ -59,15 +59,15 @@ namespace PELTELOR.ELREVIA.LadderEditor
         /// <summary>Starts as the engine's message service, so both report into the same place.</summary>
         public static IMessageService MessageService { get; set; } = Engine.MessageService;
 
-        public static IBPManager7 BPMgr { get; set; } = new BPManager();
+        public static IBPManager7 BPMgr { get; set; } = BPManager.Instance;
 
-        public static IBookmarkManager BookmarkMgr { get; set; } = new BookmarkManager();
+        public static IBookmarkManager BookmarkMgr { get; set; } = BookmarkManager.Instance;
 
         public static IOptionStorage OptionStorage { get; set; } = new OptionStorage();
 
         public static IObjectManager ObjectMgr { get; set; } = new ObjectManager();
 
-        public static IOnlineManager OnlineMgr { get; set; } = new OnlineManager();
+        public static IOnlineManager OnlineMgr { get; set; } = OnlineManager.Instance;
 
         public static LanguageModelManager LanguageModelMgr => LanguageModelManager.Instance;
 

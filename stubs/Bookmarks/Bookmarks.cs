@@ -40,6 +40,9 @@ namespace PELTELOR.ElreVia.Bookmarks
 	/// <summary>The bookmark manager: the bookmarks a caller set.</summary>
 	public sealed class BookmarkManager : IBookmarkManager
 	{
+		/// <summary>The one of the running IDE.</summary>
+		public static BookmarkManager Instance { get; } = new BookmarkManager();
+
 		public sealed class Bookmark : IBookmark
 		{
 			internal Bookmark(int projectHandle, Guid objectGuid, long position)

@@ -50,6 +50,9 @@ namespace PELTELOR.ElreVia.Breakpoints
 	/// <summary>The breakpoint manager: the breakpoints a caller set, in the order they were set.</summary>
 	public sealed class BPManager : IBPManager7
 	{
+		/// <summary>The one of the running IDE.</summary>
+		public static BPManager Instance { get; } = new BPManager();
+
 		public sealed class Breakpoint : IBP
 		{
 			internal Breakpoint(Guid applicationGuid, int projectHandle, Guid objectGuid, long position)

@@ -54,6 +54,15 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 
 		public string[] Selected => Control.SelectedElements().Select(e => e.Path.ToString()).ToArray();
 
+		/// <summary>The rectangle of the element at a path, in the control.</summary>
+		public RectangleF Bounds(string path)
+		{
+			var found = LadderEditor.APEnvironment.LayoutService.Find(Control.CurrentLayout, new[] { P(path) }, false, out var positions).ToArray();
+			var element = found.FirstOrDefault(e => e.Path.Equals(P(path))) ?? found.First();
+			var position = positions[element];
+			return new RectangleF(position.X + Control.AutoScrollPosition.X, position.Y + Control.AutoScrollPosition.Y, element.Width, element.Height);
+		}
+
 		/// <summary>The centre of the element at a path (or the middle of its right end), in screen coordinates.</summary>
 		public Point ScreenPointOf(string path, bool rightEnd = false)
 		{

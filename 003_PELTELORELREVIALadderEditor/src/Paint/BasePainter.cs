@@ -243,7 +243,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
         /// </summary>
         internal virtual void PaintContact(RectangleF rect, ILayoutElementBase element)
         {
-            GetOfflineBooleanPenColors(element, out var pen, out var brush);
+            GetBooleanPenColors(element, out var pen, out var brush);
             var drawn = PaintGlyph(GlyphPath.CreateContact, rect, pen, brush, false, PaintLayer.Foreground);
             float y = rect.Y + rect.Height / 2;
             PaintConnection(rect.X, drawn.X, y);
@@ -257,7 +257,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
         /// </summary>
         internal virtual void PaintCoil(RectangleF rect, ILayoutElementBase element)
         {
-            GetOfflineBooleanPenColors(element, out var pen, out var brush);
+            GetBooleanPenColors(element, out var pen, out var brush);
             var drawn = PaintGlyph(GlyphPath.CreateCoil, rect, pen, brush, false, PaintLayer.Foreground);
             PaintConnection(rect.X, drawn.X, rect.Y + rect.Height / 2);
             PaintContactLikeModifiers(drawn, false, brush, element);
@@ -624,6 +624,15 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
         {
             var pen = _visitor.GdiObjectCache.GetPen("standarditemforeground", 1f);
             Layers.SchedulePaint(PaintLayer.Foreground, false, (g) => g.DrawPath(pen, path));
+        }
+
+        /// <summary>
+        /// Gives the pen and fill brush of a boolean symbol (contact or coil): offline both in the
+        /// item foreground colour; an online painter may colour them by the symbol's value.
+        /// </summary>
+        protected virtual void GetBooleanPenColors(ILayoutElementBase element, out Pen pen, out Brush brush)
+        {
+            GetOfflineBooleanPenColors(element, out pen, out brush);
         }
 
         /// <summary>

@@ -34,6 +34,10 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
             { "__modificationadded", Color.FromArgb(70, 0, 176, 80) },
             { "__modificationdeleted", Color.FromArgb(70, 255, 0, 0) },
             { "__modificationchanged", Color.FromArgb(70, 0, 112, 255) },
+            { "__monitoringtrue", Color.FromArgb(0, 102, 204) },
+            { "__monitoringfalse", Color.FromArgb(64, 64, 64) },
+            { "__breakpoint", Color.FromArgb(200, 0, 0) },
+            { "__breakpointhit", Color.FromArgb(255, 200, 0) },
         };
 
         private readonly Dictionary<Tuple<string, float>, Pen> _pens = new Dictionary<Tuple<string, float>, Pen>();

@@ -11,7 +11,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
 {
     /// <summary>
     /// Walks a layout after the MonitoringPrepareVisitor and creates the monitoring items: a watch
-    /// box for each operand (shared with its contact or coil), one for each EN/ENO pin, and
+    /// box for each operand's monitoring text (shared with its contact or coil), one for each EN/ENO pin, and
     /// activates each watch line at the rectangle of the element it starts from.
     /// </summary>
     internal sealed class MonitoringItemsVisitor : ILayoutElementVisitor, IDisposable
@@ -67,10 +67,10 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
             var path = element.Path;
             if (path != null)
             {
-                if (path.Part == LadderPathPart.OperandExpression)
+                if (path.Part == LadderPathPart.MonitoringText)
                 {
-                    // The operand of a contact or coil shares its box with the glyph, which shows
-                    // the value as its colour.
+                    // The value of an operand shows in its monitoring text; the operand of a contact
+                    // or coil shares its box with the glyph, which shows the value as its colour.
                     var owner = path.WithoutPart().GetParent();
                     monitoring.CreateOperandWatchBox(path, owner != null && _contactsAndCoilPaths.Contains(owner) ? owner : null);
                 }

@@ -1,6 +1,9 @@
 // Stand-in for the IDE framework: the online manager and the watches it makes over variable references. No device
-// is behind them: a watch holds the state, value and forcing a caller writes into it, and raises Changed on each.
+// is behind them: a variable holds the value and forcing a caller writes, the watches of it read that and raise
+// Changed on each change.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Core.Online
@@ -63,16 +66,62 @@ namespace PELTELOR.ElreVia.Core.Online
 		IOnlineVarRef CreateWatch(IVarRef varRef);
 	}
 
-	/// <summary>The online manager: each watch it made, in order, for a caller to write values into.</summary>
+	/// <summary>
+	/// The online manager: each watch it made, in order. No device is behind it: a variable takes the value a
+	/// caller sets (or the prepared value the IDE writes), and every watch of that variable reads it.
+	/// </summary>
 	public sealed class OnlineManager : IOnlineManager
 	{
+		/// <summary>The one of the running IDE.</summary>
+		public static OnlineManager Instance { get; } = new OnlineManager();
+
+		private readonly Dictionary<Tuple<Guid, string>, Tuple<object, bool>> _variables = new Dictionary<Tuple<Guid, string>, Tuple<object, bool>>();
+
 		public List<OnlineVarRef> Watches { get; } = new List<OnlineVarRef>();
 
 		public IOnlineVarRef CreateWatch(IVarRef varRef)
 		{
 			var watch = new OnlineVarRef(varRef);
+			if (_variables.TryGetValue(Key(varRef), out var variable))
+				Show(watch, variable);
 			Watches.Add(watch);
 			return watch;
+		}
+
+		/// <summary>The variable of an expression in an application takes a value, forced or not.</summary>
+		public void SetValue(Guid applicationGuid, string expression, object value, bool forced = false)
+		{
+			var key = Tuple.Create(applicationGuid, expression.Trim().ToUpperInvariant());
+			_variables[key] = Tuple.Create(value, forced);
+			foreach (var watch in Watches.Where(w => Key(w.VarRef).Equals(key)).ToArray())
+				Show(watch, _variables[key]);
+		}
+
+		/// <summary>
+		/// The IDE's write (or force) command: each prepared value goes to its variable and is no longer prepared;
+		/// Unforce and UnforceAndRestore end the forcing.
+		/// </summary>
+		public void WritePreparedValues(bool force)
+		{
+			foreach (var watch in Watches.Where(w => w.PreparedValue != null && !w.IsReleased).ToArray())
+			{
+				var prepared = watch.PreparedValue;
+				watch.PreparedValue = null;
+				var key = Key(watch.VarRef);
+				_variables.TryGetValue(key, out var current);
+				bool unforce = prepared == PreparedValues.Unforce || prepared == PreparedValues.UnforceAndRestore;
+				SetValue(key.Item1, key.Item2, unforce ? current?.Item1 : prepared, !unforce && (force || (current?.Item2 ?? false)));
+			}
+		}
+
+		private static Tuple<Guid, string> Key(IVarRef varRef)
+			=> Tuple.Create(varRef?.ApplicationGuid ?? Guid.Empty, (varRef?.WatchExpression?.ToString() ?? string.Empty).Trim().ToUpperInvariant());
+
+		private static void Show(OnlineVarRef watch, Tuple<object, bool> variable)
+		{
+			watch.Value = variable.Item1;
+			watch.Forced = variable.Item2;
+			watch.State = VarRefState.Ok;
 		}
 	}
 
