@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using PELTELOR.ELREVIA.Example;
 using PELTELOR.ELREVIA.LadderEditor.Controls;
 using PELTELOR.ELREVIA.LadderEditor.Paint;
 using PELTELOR.ELREVIA.LadderObject.Layout;
@@ -16,17 +15,10 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 	public class EditorJobsTests
 	{
 		/// <summary>The editor of the host in a shown form, its control, and a bitmap of what the control paints.</summary>
-		internal static Bitmap Paint(LadderObject.LadderDataModel model, out LadderControl control, out Form form, int height = 700)
+		internal static Bitmap Paint(LadderObject.LadderDataModel model, out LadderControl control, out EditorDriver form, int height = 700)
 		{
-			Host.LoadApLayer();
-			var editor = Host.OpenEditor(model, "PLC_PRG");
-			form = new Form { Width = 900, Height = height };
-			editor.Dock = DockStyle.Fill;
-			form.Controls.Add(editor);
-			form.Show();
-			editor.OnVisibilityChanged(true);
-			Application.DoEvents();
-			control = editor.Controls.OfType<LadderControl>().Single();
+			form = new EditorDriver(model, height);
+			control = form.Control;
 			return Snapshot(control);
 		}
 
