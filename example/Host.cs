@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.FindReplace;
+using PELTELOR.ELREVIA.LadderObject.LanguageModel;
 using PELTELOR.ELREVIA.LadderObjectAP;
 using PELTELOR.ELREVIA.LadderObjectAP.LanguageModel;
 
@@ -29,6 +30,21 @@ namespace PELTELOR.ELREVIA.Example
 			registry.RegisterExternalService(new SymbolInformationService());
 			registry.RegisterExternalService(new BreakpointInformationService());
 			registry.RegisterExternalService(new LanguageModelBuilderFactory());
+			// The IDE's standard library: the IEC standard function blocks, each with its inputs => its outputs.
+			foreach (var fb in new[]
+			{
+				"TON IN:BOOL PT:TIME => Q:BOOL ET:TIME", "TOF IN:BOOL PT:TIME => Q:BOOL ET:TIME", "TP IN:BOOL PT:TIME => Q:BOOL ET:TIME",
+				"CTU CU:BOOL RESET:BOOL PV:INT => Q:BOOL CV:INT", "CTD CD:BOOL LOAD:BOOL PV:INT => Q:BOOL CV:INT",
+				"CTUD CU:BOOL CD:BOOL RESET:BOOL LOAD:BOOL PV:INT => QU:BOOL QD:BOOL CV:INT",
+				"R_TRIG CLK:BOOL => Q:BOOL", "F_TRIG CLK:BOOL => Q:BOOL", "SR SET1:BOOL RESET:BOOL => Q1:BOOL", "RS SET:BOOL RESET1:BOOL => Q1:BOOL",
+			})
+			{
+				var sides = fb.Split(new[] { " => " }, StringSplitOptions.None);
+				IVariable[] Pins(string pins, VarFlag flag) => pins.Split(' ').Where(pin => pin.Contains(':'))
+					.Select(pin => new Variable(pin.Split(':')[0], pin.Split(':')[1], flag | VarFlag.VarLocal)).ToArray();
+				LanguageModelManager.Instance.Declare(ProjectHandle, new Signature(sides[0].Split(' ')[0], SignatureKind.FunctionBlock,
+					Pins(sides[0], VarFlag.VarInput).Concat(Pins(sides[1], VarFlag.VarOutput)).ToArray()));
+			}
 		}
 
 		/// <summary>The model of a JSON file as the JSON service saves it, or an empty model without a file.</summary>
@@ -74,6 +90,26 @@ namespace PELTELOR.ELREVIA.Example
 			}
 			editor.OnlineState = new OnlineState { OnlineApplication = application, InstancePath = "Application." + editor.GetObjectToRead().Name };
 			return application;
+		}
+
+		/// <summary>
+		/// The IDE's build of the LD object: its language model, made through the registered builder, is compiled, and the
+		/// errors it reports become the object's compiler messages in the message storage.
+		/// </summary>
+		public static void Build(LadderEditor.LadderEditor editor)
+		{
+			var implementation = editor.GetImplementationObject(false);
+			var parameters = new LanguageModelServiceParams
+			{
+				Builder = LadderServices.LanguageModelBuilderFactory.CreateLanguageModelBuilder(),
+				OwnerObjectName = editor.GetObjectToRead().Name,
+				Locus = new Locus(ProjectHandle, editor.ObjectGuid),
+			};
+			var model = new LanguageModelService().GetImplementationLanguageModel(implementation.DataModel, implementation.IdentificationModel, parameters);
+			Engine.Instance.MessageStorage.Clear();
+			foreach (var message in LanguageModelBuilder.Compile(model))
+				Engine.Instance.MessageStorage.Add(ProjectHandle, editor.ObjectGuid, message);
+			editor.Invalidate(true);
 		}
 	}
 }

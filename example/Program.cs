@@ -65,6 +65,8 @@ namespace PELTELOR.ELREVIA.Example
 			AddCommand(editMenu, "&Copy", Constants.GUID_EDITCOPY, Keys.Control | Keys.C);
 			AddCommand(editMenu, "&Paste", Constants.GUID_EDITPASTE, Keys.Control | Keys.V);
 			AddCommand(editMenu, "&Delete", Constants.GUID_EDITDELETE, Keys.Delete);
+			editMenu.DropDownItems.Add(new ToolStripMenuItem("&Find and replace...", null, (sender, e) => new FindReplaceDialog(_editor)
+				{ StartPosition = FormStartPosition.Manual, Location = new Point(Right - 360, Top + 90) }.Show(this)) { ShortcutKeys = Keys.Control | Keys.H });
 			// The editor's element commands, as the IDE lists them; they act on the editor in front.
 			var commandsMenu = new ToolStripMenuItem("&Commands");
 			foreach (var command in new IStandardCommand[] { new SwitchEdgeDetectionCommand(), new SwitchStorageCommand(), new UpdateParametersCommand(), new RemoveUnusedFBCallParametersCommand() })
@@ -92,7 +94,10 @@ namespace PELTELOR.ELREVIA.Example
 			online.DropDownItems.Add(new ToolStripMenuItem("&Force values", null, (sender, e) => OnlineManager.Instance.WritePreparedValues(true)) { ShortcutKeys = Keys.F7 });
 			online.DropDownItems.Add(new ToolStripMenuItem("Toggle &breakpoint", null, (sender, e) => ToggleAtSelection(true)) { ShortcutKeys = Keys.F9 });
 			online.DropDownItems.Add("Toggle book&mark", null, (sender, e) => ToggleAtSelection(false));
-			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu, commandsMenu, online });
+			// The IDE's compiler: its errors in the LD object become messages on their items.
+			var build = new ToolStripMenuItem("&Build");
+			build.DropDownItems.Add(new ToolStripMenuItem("&Build", null, (sender, e) => Host.Build(_editor)) { ShortcutKeys = Keys.F11 });
+			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu, commandsMenu, build, online });
 
 			Controls.Add(editor);
 			Controls.Add(toolbox);
@@ -103,9 +108,15 @@ namespace PELTELOR.ELREVIA.Example
 
 		private void AddCommand(ToolStripMenuItem menu, string text, Guid command, Keys keys)
 		{
-			var item = new ToolStripMenuItem(text, null, (sender, e) => _editor.ExecuteStandardCommand(command)) { ShortcutKeys = keys };
+			// The menu shows whether the editor takes the command; the shortcut always reaches the editor, which decides.
+			var item = new ToolStripMenuItem(text, null, (sender, e) =>
+			{
+				if (_editor.CanExecuteStandardCommand(command))
+					_editor.ExecuteStandardCommand(command);
+			}) { ShortcutKeys = keys };
 			menu.DropDownItems.Add(item);
 			menu.DropDownOpening += (sender, e) => item.Enabled = _editor.CanExecuteStandardCommand(command);
+			menu.DropDownClosed += (sender, e) => item.Enabled = true;
 		}
 
 		private void ToggleAtSelection(bool breakpoint)

@@ -274,5 +274,24 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 			}
 		}
 
+
+		[Fact]
+		public void E7_TheBuildShowsTheCompilersErrorsOnTheirItemsAndNoneOnACorrectNetwork()
+		{
+			var broken = new Network("n6", "Broken", null, null, false, new Sequence(Coil("q"), Contact("a")));
+			using (var ld = new EditorDriver(new LadderDataModel(LibraryJobsTests.FourNetworks().Networks.Concat(new[] { broken }).ToArray())))
+			{
+				Example.Host.Build(ld.Editor);
+				ld.Hover("n6/0/1/0#OperandExpression");
+				Assert.StartsWith("Contact ", ld.Tooltip.Trim());
+				ld.Hover("n1/0/0/0#OperandExpression");
+				Assert.Equal(string.Empty, ld.Tooltip.Trim());
+
+				ld.Select("n6");
+				ld.Editor.ExecuteStandardCommand(Constants.GUID_EDITDELETE);
+				Example.Host.Build(ld.Editor);
+				Assert.Empty(PELTELOR.ElreVia.Core.Engine.Instance.MessageStorage.GetMessages(ld.Editor.ProjectHandle, ld.Editor.ObjectGuid));
+			}
+		}
 	}
 }

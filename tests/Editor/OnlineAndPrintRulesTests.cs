@@ -54,6 +54,22 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		}
 
 		[Fact]
+		public void AtLoginTheVariablesHoldTheirInitialValuesSoABooleanCanBePreparedAndWritten()
+		{
+			using (var ld = new EditorDriver(EditingJobsTests.FiveNetworks()))
+			{
+				Example.Host.GoOnline(ld.Editor);
+				Application.DoEvents();
+				OnlineVarRef Watch(string expression) => OnlineManager.Instance.Watches.Last(w => w.Expression.ToString() == expression);
+				Assert.Equal(false, Watch("start").Value);
+				Assert.Equal(0, Watch("sum").Value);
+				ld.Click("n1/0/0/0#MonitoringText", clicks: 2);
+				OnlineManager.Instance.WritePreparedValues(false);
+				Assert.Equal(true, Watch("start").Value);
+			}
+		}
+
+		[Fact]
 		public void ANetworkTallerThanAPageGoesOnOverThePagesAndAnEmptyObjectPrintsOnePage()
 		{
 			var tall = new Network("t", "Tall", null, null, false, new Sequence(new ParallelClosed(

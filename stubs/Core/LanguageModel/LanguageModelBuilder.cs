@@ -1,8 +1,10 @@
-// Stand-in for the IDE framework: the compiler's language model builder; it makes plain expression and statement objects that render as ST text.
+// Stand-in for the IDE framework: the compiler's language model builder; it makes plain expression and statement objects that render as ST text,
+// and reports the errors that the error pragmas of a language model give.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using PELTELOR.ElreVia.Core.Messages;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
@@ -76,6 +78,32 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 		public IExpression ParseExpression(string text, bool quickParse)
 			=> new TextExpression(null, Trim(text));
+
+		#endregion
+
+		#region Compiling (the compiler reports the errors that the error pragmas of a language model give)
+
+		/// <summary>
+		/// The errors that the compiler reports for a language model: one for each {error '...'} pragma in it, in sequences
+		/// and IF blocks, with the pragma's text (its $' read as ') at the pragma's position.
+		/// </summary>
+		public static IEnumerable<IMessage> Compile(IStatement statement)
+		{
+			switch (statement)
+			{
+				case ISequenceStatement sequence:
+					return sequence.Statements.SelectMany(Compile);
+				case IfStatement ifStatement:
+					return ifStatement.Blocks.SelectMany(Compile);
+				case PragmaIfStatement pragmaIf:
+					return pragmaIf.Blocks.SelectMany(Compile);
+				case PragmaStatement pragma when pragma.Text.StartsWith("error '", StringComparison.Ordinal) && pragma.Text.EndsWith("'", StringComparison.Ordinal):
+					string text = pragma.Text.Substring(7, pragma.Text.Length - 8).Replace("$'", "'");
+					return new[] { new CompilerMessage(text, pragma.Position?.Position ?? -1, true, "LD", 0) };
+				default:
+					return Enumerable.Empty<IMessage>();
+			}
+		}
 
 		#endregion
 
@@ -409,6 +437,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			public IfStatement(IExprementPosition position, IExpression condition, ISequenceStatement2 thenBlock, ISequenceStatement2 elseBlock)
 				: base(position) { _condition = condition; _then = thenBlock; _else = elseBlock; }
 
+			public ISequenceStatement2[] Blocks => new[] { _then, _else };
+
 			public override string ToString() =>
 				$"IF {_condition} THEN\n{Block(_then)}" + (_else == null ? string.Empty : $"ELSE\n{Block(_else)}") + "END_IF;";
 		}
@@ -421,6 +451,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 			public PragmaIfStatement(IExprementPosition position, IExpression condition, ISequenceStatement2 thenBlock, ISequenceStatement2 elseBlock)
 				: base(position) { _condition = condition; _then = thenBlock; _else = elseBlock; }
+
+			public ISequenceStatement2[] Blocks => new[] { _then, _else };
 
 			public override string ToString() =>
 				$"{{IF {_condition}}}\n{Block(_then)}" + (_else == null ? string.Empty : $"{{ELSE}}\n{Block(_else)}") + "{END_IF}";
@@ -460,9 +492,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
 		private sealed class PragmaStatement : Pragma
 		{
-			private readonly string _text;
-			public PragmaStatement(IExprementPosition position, string text) : base(position) { _text = text; }
-			protected override string Body => _text;
+			public PragmaStatement(IExprementPosition position, string text) : base(position) { Text = text; }
+			public string Text { get; }
+			protected override string Body => Text;
 		}
 
 		private sealed class PragmaAttributeStatement : Pragma

@@ -1,6 +1,6 @@
 // Stand-in for the IDE framework: the online manager and the watches it makes over variable references. No device
-// is behind them: a variable holds the value and forcing a caller writes, the watches of it read that and raise
-// Changed on each change.
+// is behind them: a variable holds its initial value (FALSE, 0) until a caller writes a value or forces it, the
+// watches of it read that and raise Changed on each change.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,8 +67,8 @@ namespace PELTELOR.ElreVia.Core.Online
 	}
 
 	/// <summary>
-	/// The online manager: each watch it made, in order. No device is behind it: a variable takes the value a
-	/// caller sets (or the prepared value the IDE writes), and every watch of that variable reads it.
+	/// The online manager: each watch it made, in order. No device is behind it: a variable holds its initial value
+	/// until it takes the value a caller sets (or the prepared value the IDE writes), and every watch of that variable reads it.
 	/// </summary>
 	public sealed class OnlineManager : IOnlineManager
 	{
@@ -82,7 +82,13 @@ namespace PELTELOR.ElreVia.Core.Online
 		public IOnlineVarRef CreateWatch(IVarRef varRef)
 		{
 			var watch = new OnlineVarRef(varRef);
-			if (_variables.TryGetValue(Key(varRef), out var variable))
+			// A logged in PLC holds each of its variables, at first at its type's initial value.
+			if (!_variables.TryGetValue(Key(varRef), out var variable) && varRef?.WatchExpression?.Type != null)
+			{
+				var type = varRef.WatchExpression.Type.Class;
+				_variables[Key(varRef)] = variable = Tuple.Create(type == TypeClass.Bool || type == TypeClass.Bit ? (object)false : 0, false);
+			}
+			if (variable != null)
 				Show(watch, variable);
 			Watches.Add(watch);
 			return watch;
