@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -106,17 +107,27 @@ namespace PELTELOR.ELREVIA.Example
 			Shown += (sender, e) => _editor.OnVisibilityChanged(true);
 		}
 
+		private readonly Dictionary<Keys, Guid> _editKeys = new Dictionary<Keys, Guid>();
+
+		/// <summary>
+		/// The keys of the Edit menu always reach the editor, which decides whether it takes the command; while a text box
+		/// has the focus (the editor's inline editor), they are the text box's own.
+		/// </summary>
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			if (!_editKeys.TryGetValue(keyData, out var command) || FromHandle(msg.HWnd) is TextBoxBase)
+				return base.ProcessCmdKey(ref msg, keyData);
+			if (_editor.CanExecuteStandardCommand(command))
+				_editor.ExecuteStandardCommand(command);
+			return true;
+		}
+
 		private void AddCommand(ToolStripMenuItem menu, string text, Guid command, Keys keys)
 		{
-			// The menu shows whether the editor takes the command; the shortcut always reaches the editor, which decides.
-			var item = new ToolStripMenuItem(text, null, (sender, e) =>
-			{
-				if (_editor.CanExecuteStandardCommand(command))
-					_editor.ExecuteStandardCommand(command);
-			}) { ShortcutKeys = keys };
+			_editKeys.Add(keys, command);
+			var item = new ToolStripMenuItem(text, null, (sender, e) => _editor.ExecuteStandardCommand(command)) { ShortcutKeyDisplayString = new KeysConverter().ConvertToString(keys) };
 			menu.DropDownItems.Add(item);
 			menu.DropDownOpening += (sender, e) => item.Enabled = _editor.CanExecuteStandardCommand(command);
-			menu.DropDownClosed += (sender, e) => item.Enabled = true;
 		}
 
 		private void ToggleAtSelection(bool breakpoint)
