@@ -55,14 +55,29 @@ namespace PELTELOR.ELREVIA.Example
 				: LadderServices.Serialization.Deserialize<LadderDataModel>(File.ReadAllText(jsonFile));
 		}
 
-		/// <summary>Creates the LD object of a POU and an offline LD editor on it, in front in the IDE's frame.</summary>
-		public static LadderEditor.LadderEditor OpenEditor(LadderDataModel model, string pouName)
+		/// <summary>The IDE's object manager, in which the host registers the POU it opens.</summary>
+		public static readonly ObjectManager Objects = new ObjectManager();
+
+		/// <summary>The IDE's legacy LD objects and their conversion.</summary>
+		public static readonly LegacyConversionService Legacy = new LegacyConversionService();
+
+		/// <summary>
+		/// Creates the LD object of a POU and an offline LD editor on it, in front in the IDE's frame. With a legacy content,
+		/// the POU is a legacy LD object that holds that content.
+		/// </summary>
+		public static LadderEditor.LadderEditor OpenEditor(LadderDataModel model, string pouName, LadderDataModel legacyContent = null)
 		{
+			LadderEditor.APEnvironment.ObjectMgr = Objects;
+			LadderEditor.APEnvironment.LegacyConversionService = Legacy;
 			var implementation = new LadderImplementationObject(model);
 			var pou = new POUObject(pouName, implementation);
 			implementation.OwnerObject = pou;
+			var objectGuid = Guid.NewGuid();
+			Objects.Register(ProjectHandle, objectGuid, pouName);
+			if (legacyContent != null)
+				Legacy.Hold(ProjectHandle, objectGuid, implementation, legacyContent);
 			var editor = new LadderEditor.LadderEditor();
-			editor.Initialize(new ObjectEditor(ProjectHandle, Guid.NewGuid(), pou), new LadderImplementationObjectProvider());
+			editor.Initialize(new ObjectEditor(ProjectHandle, objectGuid, pou), new LadderImplementationObjectProvider());
 			editor.OnlineState = new OnlineState();
 			// The IDE's frame shows the view in front, where the IDE's commands find it.
 			Engine.Instance.Frame.RegisterView(editor);

@@ -12,6 +12,7 @@ using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ELREVIA.LadderEditor;
 using PELTELOR.ELREVIA.LadderEditor.Editing;
+using PELTELOR.ELREVIA.LadderEditor.LegacyConversion;
 using PELTELOR.ELREVIA.LadderObject;
 using PELTELOR.ELREVIA.LadderObject.Modification;
 
@@ -28,8 +29,11 @@ namespace PELTELOR.ELREVIA.Example
 		{
 			Application.EnableVisualStyles();
 			Host.LoadApLayer();
-			var file = args.FirstOrDefault();
-			var editor = Host.OpenEditor(Host.LoadModel(file), file == null ? "PLC_PRG" : Path.GetFileNameWithoutExtension(file));
+			// --legacy FILE opens the POU of FILE as a legacy LD object: its LD object is empty, and it holds the file's model.
+			var legacy = args.Length == 2 && args[0] == "--legacy";
+			var file = args.LastOrDefault();
+			var name = file == null ? "PLC_PRG" : Path.GetFileNameWithoutExtension(file);
+			var editor = legacy ? Host.OpenEditor(Host.LoadModel(null), name, Host.LoadModel(file)) : Host.OpenEditor(Host.LoadModel(file), name);
 			Application.Run(new HostForm(editor));
 		}
 	}
@@ -76,6 +80,16 @@ namespace PELTELOR.ELREVIA.Example
 				commandsMenu.DropDownItems.Add(item);
 				commandsMenu.DropDownOpening += (sender, e) => item.Enabled = command.Enabled;
 			}
+			// The legacy conversion converts the legacy LD object in front and shows what the command reported.
+			var legacyConversion = new LegacyConversionCommand();
+			var convert = new ToolStripMenuItem(legacyConversion.Name, null, (sender, e) =>
+			{
+				legacyConversion.ExecuteBatch(legacyConversion.CreateBatchArguments());
+				var reported = PELTELOR.ElreVia.Core.Engine.Instance.MessageService.Messages.Last();
+				MessageBox.Show(this, reported.Text, legacyConversion.Name, MessageBoxButtons.OK, reported.IsError ? MessageBoxIcon.Error : MessageBoxIcon.Information);
+			});
+			commandsMenu.DropDownItems.Add(convert);
+			commandsMenu.DropDownOpening += (sender, e) => convert.Enabled = legacyConversion.IsVisible(false);
 			// The branch commands take the end of the branch to move, then (Ctrl+click) where it goes.
 			commandsMenu.DropDownItems.Add("&Open branch", null, (sender, e) => _editor.ModifyItemByBranchCommand(ModificationCommand.OpenBranch, false));
 			commandsMenu.DropDownItems.Add("&Close branch", null, (sender, e) => _editor.ModifyItemByBranchCommand(ModificationCommand.CloseBranch, false));

@@ -25,7 +25,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
     /// The services the editor uses: the LD services of the library, and the IDE's services. The IDE's services
     /// are settable, so a host can put in its own; each starts as one instance of the IDE framework's stand-in.
     /// </summary>
-    internal static class APEnvironment
+    public static class APEnvironment
     {
         public static IUndoManager CreateUndoMgr()
         {

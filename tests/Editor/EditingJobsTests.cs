@@ -293,5 +293,30 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 				Assert.Empty(PELTELOR.ElreVia.Core.Engine.Instance.MessageStorage.GetMessages(ld.Editor.ProjectHandle, ld.Editor.ObjectGuid));
 			}
 		}
+
+		[Fact]
+		public void E6_TheLegacyConversionCommandConvertsTheLegacyObjectInFrontAndReportsTheCountOrTheError()
+		{
+			var legacy = new LadderDataModel(new[]
+			{
+				new Network("a", "", "", null, false, new Sequence(Contact("x"), new ParallelClosed(new Sequence(Contact("y"))), Coil("q"))),
+				new Network("b", "", "", null, false, new Sequence(Contact("run"), Coil("lamp"))),
+			});
+			using (var ld = new EditorDriver(new LadderDataModel(new Network[0]), legacyContent: legacy))
+			{
+				var command = new LadderEditor.LegacyConversion.LegacyConversionCommand();
+				var messages = PELTELOR.ElreVia.Core.Engine.Instance.MessageService.Messages;
+				Assert.True(command.IsVisible(false));
+				command.ExecuteBatch(command.CreateBatchArguments());
+				Assert.Equal("1 object(s) converted.", messages.Last().Text);
+				Assert.Equal(new[] { "-|x|-|y|-(q)", "-|run|-(lamp)" }, ld.Control.CurrentDM.Networks.Select(n => n.Sequence.ToString()));
+				Assert.False(command.IsVisible(false));
+
+				command.ExecuteBatch(new[] { $"{ld.Editor.ProjectHandle}@{ld.Editor.ObjectGuid}" });
+				Assert.True(messages.Last().IsError);
+				Assert.Contains("PLC_PRG", messages.Last().Text);
+				Assert.Contains("no legacy LD object", messages.Last().Text);
+			}
+		}
 	}
 }

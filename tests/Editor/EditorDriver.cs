@@ -18,10 +18,10 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 	{
 		private readonly Form _form;
 
-		public EditorDriver(LadderDataModel model, int height = 700)
+		public EditorDriver(LadderDataModel model, int height = 700, LadderDataModel legacyContent = null)
 		{
 			Host.LoadApLayer();
-			Editor = Host.OpenEditor(model, "PLC_PRG");
+			Editor = Host.OpenEditor(model, "PLC_PRG", legacyContent);
 			_form = new Form { Width = 900, Height = height };
 			Editor.Dock = DockStyle.Fill;
 			_form.Controls.Add(Editor);

@@ -132,7 +132,8 @@ namespace PELTELOR.ElreVia.Core.Views
 
 	/// <summary>
 	/// The frame: the views a caller registered, of which the open ones are handed out. A closed view stays
-	/// registered, so OpenEditorView opens it again for its object. It shows no context menu.
+	/// registered, so OpenEditorView opens it again for its object; a view is told when it is shown or hidden.
+	/// It shows no context menu.
 	/// </summary>
 	public sealed class Frame : IFrame
 	{
@@ -170,12 +171,14 @@ namespace PELTELOR.ElreVia.Core.Views
 			if (!_open.Contains(view))
 				_open.Add(view);
 			ActiveView = EditorViewInFront = view;
+			(view as INotifyOnVisibilityChanged)?.OnVisibilityChanged(true);
 			return view;
 		}
 
 		public void CloseView(IView view)
 		{
 			_open.Remove(view);
+			(view as INotifyOnVisibilityChanged)?.OnVisibilityChanged(false);
 			if (ActiveView == view)
 				ActiveView = null;
 			if (EditorViewInFront == view)
