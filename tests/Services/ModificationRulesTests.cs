@@ -7,7 +7,7 @@ using static PELTELOR.ELREVIA.Tests.Services.ModificationJobsTests;
 
 namespace PELTELOR.ELREVIA.Tests.Services
 {
-	/// <summary>The refusals that modification rests on: each dry run that fails gives no promise.</summary>
+	/// <summary>The rules that modification rests on: each dry run that fails gives no promise, and a new block type keeps the old pins.</summary>
 	public class ModificationRulesTests
 	{
 		private static EditorState Four(string[] selection, string drop = null) => State(LibraryJobsTests.FourNetworks(), selection, drop);
@@ -48,6 +48,16 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			var withEn = Service.ExecuteCommand(ModificationCommand.SetEn, Four(new[] { "n2/0/0" }))().DataModel;
 			Assert.Null(Service.RemoveBlockPin(State(withEn, new[] { "n2/0/0/1" })));
 			Assert.Null(Service.AddBlockPin("X", null, State(withEn, new[] { "n2/0/0/1" })));
+		}
+
+		[Fact]
+		public void ANewBlockTypeKeepsTheOutputVariableOfABlockWithEno()
+		{
+			var add = new Block("ADD", null, CallType.None, new[] { In("EN", Contact("go")), In("", new InVariable(Op("count"))), In("", new InVariable(Op("7"))) },
+				new[] { Out("ENO"), Out("", "total") }, true, true);
+			var model = new LadderDataModel(new[] { new Network("n1", "", "", null, false, new Sequence(add, Coil("done"))) });
+			Assert.Equal("-[MUL ENENO In:EN:-|go| In::-?count In::-?7 Out:ENO: Out::!total]-(done)",
+				Run(Service.ChangeText("MUL", State(model, new[] { "n1/0/0#BlockType" }))));
 		}
 	}
 }

@@ -466,9 +466,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
             for (int i = 0; i < prototypeBlock.Outputs.Length; i++)
             {
-                // Unnamed outputs are matched by position only. The old outputs are read as they
-                // stand, so an old ENO at some index is matched by index like any other output.
-                var existingOutput = existingBlock.Outputs.ElementAtOrDefault(i);
+                // Unnamed outputs are matched by position only, among the old outputs without the
+                // old ENO (the first output of a block with ENO).
+                var existingOutput = existingBlock.Outputs.Skip(existingBlock.Eno ? 1 : 0).ElementAtOrDefault(i);
 
                 var modifier = existingOutput?.Pin?.Modifier ?? Modifier.None;
                 var pin = new Pin(String.Empty, modifier);
