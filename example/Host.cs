@@ -108,7 +108,7 @@ namespace PELTELOR.ELREVIA.Example
 		}
 
 		/// <summary>
-		/// The IDE's build of the LD object: its language model, made through the registered builder, is compiled, and the
+		/// The IDE's build of the LD object: its language model (the library makes it through the registered builder) is compiled, and the
 		/// errors it reports become the object's compiler messages in the message storage.
 		/// </summary>
 		public static void Build(LadderEditor.LadderEditor editor)
@@ -116,7 +116,6 @@ namespace PELTELOR.ELREVIA.Example
 			var implementation = editor.GetImplementationObject(false);
 			var parameters = new LanguageModelServiceParams
 			{
-				Builder = LadderServices.LanguageModelBuilderFactory.CreateLanguageModelBuilder(),
 				OwnerObjectName = editor.GetObjectToRead().Name,
 				Locus = new Locus(ProjectHandle, editor.ObjectGuid),
 			};
