@@ -194,7 +194,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification
                 return Part != LadderPathPart.None && ancestor.Part == LadderPathPart.None && ElementPath.SequenceEqual(ancestor.ElementPath);
             }
 
-            return ElementPath.Take(ancestor.ElementPath.Length).SequenceEqual(ancestor.ElementPath);
+            return ancestor.Part == LadderPathPart.None && ElementPath.Take(ancestor.ElementPath.Length).SequenceEqual(ancestor.ElementPath);
         }
 
         /// <summary>
