@@ -1574,9 +1574,9 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
                 {
                     SetPosition(bi.Outputs[0]);
                 }
-                // HandleNegation on a null exprEnEno still reaches the modifier check; the null
-                // result lets exprOperator return.
-                exprEnEno = HandleNegation(exprEnEno, modifier);
+                // Negation is applied only to a non-null exprEnEno; a null exprEnEno lets
+                // exprOperator return.
+                exprEnEno = exprEnEno != null ? HandleNegation(exprEnEno, modifier) : null;
                 ReportMainOutputModifier(bi.Id, modifier);
             }
 
