@@ -102,9 +102,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             if (outSocket.Length == 0 && !isClosedOutputSocket)
             {
-                // The placeholder output socket is placed against the input operands, not the
-                // output ones.
-                outSocket = CreateDummySocket(lbeOuter, stretchShelfRoot, varIn, 1);
+                // The placeholder output socket is placed against the output operands.
+                outSocket = CreateDummySocket(lbeOuter, stretchShelfRoot, varOut, 1);
                 // This only keeps the flag as set for the input side; at this point
                 // isClosedOutputSocket is always false.
                 WasBuildWithDummySocket = WasBuildWithDummySocket && !isClosedOutputSocket;
