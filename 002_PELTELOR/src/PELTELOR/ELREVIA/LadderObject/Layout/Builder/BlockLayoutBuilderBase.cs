@@ -208,14 +208,14 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
                     // The breakpoint marker sits between the name and a trailing filler. The
                     // layout is mirrored for the right side, so the stretch indices are mirrored
-                    // too: {0,2} on the left and {1,0} on the right.
+                    // too: {0,2} on the left and {2,0} on the right.
                     if (left)
                     {
                         varTexts[i] = new AxisShelfElement(new LayoutElementBase[] { varText, breakpoint, afterBreakpoint }, new[] { 0, 2 });
                     }
                     else
                     {
-                        varTexts[i] = new AxisShelfElement(new LayoutElementBase[] { afterBreakpoint, breakpoint, varText }, new[] { 1, 0 });
+                        varTexts[i] = new AxisShelfElement(new LayoutElementBase[] { afterBreakpoint, breakpoint, varText }, new[] { 2, 0 });
                     }
                 }
                 else
