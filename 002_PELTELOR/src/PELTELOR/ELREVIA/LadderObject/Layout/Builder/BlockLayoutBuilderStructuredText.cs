@@ -115,7 +115,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             var rightConnectorSockets = CreateSockets(_setup.Outputs.List, stackElement, logicContent, rightConnectorsStack, 0, out var dummyRightConnector);
             if (rightConnectorSockets.Length == 0 && !dummyRightConnector)
             {
-                rightConnectorSockets = CreateDummySocket(stackElement, logicContent, leftConnectorsStack, 0);
+                rightConnectorSockets = CreateDummySocket(stackElement, logicContent, rightConnectorsStack, 0);
                 // Since dummyRightConnector is false inside this branch, this leaves the flag as
                 // it was set by the input side.
                 WasBuildWithDummySocket = WasBuildWithDummySocket && !dummyRightConnector;
@@ -152,9 +152,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             textElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.TextElementHorizontalAlignment, RenderingAttributes.TextElementHorizontalAlignment.Center);
             textElement.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.DebugForceOnline);
 
-            // The up slot has no path and its arrow is always hidden; the down arrow is hidden
+            // The up arrow is always hidden; the down arrow is hidden
             // only in the online layout.
-            return LayoutHelper.BuildInsertionStack(null, textElement, pathDown, true, _setup.IsOnlineLayout);
+            return LayoutHelper.BuildInsertionStack(pathUp, textElement, pathDown, true, _setup.IsOnlineLayout);
         }
 
 
