@@ -73,10 +73,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringText);
                 LayoutElementBase monitoringElem = CreateMonitoringElement(_setup.MonitoringValuePlaceholder, monitoringPath);
-                // When a monitoring value is set, it replaces the empty placeholder in the stack,
-                // so the placeholder element built above is not shown.
-                operandWithPlaceholder = new StackElement(new[] { monitoringElem }, 0, 0, 0, 0, null, _setup.Path);
-                // Registers navigation for every operand part even though only one is shown here,
+                // When a monitoring value is set, it is stacked above the empty placeholder, and
+                // the stack aligns on the placeholder row.
+                operandWithPlaceholder = new StackElement(new[] { monitoringElem, operand }, 1, 1, 0, 0, null, _setup.Path);
+                // Registers navigation for every operand part even though only some are shown here,
                 // so cursor movement stays the same as for a filled operand.
                 RegisterNavigation();
             }
