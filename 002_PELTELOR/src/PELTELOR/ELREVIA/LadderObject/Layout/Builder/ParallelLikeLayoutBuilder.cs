@@ -204,7 +204,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             {
                 // The caller passes a non-null last item only for container branches, so a
                 // non-container first branch would reach this check with a null last item.
-                if (!branch.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.OverrideIsOnTop) && !lastSequenceItem.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.OverrideIsOnTop))
+                if (!branch.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.OverrideIsOnTop) && lastSequenceItem?.RenderingAttributes.ContainsKey(RenderingAttributes.GraphicalElement.OverrideIsOnTop) != true)
                 {
                     return true;
                 }
