@@ -57,8 +57,8 @@ public sealed partial class SequenceLayoutBuilder :
             Hint = "sequence"
         };
 
-        // Navigation is registered on every Build, so building twice with the same path adds the
-        // same key to the dictionary twice.
+        // Navigation is registered on every Build; building again with the same path replaces the
+        // earlier entry for that key.
         RegisterNavigation();
 
         return layoutElementBase;
@@ -70,7 +70,7 @@ public sealed partial class SequenceLayoutBuilder :
         {
             var finalPath = _path.WithPart(LadderPathPart.Last);
             var navTreePath = finalPath;
-            _registeredPathNavs.Add(finalPath, new ModelNavigation.PathNavigationItem(navTreePath, finalPath));
+            _registeredPathNavs[finalPath] = new ModelNavigation.PathNavigationItem(navTreePath, finalPath);
         }
     }
 
