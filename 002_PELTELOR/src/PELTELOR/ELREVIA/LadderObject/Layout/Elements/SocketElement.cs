@@ -104,7 +104,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Elements
 
             // actually set the axes of the socket element to something useful, connected elements might use this later,
             // but it is a useful basis to set them to the first offsets
-            SetAxes(_leftSocketOffsets![0], _rightSocketOffsets![0]);
+            SetAxes(_leftSocketOffsets!.Length > 0 ? _leftSocketOffsets[0] : LeftAxis,
+                _rightSocketOffsets!.Length > 0 ? _rightSocketOffsets[0] : RightAxis);
         }
 
         /// <inheritdoc/>
