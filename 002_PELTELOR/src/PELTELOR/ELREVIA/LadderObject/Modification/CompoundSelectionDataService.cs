@@ -156,7 +156,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification
             var nestedFrontCollector = new List<ILadderElement>();
 
             // With one branch, its last ParallelOpen is taken as the nested parallel and every
-            // other element is kept in reverse order.
+            // other element is kept in its original order.
             if (oldBranches.Length == 1)
             {
                 var oldBranch = oldBranches.QuickFirst();
@@ -168,6 +168,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification
                     else
                         nestedFrontCollector.Add(testElem);
                 }
+
+                nestedFrontCollector.Reverse();
             }
 
             var lastElement = testForSink.QuickLast();
