@@ -312,6 +312,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
             {
                 ModificationResult result = null;
                 List<ILadderPath> affectedTopLevelElements = new List<ILadderPath>();
+                List<Dictionary<ILadderPath, ILadderPath>> previousPathMaps = new List<Dictionary<ILadderPath, ILadderPath>>();
                 foreach (ILadderPath path in editorState.Selection)
                 {
                     // The block is looked up in the identification model from before the command,
@@ -321,6 +322,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                         return null;
 
                     ILadderPath modifiedPath = path;
+                    foreach (Dictionary<ILadderPath, ILadderPath> previousPathMap in previousPathMaps)
+                    {
+                        if (previousPathMap.TryGetValue(modifiedPath.WithoutPart(), out ILadderPath mappedPath))
+                            modifiedPath = mappedPath.WithoutPart().WithPart(path.Part);
+                    }
 
                     ChangeTextVisitor changeTextVisitor = new ChangeTextVisitor(identificationModel, modifiedPath,
                         block.BlockType, LadderServices.Visitor, editorState.Locus, dryRun: false);
@@ -339,16 +345,18 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Operations
                     {
                         newDataModel = LadderServices.Normalization.Normalize(newDataModel, modifiedPath,
                             out int[] affectedNetworkIdx, out oldToNewPathsMap);
+                        if (oldToNewPathsMap != null)
+                            previousPathMaps.Add(oldToNewPathsMap);
                     }
 
                     if (oldToNewPathsMap != null
-                        && oldToNewPathsMap.TryGetValue(path.WithoutPart(), out ILadderPath newPath))
+                        && oldToNewPathsMap.TryGetValue(modifiedPath.WithoutPart(), out ILadderPath newPath))
                     {
                         affectedTopLevelElements.Add(newPath);
                     }
                     else
                     {
-                        affectedTopLevelElements.Add(path.WithoutPart());
+                        affectedTopLevelElements.Add(modifiedPath.WithoutPart());
                     }
 
                     IIdentificationModel newIdentificationModel = LadderServices.Identification
