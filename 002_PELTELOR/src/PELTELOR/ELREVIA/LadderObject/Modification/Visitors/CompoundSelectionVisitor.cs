@@ -529,7 +529,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                             // If the merged element's path has that same length, it is appended
                             // there; a longer path means it sits deeper, so the method recurses
                             // into the nested block.
-                            var expectedNewPath = originalElem.OwnPath.Descend(new ushort[] { (ushort)(updatedBlockInputIndex + 1), 0, 0 });
+                            var expectedNewPath = currentBlockPath.Descend(new ushort[] { (ushort)(updatedBlockInputIndex + 1), 0, 0 });
                             if (expectedNewPath.ElementPath.Length == elemToMergeIntoExisting.OwnPath.ElementPath.Length)
                             {
                                 sequence = new Sequence(input.Sequence.Elements.Concat(new[] { elemToMergeIntoExisting.Element }).ToArray());
