@@ -100,7 +100,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 if (targetStructuredTextBlock != null)
                 {
                     // the objects moved to the only input have no changes
-                    elements.InsertRange(0, targetStructuredTextBlock.Input.Sequence.Elements);
+                    elements.InsertRange(index, targetStructuredTextBlock.Input.Sequence.Elements);
                 }
             }
 
