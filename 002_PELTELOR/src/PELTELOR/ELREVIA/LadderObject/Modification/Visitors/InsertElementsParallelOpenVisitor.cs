@@ -164,11 +164,11 @@ internal sealed class InsertElementsParallelOpenVisitor : ModificationVisitorBas
         // chain.
         if (newBranch.Elements.FirstOrDefault() is Block block &&  block.IsToSequentialize())
         {
-            return this.InsertAtBlock(newBranch, loopBranch, block);
+            return new Sequence(existingElements.Take(index).Concat(this.InsertAtBlock(newBranch, loopBranch, block).Elements).ToArray());
         }
         else if(newBranch.Elements.FirstOrDefault() is StructuredTextBlock structuredTextBlock && structuredTextBlock.Input.Sequence.Elements.Any())
         {
-            return this.InsertAtStructuredTextBlock(newBranch, loopBranch, structuredTextBlock);
+            return new Sequence(existingElements.Take(index).Concat(this.InsertAtStructuredTextBlock(newBranch, loopBranch, structuredTextBlock).Elements).ToArray());
         }
 
         // Branch order sets the drawing order: the first branch is drawn on top, so "above" puts
