@@ -416,10 +416,14 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 // Create new object with new subtree.
                 () =>
                 {
-                    // Single throws if the sequence visit stored none or more than one sequence.
-                    // That would happen if Visit(Sequence) returned a null result, but in that
-                    // case traversal has already stopped before this point.
-                    Sequence newSequence = CurrentContext.GetSequences().Single();
+                    // SingleOrDefault throws if the sequence visit stored more than one sequence.
+                    // If Visit(Sequence) produced a null result, none was stored and this network
+                    // yields null too, which ends the traversal as a failure.
+                    Sequence newSequence = CurrentContext.GetSequences().SingleOrDefault();
+                    if (newSequence == null)
+                    {
+                        return null;
+                    }
                     // Only the sequence is rebuilt. Id, title, comment, label and the
                     // out-commented flag are carried over unchanged.
                     var newNetwork = new Network
