@@ -175,8 +175,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
 		private Input[] GetInputs(Block existingBlock)
 		{
-			// This is the block's own array, and pins are replaced in it in place.
-			Input[] result = existingBlock.Inputs;
+			// This is a copy of the block's array, and pins are replaced in the copy.
+			Input[] result = (Input[])existingBlock.Inputs.Clone();
 			if (_newInputPinNames != null)
 			{
 				// Name index 0 refers to the first pin after EN, so the names never touch the EN
@@ -203,7 +203,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
 		private Output[] GetOutputs(Block existingBlock)
 		{
-			Output[] result = existingBlock.Outputs;
+			Output[] result = (Output[])existingBlock.Outputs.Clone();
 			if (_newOutputPinNames != null)
 			{
 				// Output names start after ENO and follow the same rules as the inputs.
