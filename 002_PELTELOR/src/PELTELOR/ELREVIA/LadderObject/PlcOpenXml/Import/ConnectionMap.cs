@@ -54,7 +54,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
 
         public ulong[] GetPrimaryInputConnections(ulong localId, bool omitLeftPowerRail = true)
         {
-            return this.GetInputConnections(localId, 0, omitLeftPowerRail);
+            return this.GetInputConnections(localId, _inputConnections[localId].PrimaryPinIndex, omitLeftPowerRail);
         }
 
         public ulong[] GetInputConnections(ulong localId, int pinIndex, bool omitLeftPowerRail = true)
