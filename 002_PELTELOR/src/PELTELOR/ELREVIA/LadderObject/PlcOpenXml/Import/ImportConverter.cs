@@ -66,7 +66,10 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
                 if (sequence == null)
                 {
                     var network = this.CreateNetwork(null);
-                    yield return network;
+                    if (network != null)
+                    {
+                        yield return network;
+                    }
 
                     yield break;
                 }
