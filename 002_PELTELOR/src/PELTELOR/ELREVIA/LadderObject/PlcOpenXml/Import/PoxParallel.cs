@@ -149,7 +149,9 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
 		{
 			// A merged branch whose shortened parts are all empty leaves empty branches here,
 			// which are dropped first.
-			Branches.RemoveAll( branch => branch.Items.Count == 0 );
+			PoxSequence protectedBranch = IntermediateAssignment ? Branches.FirstOrDefault() : null;
+			Branches.RemoveAll( branch => branch.Items.Count == 0 &&
+			                              !ReferenceEquals( branch, protectedBranch ) );
 
 			if (Branches.Count != 1)
 			{
