@@ -300,6 +300,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
                             // the new parallel that contains the block.
                             sequenceItems.RemoveAt(n);
                             sequenceItems.InsertRange(n, newSeqItems);
+                            // Steps back so the item that moved into slot n is examined as well.
+                            n--;
                         }
 
                         break;
