@@ -833,6 +833,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
          {
             Area = Area.Temp;
          }
+         else if (Area == Area.Before || Area == Area.First)
+         {
+            Area = Area.Temp;
+         }
          
          // While this is set, an end point inside the branches is refused by Visit(Contact) and
          // ImpossibleOperationDetected.
