@@ -13,7 +13,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
     internal static class PoxFactory
     {
         /// <summary>
-        /// The serializer matches elements only in this namespace; others are not recognised as LD.
+        /// The serializer matches elements only in this namespace; Load rewrites an element in another one into it.
         /// </summary>
         private const string TC6Namespace = "http://www.plcopen.org/xml/tc6_0200";
 
@@ -34,8 +34,10 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
         {
             ExceptionUtil.VerifyNotNull(element, nameof(element));
 
-            // Replacing the namespace with itself leaves the text unchanged.
-            string localizedXml = element.OuterXml.Replace(TC6Namespace, TC6Namespace);
+            // Rewrite the element's namespace to the one the serializer recognises.
+            string localizedXml = string.IsNullOrEmpty(element.NamespaceURI)
+                ? element.OuterXml
+                : element.OuterXml.Replace(element.NamespaceURI, TC6Namespace);
             using (StringReader reader = new StringReader(localizedXml))
             {
                 // A root that does not match throws InvalidOperationException from the serializer
