@@ -545,6 +545,9 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls
 				return;
 			}
 
+			// This flag makes a LostFocus caused by the input-assistant dialog taking focus skip
+			// closing the editor; it is cleared again once the dialog has closed.
+			this._fromInputAssistant = true;
 			var inputAssistantService = APEnvironment.CreateInputAssistantService();
 			var content = inputAssistantService.Invoke(this._intellisenseHandler.CurrentCategories,
 				EmptyInputAssistantArgumentsFormatter.SINGLETON,
@@ -554,6 +557,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls
 				EmptyInputAssistantArgumentsFormatter.SINGLETON,
 				this._control.MainEditor.ProjectHandle,
 				this._control.MainEditor.ObjectGuid, (Control) sender);
+			this._fromInputAssistant = false;
 			// A null result means the dialog was cancelled, and the text is left unchanged.
 			if (content != null)
 			{
@@ -561,9 +565,6 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls
 				textEditor.SelectAll();
 			}
 
-			// This flag makes the next LostFocus, caused by the input-assistant dialog taking
-			// focus, skip closing the editor; OnEditorLostFocus then clears it again.
-			this._fromInputAssistant = true;
 			textEditor.Control.Focus();
 		}
 
