@@ -538,6 +538,9 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             base.OnKeyPress(e);
 
             var element = PrimarySelectedElement(out PointF location);
+            if (element == null) {
+                return;
+            }
 
             // If Ctrl is pressed keyboard selection switches between elements, thus no editing is happening
             if (ModifierKeys.HasFlag(Keys.Control)) {
@@ -809,7 +812,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
                 if (img != null) {
                     using (var mstream = new MemoryStream(img.Content)) {
                         using (Image imgOrig = Image.FromStream(mstream)) {
-                            image = Image.FromStream(mstream);
+                            image = new Bitmap(imgOrig);
                         }
                     }
                 }
