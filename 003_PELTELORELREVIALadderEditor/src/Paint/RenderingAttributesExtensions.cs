@@ -98,7 +98,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
 
         public static bool TextElementMonitoring(this RenderingAttributes self)
         {
-            return GetFlag(self, GraphicalElement.TextElementType);
+            return self.TextElementType() == LayoutAttributes.TextElementType.Monitoring;
         }
 
         public static bool TextElementBold(this RenderingAttributes self)
