@@ -203,6 +203,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Printing
                         lineRect.Width = size.Width;
                     }
                     g.DrawString(line, font, brush, lineRect, stringFormat);
+                    font.Dispose();
                 }
             });
         }
