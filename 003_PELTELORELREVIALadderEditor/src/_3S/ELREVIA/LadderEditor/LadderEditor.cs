@@ -1337,6 +1337,8 @@ namespace PELTELOR.ELREVIA.LadderEditor
         public bool UndoableReplace(long nPosition, int nLength, string stReplacement)
         {
             var implObj = this.GetImplementationObject(true);
+            if (implObj == null)
+                return false;
             var iden = implObj.IdentificationModel;
             // The inner sub-position of nPosition gives the offset of the text to replace.
             var path = iden.Convert(nPosition, out short subpos);
