@@ -121,9 +121,9 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.LanguageModel
 
         private static bool IsRelevantInput(IVariable v)
         {
-            // HasFlag is given a combined mask, so the result depends on HasFlag semantics for
-            // several flags. Hidden variables and "input_constant" variables are excluded.
-            return v.HasFlag(VarFlag.VarInput | VarFlag.VarLocal) && !v.HasAttribute(CompileAttributes.ATTRIBUTE_HIDE) &&
+            // Only variables with the input flag are relevant. Hidden variables and
+            // "input_constant" variables are excluded.
+            return v.HasFlag(VarFlag.VarInput) && !v.HasAttribute(CompileAttributes.ATTRIBUTE_HIDE) &&
                 !v.HasAttribute("input_constant");
         }
 
