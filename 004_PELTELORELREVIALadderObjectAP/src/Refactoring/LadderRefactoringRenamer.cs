@@ -218,17 +218,16 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
             if (bIsBlock)
             {
                 var stOldBlockType = block.BlockType;
-                arOutputNames = GetNewOutputs(block, stNewName);
-                // Replace changes every occurrence of the old substring in the block type, not
-                // only the one at nStart.
-                stBlockType = stOldBlockType.Replace(stOldBlockType.Substring(nStart, nLength), stNewName);
+                arOutputNames = nStart + nLength == stOldBlockType.Length ? GetNewOutputs(block, stNewName) : null;
+                // Only the range at nStart is replaced in the block type.
+                stBlockType = stOldBlockType.Remove(nStart, nLength).Insert(nStart, stNewName);
                 return new ReplaceBlockTextsParameters(path, new BlockTexts(stBlockType, stAssignment, stComment, arInputNames, arOutputNames));
             }
 
             if (bIsAssignment)
             {
                 var stOldAss = block.Instance.Expression;
-                stAssignment = stOldAss.Replace(stOldAss.Substring(nStart, nLength), stNewName);
+                stAssignment = stOldAss.Remove(nStart, nLength).Insert(nStart, stNewName);
                 return new ReplaceBlockTextsParameters(path, new BlockTexts(stBlockType, stAssignment, stComment, arInputNames, arOutputNames));
             }
 
