@@ -28,7 +28,7 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
 
             // If any collected path no longer resolves to a block, nothing is changed and Modified
             // is set to false, so the edit is all or nothing.
-            if (bEach.Contains(null))
+            if (list.Count == 0 || bEach.Contains(null))
             {
                 Modified = false;
                 return;
