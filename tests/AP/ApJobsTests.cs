@@ -87,6 +87,17 @@ namespace PELTELOR.ELREVIA.Tests.AP
 			};
 			Assert.True(implementation.PerformRefactoring(Ide.Project, _locus.ObjectGuid, references));
 			Assert.Equal("go", ((Contact)implementation.DataModel.Networks[0].Sequence.Elements[0]).Operand.Expression);
+
+			// In a block's instance only the named occurrence changes, not the same letters in another name.
+			var fbs = new LadderImplementationObject(new LadderDataModel(new[] { new Network("n1", "", "", "", false, new Sequence(
+				Contact("start"), new Block("MyFb", Op("fbs[fb]"), CallType.FunctionBlock, new[] { In("IN") }, new[] { Out("Q") }, false, false))) }));
+			var instance = BlockOf(fbs).Instance;
+			references = new Dictionary<long, ICrossRefCollection>
+			{
+				[PositionOf(fbs, instance)] = new Ide.References(4, 2, new Ide.Rename { OldName = "fb", NewName = "i" }),
+			};
+			Assert.True(fbs.PerformRefactoring(Ide.Project, _locus.ObjectGuid, references));
+			Assert.Equal("fbs[i]", BlockOf(fbs).Instance.Expression);
 		}
 
 		[Fact]

@@ -130,6 +130,10 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		{
 			using (var ld = new EditorDriver(FiveNetworks()))
 			{
+				// With nothing selected yet, a typed key has nothing to act on.
+				ld.Type(' ');
+				ld.Type('a');
+				Assert.Empty(ld.Selected);
 				ld.Select("n1/0/0");
 				ld.Press(Keys.Right);
 				Assert.Equal(new[] { "n1/0/1" }, ld.Selected);

@@ -178,6 +178,9 @@ namespace PELTELOR.ELREVIA.Tests.Services
 
 			var imported = LadderServices.PlcOpenXml.Import(ToElement(HandWrittenLD));
 			Assert.True(new DataModelComparer().Equals(new LadderDataModel(new[] { pump, timer, again }), imported, false, false, false));
+			// A body written in the namespace of PLCopen XML 2.01 imports the same.
+			var inV201 = LadderServices.PlcOpenXml.Import(ToElement(HandWrittenLD.Replace("tc6_0200", "tc6_0201")));
+			Assert.True(new DataModelComparer().Equals(imported, inV201, false, false, false));
 		}
 
 		[Fact]

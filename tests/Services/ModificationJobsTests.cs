@@ -109,6 +109,11 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			var opened = Service.ExecuteCommand(ModificationCommand.OpenBranch, State(model, new[] { "n1/0/1/1#Last" }, "n1/0/1/0#Last"))().DataModel;
 			Assert.Equal("-|start|-{-|b|-(+motor),-|!c|}", opened.Networks[0].Sequence.ToString());
 			Assert.Equal("-|start|-{{-|b|,-|!c|}}-(+motor)", Run(Service.ExecuteCommand(ModificationCommand.CloseBranch, State(opened, new[] { "n1/0/1/1#Last" }, "n1/0/1/0/1#Before"))));
+			// A closed parallel left of the open one stays as it is.
+			var behindClosed = new LadderDataModel(new[] { new Network("n1", "", "", null, false, new Sequence(
+				new ParallelClosed(new Sequence(Contact("a")), new Sequence(Contact("b"))),
+				new ParallelOpen(new Sequence(Contact("c"), Coil("q")), new Sequence(Contact("d"))))) });
+			Assert.Equal("-{{-|a|,-|b|}}-{{-|c|,-|d|}}-(q)", Run(Service.ExecuteCommand(ModificationCommand.CloseBranch, State(behindClosed, new[] { "n1/0/1/1#Last" }, "n1/0/1/0/1#Before"))));
 
 			// MyFb is declared with IN, PV and Q: updating puts PV in place of OLD, removing the unused pins drops PV again.
 			var fb = new LadderDataModel(new[] { new Network("n5", "FB", null, null, false, new Sequence(
@@ -129,6 +134,11 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			Assert.Equal("-|run|-[TON ^timer1 *fb In:IN:- Out:Q: Out:ET:!elapsed]-(lamp)", Run(Service.RemoveBlockPin(State(model, new[] { "n2/0/0/2" })), 1));
 			Assert.Equal("-|run|-[TOF ^t2 *fb In:IN:- In:PT:-?T#5S Out:Q: Out:ET:!elapsed]-(lamp)",
 				Run(Service.ReplaceBlockTexts(new[] { new BlockTexts("TOF", "t2", null, new[] { "IN", "PT" }, new[] { "Q", "ET" }) }, State(model, new[] { "n2/0/0" })), 1));
+			// Renaming pins builds a new block; the model it started from keeps its pins, so undo gives them back.
+			var before = model.Networks[1].Sequence.ToString();
+			Assert.Equal("-|run|-[TON ^timer1 *fb In:IN:- In:TIME:-?T#5S Out:Q: Out:DONE:!elapsed]-(lamp)",
+				Run(Service.ReplaceBlockTexts(new[] { new BlockTexts(null, null, null, new[] { null, "TIME" }, new[] { null, "DONE" }) }, State(model, new[] { "n2/0/0" })), 1));
+			Assert.Equal(before, model.Networks[1].Sequence.ToString());
 		}
 
 		[Fact]
