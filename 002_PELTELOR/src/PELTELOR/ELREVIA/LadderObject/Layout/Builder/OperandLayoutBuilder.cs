@@ -7,7 +7,7 @@ using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Layout.Options;
 using PELTELOR.ELREVIA.LadderObject.Util;
-using m = PELTELOR.ELREVIA.LadderObject.Identification.LadderPathPart; using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
+using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 
 
 namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
@@ -58,7 +58,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         private LayoutElementBase BuildEmpty()
         {
-            ILadderPath path = _setup.Path?.WithPart(m.OperandExpression);
+            ILadderPath path = _setup.Path?.WithPart(LadderPathPart.OperandExpression);
             // The empty operand still gets an expression path, so the cursor can land on it and a
             // value can be typed in.
             LayoutElementBase operand = CreateNonOptionalTextElement(string.Empty, false, path);
@@ -71,7 +71,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             StackElement operandWithPlaceholder;
             if (!string.IsNullOrEmpty(_setup.MonitoringValuePlaceholder))
             {
-                ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringText);
+                ILadderPath monitoringPath = _setup.Path?.WithPart(LadderPathPart.MonitoringText);
                 LayoutElementBase monitoringElem = CreateMonitoringElement(_setup.MonitoringValuePlaceholder, monitoringPath);
                 // When a monitoring value is set, it is stacked above the empty placeholder, and
                 // the stack aligns on the placeholder row.
@@ -102,7 +102,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // height and line up across the rung.
             if (_options.Operands.ShowComments)
             {
-                ILadderPath commentPath = _setup.Path?.WithPart(m.OperandComment);
+                ILadderPath commentPath = _setup.Path?.WithPart(LadderPathPart.OperandComment);
                 var commentElem = CreateNonOptionalTextElement(_setup.Comment, true, commentPath);
                 ModifyTextAlignmentForConnections(commentElem);
                 elements.Add(commentElem);
@@ -112,7 +112,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             // comment.
             if (_options.Operands.ShowSymbolComments && _setup.SymbolComment.Length > 0)
             {
-                ILadderPath symbolCommentPath = _setup.Path?.WithPart(m.OperandSymbolComment);
+                ILadderPath symbolCommentPath = _setup.Path?.WithPart(LadderPathPart.OperandSymbolComment);
                 var symbolCommentElem = CreateTextElement(_setup.SymbolComment, s_lineBreakStrategyForComments, symbolCommentPath);
                 symbolCommentElem.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.TypeInfo);
                 symbolCommentElem.RenderingAttributes.Add(GraphicalElement.IsTruncated);
@@ -123,7 +123,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             if (_options.Operands.ShowAddresses && _setup.Address.Length > 0)
             {
-                ILadderPath addressPath = _setup.Path?.WithPart(m.OperandAddress);
+                ILadderPath addressPath = _setup.Path?.WithPart(LadderPathPart.OperandAddress);
                 var addressElem = CreateTextElement(_setup.Address, s_lineBreakStrategyForExpressions, addressPath);
                 addressElem.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.Address);
                 addressElem.RenderingAttributes.Add(GraphicalElement.IsTruncated);
@@ -135,7 +135,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
             if (!string.IsNullOrEmpty(_setup.MonitoringValuePlaceholder))
             {
-                ILadderPath monitoringPath = _setup.Path?.WithPart(m.MonitoringText);
+                ILadderPath monitoringPath = _setup.Path?.WithPart(LadderPathPart.MonitoringText);
                 var monitoringElem = CreateMonitoringElement(_setup.MonitoringValuePlaceholder, monitoringPath);
                 elements.Add(monitoringElem);
             }
@@ -179,14 +179,14 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         private LayoutElementBase BuildOperand_CreateExpression()
         {
-            ILadderPath expressionPath = _setup.Path?.WithPart(m.OperandExpression);
+            ILadderPath expressionPath = _setup.Path?.WithPart(LadderPathPart.OperandExpression);
             LayoutElementBase operandExpression = CreateNonOptionalTextElement(_setup.Expression, false, expressionPath);
             operandExpression.RenderingAttributes.Add(GraphicalElement.IsOrConcatenated);
             ModifyTextAlignmentForConnections(operandExpression);
             RegisterNavigation();
             if (IsBreakPointPossible())
             {
-                LayoutElementBase breakPointElement = new FixedPlainElement(1, 1, _setup.Path?.WithPart(m.MonitoringBreakpoint));
+                LayoutElementBase breakPointElement = new FixedPlainElement(1, 1, _setup.Path?.WithPart(LadderPathPart.MonitoringBreakpoint));
                 breakPointElement.RenderingAttributes.Add(GraphicalElement.Glyph, Glyph.Breakpoint);
                 LayoutElementBase emptyElement = new PlainElement(0, 0, null, null);
                 LayoutElementBase emptyElement2 = new PlainElement(0, 0, null, null);
@@ -269,11 +269,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_setup.Path != null && _registeredPathNavs != null)
             {
-                var commentPath = _setup.Path?.WithPart(m.OperandComment);
-                var symbolCommentPath = _setup.Path?.WithPart(m.OperandSymbolComment);
-                var addressPath = _setup.Path?.WithPart(m.OperandAddress);
-                var phvPath = _setup.Path?.WithPart(m.MonitoringText);
-                var exprPath = _setup.Path?.WithPart(m.OperandExpression);
+                var commentPath = _setup.Path?.WithPart(LadderPathPart.OperandComment);
+                var symbolCommentPath = _setup.Path?.WithPart(LadderPathPart.OperandSymbolComment);
+                var addressPath = _setup.Path?.WithPart(LadderPathPart.OperandAddress);
+                var phvPath = _setup.Path?.WithPart(LadderPathPart.MonitoringText);
+                var exprPath = _setup.Path?.WithPart(LadderPathPart.OperandExpression);
                 // All parts use the expression path as their parent, so leaving any part returns
                 // to the expression.
                 var parentPath = exprPath;

@@ -5,7 +5,6 @@ using PELTELOR.ELREVIA.LadderObject.Layout.Collections;
 using PELTELOR.ELREVIA.LadderObject.Layout.Elements;
 using PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation;
 using PELTELOR.ELREVIA.LadderObject.Util;
-using m = PELTELOR.ELREVIA.LadderObject.Identification.LadderPathPart;
 using static PELTELOR.ELREVIA.LadderObject.Layout.RenderingAttributes;
 
 
@@ -44,7 +43,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         public AxisShelfElement Build()
         {
 
-            ILadderPath parentPath = _path?.WithPart(m.None);
+            ILadderPath parentPath = _path?.WithPart(LadderPathPart.None);
 
             // The circle and the flag share the return path, so selecting either selects the whole
             // return block.
@@ -54,12 +53,12 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             graphicalElement.RenderingAttributes.AddIf(GraphicalElement.ModifierNegated, _setup.Negated);
 
             //Build the element for the border of the prefix/postfix-operand
-            ILadderPath plainPath = _path?.WithPart(m.Before);
-            ILadderPath exprPath = _path?.WithPart(m.Below);
+            ILadderPath plainPath = _path?.WithPart(LadderPathPart.Before);
+            ILadderPath exprPath = _path?.WithPart(LadderPathPart.Below);
             StackElement preOrPostOperand = LayoutHelper.BuildInsertionStack(null, LayoutHelper.BuildPlainPositionElement(plainPath), exprPath, true, _setup.IsOnlineLayout);
 
             //Build the element for the return-text
-            ILadderPath textPath = _path?.WithPart(m.ReturnText);
+            ILadderPath textPath = _path?.WithPart(LadderPathPart.ReturnText);
             // The title is held to a single line with no width limit, so it is never wrapped.
             StaticTextElement returnText = new StaticTextElement(RETURNTEXT, default(float?), 1, null, AxisAlignment.Center, null, textPath);
             returnText.RenderingAttributes.Add(GraphicalElement.TextElementType, TextElementType.Address);
@@ -85,11 +84,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_path != null && _registeredPathNavs != null)
             {
-                var parentPath = _path?.WithPart(m.None);
-                var negationPath = _path?.WithPart(m.Negation);
-                var glyphPath = _path?.WithPart(m.Before);
-                var exprPath = _path?.WithPart(m.Below);
-                var textPath = _path?.WithPart(m.ReturnText);
+                var parentPath = _path?.WithPart(LadderPathPart.None);
+                var negationPath = _path?.WithPart(LadderPathPart.Negation);
+                var glyphPath = _path?.WithPart(LadderPathPart.Before);
+                var exprPath = _path?.WithPart(LadderPathPart.Below);
+                var textPath = _path?.WithPart(LadderPathPart.ReturnText);
 
                 // The title path is the root of all entries, so the other parts lead back to it.
                 var rootPath = textPath;
