@@ -61,9 +61,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             ILadderPath path_CenterShelf = _path?.WithPart(LadderPathPart.None);
             ILadderPath path_Code = _path?.WithPart(LadderPathPart.BlockSTCode);
-            // The code stack reuses the path parts UnusedIndex_61 and UnusedIndex_62 for its up
-            // and down slots, and RegisterNavigation uses the same parts, so both places must
-            // change together.
+            // The code stack uses the path parts Above and Below for its up and down slots, and
+            // RegisterNavigation uses the same parts, so both places must change together.
             ILadderPath path_Up = _path?.WithPart(LadderPathPart.Above);
             ILadderPath path_Down = _path?.WithPart(LadderPathPart.Below);
 
