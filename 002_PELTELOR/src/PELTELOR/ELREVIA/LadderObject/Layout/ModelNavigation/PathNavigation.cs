@@ -168,7 +168,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
                     // A structured text block has no Block inputs to scan, so its first input
                     // element is taken; with no elements the loop stops and the block path itself
                     // is kept.
-                    if (structuredTextBlock != null && structuredTextBlock.Input.Sequence.Elements.Length > 0) // #457
+                    if (structuredTextBlock != null && structuredTextBlock.Input.Sequence.Elements.Length > 0)
                     {
                         var firstElement = structuredTextBlock.Input.Sequence.Elements.QuickFirst();
                         newPath = identificationModel.GetPath(firstElement);
@@ -256,7 +256,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
             var nextObj = identificationModel.GetObject(newPath);
             // A standalone variable is never selected itself; the cursor goes to its first child
             // as an operand.
-            if (nextObj is InVariable || nextObj is OutVariable) // #507
+            if (nextObj is InVariable || nextObj is OutVariable)
                 return newPath.Descend(0).WithPart(LadderPathPart.OperandExpression);
 
             return newPath;

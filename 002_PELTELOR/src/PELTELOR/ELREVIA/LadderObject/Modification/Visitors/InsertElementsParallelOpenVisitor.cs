@@ -52,7 +52,7 @@ internal sealed class InsertElementsParallelOpenVisitor : ModificationVisitorBas
         // The target's parent path is the sequence that holds the target element.
         this._targetSequencePath = this._targetPath.GetParent()!;
         this._above = above;
-        // currently require multi selection only here, because of a problem with select texts #1494092
+        // currently require multi selection only here, because of a problem with select texts
         this._insertBlock = !multiSelection && _newSequence.Elements.FirstOrDefault() is Block;
 
         this._insertBlockST = !multiSelection && _newSequence.Elements.FirstOrDefault() is StructuredTextBlock;
@@ -87,8 +87,6 @@ internal sealed class InsertElementsParallelOpenVisitor : ModificationVisitorBas
         // A target path that resolves to no element leaves the model unchanged.
         if (TargetElement is null)
         {
-            // #1472265
-
             return false;
         }
 

@@ -138,7 +138,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LayoutVisitors
 
         private bool SkipPositionSelection(ILayoutElementBase element)
         {
-            // #91 because of missing functionality for drag and drop with StBoxes, they can not be selected
+            // Because of missing functionality for drag and drop with StBoxes, they can not be selected
             if (!SkipPositions)
                 return false;
 
