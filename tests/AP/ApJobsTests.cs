@@ -38,7 +38,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 		private static Block BlockOf(LadderImplementationObject implementation) => (Block)implementation.DataModel.Networks[0].Sequence.Elements[1];
 
 		[Fact]
-		public void A1_TheObjectHoldsItsModelAndAnswersTextsByPosition()
+		public void TheObjectHoldsItsModelAndAnswersTextsByPosition()
 		{
 			var implementation = new LadderImplementationObject(TwoNetworks());
 			var pou = new POUObject("PLC_PRG", implementation);
@@ -60,7 +60,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 		}
 
 		[Fact]
-		public void A2_TheComparerTellsEqualObjectsFromDifferentOnes()
+		public void TheComparerTellsEqualObjectsFromDifferentOnes()
 		{
 			var comparer = new LadderImplementationObjectComparer();
 			Assert.True(comparer.AcceptsObjectType(typeof(LadderImplementationObject)));
@@ -77,7 +77,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 			=> implementation.IdentificationModel.GetPositionId(element);
 
 		[Fact]
-		public void A3_RenamingAVariableChangesEveryOperandThatNamesIt()
+		public void RenamingAVariableChangesEveryOperandThatNamesIt()
 		{
 			var implementation = new LadderImplementationObject(FbModel());
 			var operand = ((Contact)implementation.DataModel.Networks[0].Sequence.Elements[0]).Operand;
@@ -101,7 +101,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 		}
 
 		[Fact]
-		public void A3_RenamingASignatureChangesTheBlockType()
+		public void RenamingASignatureChangesTheBlockType()
 		{
 			var implementation = new LadderImplementationObject(FbModel());
 			var block = BlockOf(implementation);
@@ -116,7 +116,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 		}
 
 		[Fact]
-		public void A3_AddingAVariableAddsAPinToTheBlock()
+		public void AddingAVariableAddsAPinToTheBlock()
 		{
 			var implementation = new LadderImplementationObject(FbModel());
 			var block = BlockOf(implementation);
@@ -131,7 +131,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 		}
 
 		[Fact]
-		public void A3_RemovingAVariableRemovesItsPinAndMarksItsOperands()
+		public void RemovingAVariableRemovesItsPinAndMarksItsOperands()
 		{
 			var implementation = new LadderImplementationObject(FbModel());
 			var block = BlockOf(implementation);
@@ -150,7 +150,7 @@ namespace PELTELOR.ELREVIA.Tests.AP
 		}
 
 		[Fact]
-		public void A4_SymbolInformationComesFromOperatorsAndDeclarations()
+		public void SymbolInformationComesFromOperatorsAndDeclarations()
 		{
 			var symbols = LadderServices.SymbolInformation;
 			Assert.IsType<SymbolInformationService>(symbols);

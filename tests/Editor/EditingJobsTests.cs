@@ -14,7 +14,7 @@ using static PELTELOR.ELREVIA.Tests.Models;
 
 namespace PELTELOR.ELREVIA.Tests.Editor
 {
-	/// <summary>One test a job of editing (E2-E7), through the editor as the example host opens it.</summary>
+	/// <summary>One test a job of editing, through the editor as the example host opens it.</summary>
 	public class EditingJobsTests
 	{
 		/// <summary>LibraryJobsTests.FourNetworks and a fifth network that adds two numbers.</summary>
@@ -26,7 +26,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		}
 
 		[Fact]
-		public void E2_ToolboxItemsInsertAndTheEditMenuDeletesCopiesPastesUndoesAndRedoes()
+		public void ToolboxItemsInsertAndTheEditMenuDeletesCopiesPastesUndoesAndRedoes()
 		{
 			using (var ld = new EditorDriver(FiveNetworks()))
 			{
@@ -79,7 +79,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		}
 
 		[Fact]
-		public void E3_InlineEditingChangesOperandsTitlesCommentsBlocksAndStCodeAndEscapeCancels()
+		public void InlineEditingChangesOperandsTitlesCommentsBlocksAndStCodeAndEscapeCancels()
 		{
 			var model = FiveNetworks();
 			var st = new Network("n6", null, null, null, false, new Sequence(Contact("e"), new StructuredTextBlock("y := 1;", In("EN"), Out("ENO")), Coil("f")));
@@ -126,7 +126,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 
 
 		[Fact]
-		public void E4_KeysAndTheMouseMoveTheSelection()
+		public void KeysAndTheMouseMoveTheSelection()
 		{
 			using (var ld = new EditorDriver(FiveNetworks()))
 			{
@@ -158,7 +158,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 
 
 		[Fact]
-		public void E5_DragAndDropMovesAndCopiesElementsAndNetworksOverTheMarkersItShows()
+		public void DragAndDropMovesAndCopiesElementsAndNetworksOverTheMarkersItShows()
 		{
 			using (var ld = new EditorDriver(FiveNetworks()))
 			{
@@ -195,7 +195,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 
 
 		[Fact]
-		public void E6_TheElementCommandsSwitchEdgesAndStorageAndUpdateOrTrimBlockPins()
+		public void TheElementCommandsSwitchEdgesAndStorageAndUpdateOrTrimBlockPins()
 		{
 			var model = FiveNetworks();
 			var fb = new Network("n6", null, null, null, false, new Sequence(Contact("go"),
@@ -245,7 +245,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 
 
 		[Fact]
-		public void E7_FindAndReplaceRunThroughTheEditorAndMessagesShowOnTheirItems()
+		public void FindAndReplaceRunThroughTheEditorAndMessagesShowOnTheirItems()
 		{
 			using (var ld = new EditorDriver(FiveNetworks()))
 			{
@@ -280,7 +280,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 
 
 		[Fact]
-		public void E7_TheBuildShowsTheCompilersErrorsOnTheirItemsAndNoneOnACorrectNetwork()
+		public void TheBuildShowsTheCompilersErrorsOnTheirItemsAndNoneOnACorrectNetwork()
 		{
 			var broken = new Network("n6", "Broken", null, null, false, new Sequence(Coil("q"), Contact("a")));
 			using (var ld = new EditorDriver(new LadderDataModel(LibraryJobsTests.FourNetworks().Networks.Concat(new[] { broken }).ToArray())))
@@ -299,7 +299,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		}
 
 		[Fact]
-		public void E6_TheLegacyConversionCommandConvertsTheLegacyObjectInFrontAndReportsTheCountOrTheError()
+		public void TheLegacyConversionCommandConvertsTheLegacyObjectInFrontAndReportsTheCountOrTheError()
 		{
 			var legacy = new LadderDataModel(new[]
 			{

@@ -54,7 +54,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		}
 
 		[Fact]
-		public void E1_TheHostsEditorPaintsEveryElementOfTwoNetworks()
+		public void TheHostsEditorPaintsEveryElementOfTwoNetworks()
 		{
 			using (var bitmap = Paint(TwoNetworks(), out var control, out var form))
 			using (form)

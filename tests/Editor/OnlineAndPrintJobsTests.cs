@@ -13,7 +13,7 @@ using Xunit;
 
 namespace PELTELOR.ELREVIA.Tests.Editor
 {
-	/// <summary>One test a job of the online editor (E8) and of printing (E9), through the editor as the example host opens it.</summary>
+	/// <summary>One test a job of the online editor and of printing, through the editor as the example host opens it.</summary>
 	public class OnlineAndPrintJobsTests
 	{
 		/// <summary>The pages the IDE's print loop gets from the editor: pages of the given size with a margin of 20.</summary>
@@ -46,7 +46,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		}
 
 		[Fact]
-		public void E9_PrintingPutsTheNetworksOntoThePagesTheLoopAsksFor()
+		public void PrintingPutsTheNetworksOntoThePagesTheLoopAsksFor()
 		{
 			using (var ld = new EditorDriver(EditingJobsTests.FiveNetworks()))
 			{
@@ -71,7 +71,7 @@ namespace PELTELOR.ELREVIA.Tests.Editor
 		private static readonly Color Breakpoint = Color.FromArgb(200, 0, 0);
 
 		[Fact]
-		public void E8_OnlineTheEditorShowsValuesWritesThemAndDrawsBreakpointsAndBookmarks()
+		public void OnlineTheEditorShowsValuesWritesThemAndDrawsBreakpointsAndBookmarks()
 		{
 			using (var ld = new EditorDriver(EditingJobsTests.FiveNetworks()))
 			{

@@ -9,7 +9,7 @@ using static PELTELOR.ELREVIA.Tests.Models;
 
 namespace PELTELOR.ELREVIA.Tests.Services
 {
-	/// <summary>The language model (L10) through the builder the IDE hands in, and the errors a broken network reports.</summary>
+	/// <summary>The language model through the builder the IDE hands in, and the errors a broken network reports.</summary>
 	public class LanguageModelTests
 	{
 		private static LanguageModelServiceParams Parameters(OwnerObjectType ownerType = OwnerObjectType.Default)
@@ -48,7 +48,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			=> new LanguageModelService().GetLanguageModel(model, LadderServices.Identification.CreateIdentificationModel(model), Parameters(ownerType));
 
 		[Fact]
-		public void L10_TheImplementationSaysWhatTheLadderMeans()
+		public void TheImplementationSaysWhatTheLadderMeans()
 		{
 			var lines = Lines(Generate(SixNetworks()).Implementation);
 			Assert.Contains("b := a AND NOT c;", lines);
@@ -66,7 +66,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L10_TheDeclarationDeclaresTheImplicitVariables()
+		public void TheDeclarationDeclaresTheImplicitVariables()
 		{
 			var model = SixNetworks();
 			var lines = Lines(Generate(model).Declaration);
@@ -79,7 +79,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L10_MonitoringGivesTheExpressionOfEachContactCoilAndPin()
+		public void MonitoringGivesTheExpressionOfEachContactCoilAndPin()
 		{
 			var model = SixNetworks();
 			var identification = LadderServices.Identification.CreateIdentificationModel(model);

@@ -53,7 +53,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L1_TheWalkObeysTraversal()
+		public void TheWalkObeysTraversal()
 		{
 			var model = TwoNetworks();
 			var visitor = new RecordingVisitor();
@@ -67,7 +67,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L2_ObjectsPathsAndPositionsConvertBothWays()
+		public void ObjectsPathsAndPositionsConvertBothWays()
 		{
 			var model = TwoNetworks();
 			var identification = LadderServices.Identification;
@@ -90,7 +90,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L3_AModelSurvivesJson()
+		public void AModelSurvivesJson()
 		{
 			var model = TwoNetworks();
 			var json = LadderServices.Serialization.Serialize(model);
@@ -118,7 +118,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L4_AModelSurvivesPlcOpenXml()
+		public void AModelSurvivesPlcOpenXml()
 		{
 			AP.Ide.LoadApLayer();
 			var model = FourNetworks();
@@ -163,7 +163,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 </LD>";
 
 		[Fact]
-		public void L4_AHandWrittenBodyImportsToTheModelItDescribes()
+		public void AHandWrittenBodyImportsToTheModelItDescribes()
 		{
 			AP.Ide.LoadApLayer();
 			var pump = new Network(null, null, "Pump", null, false, new Sequence(
@@ -184,7 +184,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L5_ComparerAndDiffTellChangesApart()
+		public void ComparerAndDiffTellChangesApart()
 		{
 			var comparer = new DataModelComparer();
 			Assert.True(comparer.Equals(TwoNetworks(), TwoNetworks(), false, false, false));
@@ -204,7 +204,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L6_FindsAndReplacesText()
+		public void FindsAndReplacesText()
 		{
 			var model = TwoNetworks();
 			var idModel = LadderServices.Identification.CreateIdentificationModel(model);
@@ -223,7 +223,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L9_LaysOutMeasuredRelaysOutAChangeFindsAndNavigates()
+		public void LaysOutMeasuredRelaysOutAChangeFindsAndNavigates()
 		{
 			var model = TwoNetworks();
 			var service = new LayoutService();
@@ -282,7 +282,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L11_TheRegistryRoutesEachExternalService()
+		public void TheRegistryRoutesEachExternalService()
 		{
 			var saved = Tuple.Create(LadderServices.SymbolInformation, LadderServices.BreakpointInformation, LadderServices.LanguageModelBuilderFactory);
 			try

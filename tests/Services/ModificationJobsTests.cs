@@ -9,7 +9,7 @@ using static PELTELOR.ELREVIA.Tests.Models;
 
 namespace PELTELOR.ELREVIA.Tests.Services
 {
-	/// <summary>One test a job of modification (L8) and normalization (L7), on LibraryJobsTests.FourNetworks.</summary>
+	/// <summary>One test a job of modification and normalization, on LibraryJobsTests.FourNetworks.</summary>
 	public class ModificationJobsTests
 	{
 		internal static readonly ModificationService Service = new ModificationService();
@@ -39,7 +39,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 			=> Run(Service.Insert(new[] { element }, State(LibraryJobsTests.FourNetworks(), null, drop)), network);
 
 		[Fact]
-		public void L8_InsertsEachToolboxItemWhereItIsDropped()
+		public void InsertsEachToolboxItemWhereItIsDropped()
 		{
 			Assert.Equal("-|start|-{{-|b|,-|!c|}}-|new|-(+motor)", Insert(Contact("new"), "n1/0/2#Before"));
 			Assert.Equal("-|start|-{{-|b|-|new|,-|!c|}}-(+motor)", Insert(Contact("new"), "n1/0/1/0#Last"));
@@ -61,7 +61,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L8_DeletesElementsBranchesAndNetworks()
+		public void DeletesElementsBranchesAndNetworks()
 		{
 			Assert.Equal("-{{-|b|,-|!c|}}-(+motor)", Run(Service.Delete(State(LibraryJobsTests.FourNetworks(), new[] { "n1/0/0" }))));
 			Assert.Equal("-|start|-|b|-(+motor)", Run(Service.Delete(State(LibraryJobsTests.FourNetworks(), new[] { "n1/0/1/1/0" }))));
@@ -71,7 +71,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L8_ChangesTheTextsOfOperandsNetworksAndBlocks()
+		public void ChangesTheTextsOfOperandsNetworksAndBlocks()
 		{
 			var model = LibraryJobsTests.FourNetworks();
 			ModificationResult Change(string text, string path) => Service.ChangeText(text, State(model, new[] { path }))();
@@ -92,7 +92,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L8_ExecutesTheCommandsOfTheEditor()
+		public void ExecutesTheCommandsOfTheEditor()
 		{
 			var model = LibraryJobsTests.FourNetworks();
 			string Command(ModificationCommand command, string path, int network = 0) => Run(Service.ExecuteCommand(command, State(model, new[] { path })), network);
@@ -125,7 +125,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L8_AddsAndRemovesPinsAndReplacesBlockTexts()
+		public void AddsAndRemovesPinsAndReplacesBlockTexts()
 		{
 			var model = LibraryJobsTests.FourNetworks();
 			Assert.Equal("-|run|-[TON ^timer1 *fb In:IN:- In:PT:-?T#5S In:X:-? Out:Q: Out:ET:!elapsed]-(lamp)", Run(Service.AddBlockPin("X", null, State(model, new[] { "n2/0/0#BlockInput" })), 1));
@@ -142,7 +142,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L8_ACompoundSelectionAcrossABranchKeepsTheBranch()
+		public void ACompoundSelectionAcrossABranchKeepsTheBranch()
 		{
 			var model = LibraryJobsTests.FourNetworks();
 			var network = model.Networks[0];
@@ -153,7 +153,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L7_NormalizationFindsWhatIsDueAndMakesItNormal()
+		public void NormalizationFindsWhatIsDueAndMakesItNormal()
 		{
 			var model = new LadderDataModel(new[]
 			{
@@ -170,7 +170,7 @@ namespace PELTELOR.ELREVIA.Tests.Services
 		}
 
 		[Fact]
-		public void L7_SequentializationSplitsANestedBlockTree()
+		public void SequentializationSplitsANestedBlockTree()
 		{
 			var add = new Block("ADD", null, CallType.None, new[] { In("", new InVariable(Op("a"))), In("", new InVariable(Op("b"))) }, new[] { Out("") }, false, false);
 			var mul = new Block("MUL", null, CallType.None, new[] { In("", add), In("", new InVariable(Op("c"))) }, new[] { Out("", "r") }, false, false);
