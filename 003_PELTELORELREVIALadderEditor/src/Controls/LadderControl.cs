@@ -327,8 +327,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Controls {
             foreach (var i in indications) {
                 mb.AppendLine(i.Text);
             }
-            var text = mb.ToString();
-            return text;
+            return mb.ToString();
         }
 
         /// <summary>

@@ -155,11 +155,11 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
             // Drag events give screen coordinates, so they are converted to client coordinates
             // before hit testing.
             Point pClient = LDControl.PointToClient(pc);
-            MouseEventArgs c = new MouseEventArgs(MouseButtons.None, 0, pClient.X, pClient.Y, 0);
+            MouseEventArgs mouseArgs = new MouseEventArgs(MouseButtons.None, 0, pClient.X, pClient.Y, 0);
             // Updates the hover highlight so that the element under the cursor is also the drop
             // target used for the effect.
-            LDControl.UpdatedHoveredElement(c);
-            LadderObject.Layout.Elements.ILayoutElementBase last = LDControl.GetElementFromMousePosition(c, false, out float _, out float _);
+            LDControl.UpdatedHoveredElement(mouseArgs);
+            LadderObject.Layout.Elements.ILayoutElementBase last = LDControl.GetElementFromMousePosition(mouseArgs, false, out float _, out float _);
             dea.Effect = GetEffectForPart(dea.Data, last?.Path);
         }
 
@@ -323,10 +323,10 @@ namespace PELTELOR.ELREVIA.LadderEditor.Editing
             _currentDataObject = null;
             Point pc = new Point(dea.X, dea.Y);
             Point pClient = LDControl.PointToClient(pc);
-            MouseEventArgs c = new MouseEventArgs(MouseButtons.None, 0, pClient.X, pClient.Y, 0);
+            MouseEventArgs mouseArgs = new MouseEventArgs(MouseButtons.None, 0, pClient.X, pClient.Y, 0);
 
 
-            LadderObject.Identification.ILadderPath path = LDControl.GetElementFromMousePosition(c, false, out float _, out float _)?.Path;
+            LadderObject.Identification.ILadderPath path = LDControl.GetElementFromMousePosition(mouseArgs, false, out float _, out float _)?.Path;
 
             ItemType itemType = DetermineItemTypeFromDataObject(dea.Data);
             try

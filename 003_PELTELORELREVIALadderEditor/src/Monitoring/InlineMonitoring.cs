@@ -249,16 +249,16 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
             string monitoringExpression;
             if (m_watchExpressions.TryGetValue(pureOrMasterPath, out monitoringExpression))
             {
-                IVarRef iVarex = CreateWatchSubBoxGetVarRef(pureOrMasterPath, monitoringExpression);
-                return InitExpWatchBox(path, wbParams, iVarex);
+                IVarRef varRef = CreateWatchSubBoxGetVarRef(pureOrMasterPath, monitoringExpression);
+                return InitExpWatchBox(path, wbParams, varRef);
             }
             // The alternative path is looked up as given here, not stripped with WithoutPart,
             // unlike the watch-line lookup.
             if (alternativePath != null &&
                 m_watchExpressions.TryGetValue(alternativePath, out monitoringExpression))
             {
-                IVarRef iVarex = CreateWatchSubBoxGetVarRef(alternativePath, monitoringExpression);
-                return InitExpWatchBox(path, wbParams, iVarex);
+                IVarRef varRef = CreateWatchSubBoxGetVarRef(alternativePath, monitoringExpression);
+                return InitExpWatchBox(path, wbParams, varRef);
             }
             return null;
         }
@@ -457,9 +457,9 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
             {
                 // The ladder path is converted to the numeric position the flow reference needs;
                 // any failure returns null so the caller falls back.
-                long commonPath = _identModel.Convert(path, 0);
+                long positionId = _identModel.Convert(path, 0);
                 return APEnvironment.LanguageModelMgr.GetFlowVarReference(stExpression,
-                   _onlineState.InstancePath, commonPath);
+                   _onlineState.InstancePath, positionId);
             }
             catch { }
 

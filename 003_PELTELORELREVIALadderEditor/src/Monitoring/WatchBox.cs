@@ -135,16 +135,16 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
             {
                 _monParams.MonitoringValue += "...";
             }
-            SizeF m_size = gfx.MeasureString(_monParams.MonitoringValue, watchParams.MonitoringFont, -1, sf);
+            SizeF textSize = gfx.MeasureString(_monParams.MonitoringValue, watchParams.MonitoringFont, -1, sf);
             // With a flag the text starts right of the flag cell; without one it takes the flag's
             // place at the left edge.
             PointF paintPoint = new PointF(flagNeeded ? frect.Right : frect.Left, frect.Y);
             // Centring only happens when the text and flag fit; otherwise both stay left-aligned
             // and the text runs past the right edge. Example: width 100, text 60, flag 13 gives an
             // offset of 13.5 for both text and flag.
-            if (rect.Value.Width > m_size.Width + flagsize)
+            if (rect.Value.Width > textSize.Width + flagsize)
             {
-                float offset = (rect.Value.Width - (m_size.Width + flagsize)) / 2;
+                float offset = (rect.Value.Width - (textSize.Width + flagsize)) / 2;
                 paintPoint.X += offset;
                 frect.Offset(offset, 0);
             }
@@ -164,12 +164,12 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
             if (isBool)
             {
                 Brush b = isTrue ? watchParams.BoolTrueBrush : watchParams.BoolFalseBrush;
-                gfx.FillRectangle(b, paintPoint.X, paintPoint.Y, m_size.Width, rect.Value.Height);
+                gfx.FillRectangle(b, paintPoint.X, paintPoint.Y, textSize.Width, rect.Value.Height);
                 gfx.DrawString(_monParams.MonitoringValue, watchParams.MonitoringFont, Brushes.White, paintPoint, sf);
             }
             else
             {
-                gfx.DrawRectangle(Pens.PeachPuff, paintPoint.X, paintPoint.Y, m_size.Width, rect.Value.Height);
+                gfx.DrawRectangle(Pens.PeachPuff, paintPoint.X, paintPoint.Y, textSize.Width, rect.Value.Height);
                 gfx.DrawString(_monParams.MonitoringValue, watchParams.MonitoringFont, watchParams.TextBrush, paintPoint, sf);
             }
         }

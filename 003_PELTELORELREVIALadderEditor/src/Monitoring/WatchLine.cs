@@ -161,7 +161,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
             {
                 PointF lastPoint = path.PathPoints[path.PointCount - 1];
                 _totalPath.AddPath(path, false);
-                CurrentEndArea = new RectangleF(lastPoint.X - PATH_END_TOLERANCE, lastPoint.Y - 1, 2, 2);
+                CurrentEndArea = new RectangleF(lastPoint.X - PATH_END_TOLERANCE, lastPoint.Y - PATH_END_TOLERANCE, 2, 2);
                 _endAreas.Add(CurrentEndArea);
             }
             HandleParelells(path, firstPoint);
@@ -176,12 +176,12 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
         {
             for (int i = 0; i < _parallelStartAreas.Count; i++)
             {
-                RectangleF endArea = _parallelStartAreas[i];
-                if (endArea.Contains(firstPoint))
+                RectangleF startArea = _parallelStartAreas[i];
+                if (startArea.Contains(firstPoint))
                 {
                     PointF lastPoint = path.PathPoints[path.PointCount - 1];
                     _totalPath.AddPath(path, false);
-                    RectangleF rect = new RectangleF(lastPoint.X - 1, lastPoint.Y - 1, 2, 2);
+                    RectangleF rect = new RectangleF(lastPoint.X - PATH_END_TOLERANCE, lastPoint.Y - PATH_END_TOLERANCE, 2, 2);
                     _endAreas.Add(rect);
                     _parallelEndAreas.Add(rect);
                 }
@@ -192,7 +192,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Monitoring
                 {
                     PointF lastPoint = path.PathPoints[path.PointCount - 1];
                     _totalPath.AddPath(path, false);
-                    RectangleF rect = new RectangleF(lastPoint.X - 1, lastPoint.Y - 1, 2, 2);
+                    RectangleF rect = new RectangleF(lastPoint.X - PATH_END_TOLERANCE, lastPoint.Y - PATH_END_TOLERANCE, 2, 2);
                     _endAreas.Add(rect);
                     _parallelEndAreas[i] = rect;
                 }

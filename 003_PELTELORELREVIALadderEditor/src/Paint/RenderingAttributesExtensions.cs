@@ -158,8 +158,7 @@ namespace PELTELOR.ELREVIA.LadderEditor.Paint
 
             if (self != null && self.TryGetValue(key, out val) && val is T)
             {
-                T value = (T)val;
-                return value;
+                return (T)val;
             }
 
             return defaultValue;

@@ -151,7 +151,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
         public IEditor Editor { get { return this; } }
 
         public Control Control { get { return this; } }
-        public Control[] Panes { get { Control[] result = { _control }; return result; } }
+        public Control[] Panes { get { return new Control[] { _control }; } }
 
         public string Caption
         {
@@ -348,8 +348,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             if (pouObj == null)
                 return null;
 
-            var _implObject = _implObjectProvider.GetLadderImplementationObject(pouObj.Object);
-            return _implObject;
+            return _implObjectProvider.GetLadderImplementationObject(pouObj.Object);
         }
 
         object ILadderEditor.GetImplementationObject(bool bToModify)
@@ -401,8 +400,8 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 {
                     // A copy of the position is passed by ref, so nPosition keeps the element
                     // position. nLength is taken from GetContentString.
-                    long length = nPosition;
-                    ((IEmbeddedObject)impl).GetContentString(ref length, ref nLength, true);
+                    long position = nPosition;
+                    ((IEmbeddedObject)impl).GetContentString(ref position, ref nLength, true);
                 }
             }
         }
@@ -671,8 +670,8 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 var path = editorStateWithParts.Selection[0];
                 // The selection is rewritten to the BlockInput part of the same element before
                 // AddBlockPin.
-                var path2 = APEnvironment.IdentificationService.CreatePath(path.NetworkId, path.ElementPath).WithPart(LadderPathPart.BlockInput);
-                var selection = new[] { path2 };
+                var blockInputPath = APEnvironment.IdentificationService.CreatePath(path.NetworkId, path.ElementPath).WithPart(LadderPathPart.BlockInput);
+                var selection = new[] { blockInputPath };
                 var stateWithoutParts = new EditorState(editorStateWithParts.DataModel, editorStateWithParts.IdentificationModel, editorStateWithParts.Locus, selection, editorStateWithParts.DropPath, editorStateWithParts.KindOfEdit);
                 return APEnvironment.Modification.AddBlockPin("", null, stateWithoutParts);
             }
@@ -968,8 +967,7 @@ namespace PELTELOR.ELREVIA.LadderEditor
             if (!success)
                 return false;
 
-            bool success2 = this.DeleteSelection(checkonly);
-            return success2;
+            return this.DeleteSelection(checkonly);
         }
 
         public bool PasteFromClipBoard(bool checkonly)
@@ -1081,19 +1079,19 @@ namespace PELTELOR.ELREVIA.LadderEditor
                 return false;
 
             bool success;
-            EditorState temp = GetCurrentEditorState(null, false);
+            EditorState currentState = GetCurrentEditorState(null, false);
             EditorState editorState;
             ModificationPromise promise;
-            if(temp.Selection.Length == 2)
+            if(currentState.Selection.Length == 2)
             {
-                var selection = new[] { temp.Selection[0] };
-                var dropPath = temp.Selection[1];
-                editorState = new EditorState(temp.DataModel, temp.IdentificationModel, new Locus(ProjectHandle, ObjectGuid),selection, dropPath);
+                var selection = new[] { currentState.Selection[0] };
+                var dropPath = currentState.Selection[1];
+                editorState = new EditorState(currentState.DataModel, currentState.IdentificationModel, new Locus(ProjectHandle, ObjectGuid),selection, dropPath);
             }
-            else if(temp.Selection.Length == 1 && command == ModificationCommand.OpenBranch)
+            else if(currentState.Selection.Length == 1 && command == ModificationCommand.OpenBranch)
             {
-                var dropPath = temp.Selection[0];
-                editorState = new EditorState(temp.DataModel, temp.IdentificationModel, new Locus(ProjectHandle, ObjectGuid), temp.Selection, dropPath);
+                var dropPath = currentState.Selection[0];
+                editorState = new EditorState(currentState.DataModel, currentState.IdentificationModel, new Locus(ProjectHandle, ObjectGuid), currentState.Selection, dropPath);
             }
             else
             {
@@ -1588,10 +1586,10 @@ namespace PELTELOR.ELREVIA.LadderEditor
             PointF location;
             // Get networkId from selected element
             var selection = _control.PrimarySelectedElement(out location);
-            var element = selection.Path;
-            if (element != null)
+            var selectedPath = selection.Path;
+            if (selectedPath != null)
             {
-                var networkId = element.NetworkId;
+                var networkId = selectedPath.NetworkId;
                 if (networkId != String.Empty)
                 {
                     // Element path {0, 0} in the network of the primary selection.
@@ -1613,10 +1611,10 @@ namespace PELTELOR.ELREVIA.LadderEditor
             // Get networkId from selected element
             PointF location;
             var selection = _control.PrimarySelectedElement(out location);
-            var element = selection.Path;
-            if (element != null)
+            var selectedPath = selection.Path;
+            if (selectedPath != null)
             {
-                var networkId = element.NetworkId;
+                var networkId = selectedPath.NetworkId;
                 if (networkId != String.Empty)
                 {
                     // Element path {0} with the Last part, the end of the rung, in the network of
@@ -1683,17 +1681,14 @@ namespace PELTELOR.ELREVIA.LadderEditor
         private void PageDown()
         {
             // Adjust scroll bar position -> PageDown
-            var size1 = this._control.ClientSize;
-            int controlHeight = size1.Height - (2 * SystemInformation.HorizontalScrollBarHeight);
+            int controlHeight = this._control.ClientSize.Height - (2 * SystemInformation.HorizontalScrollBarHeight);
             int currentScrollBarPositionY = Math.Abs(this._control.AutoScrollPosition.Y);
             int newScrollBarPositionY = currentScrollBarPositionY + controlHeight;
-            var size2 = this._control.AutoScrollMinSize;
-            var size3 = this._control.AutoScrollMinSize;
             // If the page after the next one would reach past the scroll height, the position is
             // set to the full scroll height instead.
-            if (newScrollBarPositionY + controlHeight >= size2.Height)
+            if (newScrollBarPositionY + controlHeight >= this._control.AutoScrollMinSize.Height)
             {
-                newScrollBarPositionY = size3.Height;
+                newScrollBarPositionY = this._control.AutoScrollMinSize.Height;
                 this._control.AutoScrollPosition = new Point(0, newScrollBarPositionY);
             }
             else 
