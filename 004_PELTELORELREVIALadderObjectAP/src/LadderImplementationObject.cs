@@ -55,7 +55,7 @@ namespace PELTELOR.ELREVIA.LadderObjectAP
                 nLength = text.Length;
                 return text;
             }
-            var start = Math.Min((int)offset, text.Length);
+            var start = Math.Min(offset, text.Length);
             nLength = Math.Max(0, Math.Min(nLength, text.Length - start));
             return text.Substring(start, nLength);
         }

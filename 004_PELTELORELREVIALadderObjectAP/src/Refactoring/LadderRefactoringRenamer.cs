@@ -242,9 +242,9 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
             }
             else if (nOutputNr >= 0)
             {
-                var arNewInputs = Enumerable.Repeat((string)null, block.Outputs.Length).ToList();
-                arNewInputs[nOutputNr] = stNewName;
-                arOutputNames = arNewInputs.Skip(block.Eno ? 1 : 0).ToArray();
+                var arNewOutputs = Enumerable.Repeat((string)null, block.Outputs.Length).ToList();
+                arNewOutputs[nOutputNr] = stNewName;
+                arOutputNames = arNewOutputs.Skip(block.Eno ? 1 : 0).ToArray();
                 return new ReplaceBlockTextsParameters(path, new BlockTexts(stBlockType, stAssignment, stComment, arInputNames, arOutputNames));
             }
 

@@ -24,11 +24,11 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
         {
             ModificationPromise promise = null;
             var list = PrepareOperations(dict);
-            var bEach = list.Select(po => GetBlockAtPath(po.Path)).ToArray();
+            var blocks = list.Select(po => GetBlockAtPath(po.Path)).ToArray();
 
             // If any collected path no longer resolves to a block, nothing is changed and Modified
             // is set to false, so the edit is all or nothing.
-            if (list.Count == 0 || bEach.Contains(null))
+            if (list.Count == 0 || blocks.Contains(null))
             {
                 Modified = false;
                 return;
@@ -68,7 +68,7 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
                 return;
             }
 
-            var arPath = bEach.Select(block => IdentificationModel.GetPath(block).WithPart(pathScopePart)).ToArray();
+            var arPath = blocks.Select(block => IdentificationModel.GetPath(block).WithPart(pathScopePart)).ToArray();
             var oldState = new EditorState(DataModel, IdentificationModel, _locus, arPath, null);
 
             promise = APEnvironment.Modification.AddBlockPin(op.Name, strDefaultValue, oldState);

@@ -25,7 +25,7 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
 
             ModificationPromise operation;
 
-            List<ILadderPath> blocksToRemove = new List<ILadderPath>();
+            List<ILadderPath> pinsToRemove = new List<ILadderPath>();
             List<ChangeTextsParameters> changeFuncTexts = new List<ChangeTextsParameters>();
 
             EditorState state;
@@ -37,7 +37,7 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
                 // reference has its text replaced.
                 if (obj is Input || obj is Output)
                 {
-                    blocksToRemove.Add(path);
+                    pinsToRemove.Add(path);
                 }
                 else
                 {
@@ -65,9 +65,9 @@ namespace PELTELOR.ELREVIA.LadderObjectAP.Refactoring
                 ExecuteAndUpdateModels(operation);
             }
 
-            if (blocksToRemove.Any())
+            if (pinsToRemove.Any())
             {
-                state = new EditorState(DataModel, IdentificationModel, _locus, blocksToRemove.ToArray(), null);
+                state = new EditorState(DataModel, IdentificationModel, _locus, pinsToRemove.ToArray(), null);
                 operation = APEnvironment.Modification.RemoveBlockPin(state);
                 ExecuteAndUpdateModels(operation);
             }
