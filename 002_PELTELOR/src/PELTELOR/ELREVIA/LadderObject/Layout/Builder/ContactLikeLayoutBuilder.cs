@@ -132,40 +132,40 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ILadderPath layoutPath = glyphPath;
             var networkStackNav = new PathNavigationItem(
                 layoutPath,
-                mounted: networkStackPath,
-                leadingItem: null,
-                parent: glyphPath,
-                followingItem: null,
-                enclosing: networkPositionPath);
+                current: networkStackPath,
+                nextLeft: null,
+                nextRight: glyphPath,
+                nextUp: null,
+                nextDown: networkPositionPath);
 
             var networkPositionNav = new PathNavigationItem(
                 layoutPath,
-                mounted: networkPositionPath,
-                leadingItem: null,
-                parent: glyphPath,
-                followingItem: networkStackPath,
-                enclosing: stackPath);
+                current: networkPositionPath,
+                nextLeft: null,
+                nextRight: glyphPath,
+                nextUp: networkStackPath,
+                nextDown: stackPath);
 
             // Following links form a chain: stack, then network position, then network stack,
             // which ends with null.
             var stackNav = new PathNavigationItem(
                 layoutPath,
-                mounted: stackPath,
-                leadingItem: null,
-                parent: glyphPath,
-                followingItem: networkPositionPath,
-                enclosing: null);
+                current: stackPath,
+                nextLeft: null,
+                nextRight: glyphPath,
+                nextUp: networkPositionPath,
+                nextDown: null);
 
             // Descend(0) gives a child of this element's path, so moving past the glyph lands on
             // the cursor one level down.
             var navCursor = _path.Descend(0).WithPart(LadderPathPart.OperandExpression);
             var symbolNav = new PathNavigationItem(
                 layoutPath,
-                mounted: glyphPath,
-                leadingItem: networkPositionPath,
-                parent: null,
-                followingItem: navCursor,
-                enclosing: null);
+                current: glyphPath,
+                nextLeft: networkPositionPath,
+                nextRight: null,
+                nextUp: navCursor,
+                nextDown: null);
 
             _registeredPathNavs.Add(networkStackPath, networkStackNav);
             _registeredPathNavs.Add(networkPositionPath, networkPositionNav);

@@ -96,45 +96,45 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ILadderPath layoutPath = labelPath;
             var networkStackNav = new PathNavigationItem(
                 layoutPath,
-                mounted: networkStackPath,
-                leadingItem: null,
-                parent: glyphPath,
-                followingItem: null,
-                enclosing: networkPositionPath);
+                current: networkStackPath,
+                nextLeft: null,
+                nextRight: glyphPath,
+                nextUp: null,
+                nextDown: networkPositionPath);
 
             var networkPositionNav = new PathNavigationItem(
                 layoutPath,
-                mounted: networkPositionPath,
-                leadingItem: null,
-                parent: glyphPath,
-                followingItem: networkStackPath,
-                enclosing: symbolStackPath);
+                current: networkPositionPath,
+                nextLeft: null,
+                nextRight: glyphPath,
+                nextUp: networkStackPath,
+                nextDown: symbolStackPath);
 
             var symbolStackNav = new PathNavigationItem(
                 layoutPath,
-                mounted: symbolStackPath,
-                leadingItem: null,
-                parent: glyphPath,
-                followingItem: networkPositionPath,
-                enclosing: null);
+                current: symbolStackPath,
+                nextLeft: null,
+                nextRight: glyphPath,
+                nextUp: networkPositionPath,
+                nextDown: null);
 
             // The glyph leads back to the network position, and the label leads back to the glyph,
             // so moving backward runs label, glyph, position.
             var symbolNav = new PathNavigationItem(
                 layoutPath,
-                mounted: glyphPath,
-                leadingItem: networkPositionPath,
-                parent: labelPath,
-                followingItem: null,
-                enclosing: null);
+                current: glyphPath,
+                nextLeft: networkPositionPath,
+                nextRight: labelPath,
+                nextUp: null,
+                nextDown: null);
 
             var labelNav = new PathNavigationItem(
                 layoutPath,
-                mounted: labelPath,
-                leadingItem: glyphPath,
-                parent: null,
-                followingItem: null,
-                enclosing: null);
+                current: labelPath,
+                nextLeft: glyphPath,
+                nextRight: null,
+                nextUp: null,
+                nextDown: null);
             
             _registeredPathNavs.Add(networkStackPath, networkStackNav);
             _registeredPathNavs.Add(networkPositionPath, networkPositionNav);

@@ -92,11 +92,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ILadderPath layoutPath = _path.WithPart(LadderPathPart.Model);
             var modelNav = new PathNavigationItem(
                 layoutPath,
-                mounted: programPhantomPath,
-                leadingItem: null,
-                parent: null,
-                followingItem: lastElementPath,
-                enclosing: null);
+                current: programPhantomPath,
+                nextLeft: null,
+                nextRight: null,
+                nextUp: lastElementPath,
+                nextDown: null);
 
             _registeredPathNavs[programPhantomPath] = modelNav;
         }

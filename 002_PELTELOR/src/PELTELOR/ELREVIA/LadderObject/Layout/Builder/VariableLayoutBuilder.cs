@@ -92,7 +92,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 // registered twice.
                 _registeredPathNavs.Add(parentNodePath, new PathNavigationItem(parentNodePath,                                           // defaultElementPath
                                                                                path.WithoutPart().WithPart(LadderPathPart.OperandExpression), // current
-                                                                               leadingItem: null, parent: null, followingItem: null, enclosing: null));
+                                                                               nextLeft: null, nextRight: null, nextUp: null, nextDown: null));
             }
         }
 
@@ -112,22 +112,22 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 var pathOperand    = path.WithoutPart().WithPart(LadderPathPart.OperandExpression);
                 var pathOperandIns = pathOperand;
 
-                _registeredPathNavs.Add(pathVarUp,      new PathNavigationItem(pathOperandIns, pathVarUp     , leadingItem: null, parent: pathOperand, followingItem: null         , enclosing: pathVarInsert));
-                _registeredPathNavs.Add(pathVarInsert,  new PathNavigationItem(pathVarInsert , pathVarInsert , leadingItem: null, parent: pathOperand, followingItem: pathVarUp    , enclosing: pathVarDown));
-                _registeredPathNavs.Add(pathVarDown,    new PathNavigationItem(pathOperandIns, pathVarDown   , leadingItem: null, parent: pathOperand, followingItem: pathVarInsert, enclosing: null));
+                _registeredPathNavs.Add(pathVarUp,      new PathNavigationItem(pathOperandIns, pathVarUp     , nextLeft: null, nextRight: pathOperand, nextUp: null         , nextDown: pathVarInsert));
+                _registeredPathNavs.Add(pathVarInsert,  new PathNavigationItem(pathVarInsert , pathVarInsert , nextLeft: null, nextRight: pathOperand, nextUp: pathVarUp    , nextDown: pathVarDown));
+                _registeredPathNavs.Add(pathVarDown,    new PathNavigationItem(pathOperandIns, pathVarDown   , nextLeft: null, nextRight: pathOperand, nextUp: pathVarInsert, nextDown: null));
                 // The node entry goes left to VarInsert, the middle of the stack, and not to VarUp
                 // or VarDown.
-                _registeredPathNavs.Add(parentNodePath, new PathNavigationItem(pathOperandIns, parentNodePath, leadingItem: pathVarInsert, parent: null, followingItem: null, enclosing: null));
+                _registeredPathNavs.Add(parentNodePath, new PathNavigationItem(pathOperandIns, parentNodePath, nextLeft: pathVarInsert, nextRight: null, nextUp: null, nextDown: null));
                 
                 // Only an existing operand entry is replaced; its Right, Up and Down links and its
                 // default are kept, and only Left is set to VarInsert.
                 if (_registeredPathNavs.TryGetValue(pathOperand, out var item))
                 {
                     _registeredPathNavs[pathOperand] = new PathNavigationItem(item.DefaultElementPath, item.Current(out _, out _), 
-                                                                              leadingItem:  pathVarInsert, 
-                                                                              parent: item.Right(out _, out _), 
-                                                                              followingItem:    item.Up(out _, out _), 
-                                                                              enclosing:  item.Down(out _, out _));
+                                                                              nextLeft:  pathVarInsert, 
+                                                                              nextRight: item.Right(out _, out _), 
+                                                                              nextUp:    item.Up(out _, out _), 
+                                                                              nextDown:  item.Down(out _, out _));
                 }
             }
         }

@@ -18,19 +18,19 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
 
         public PathNavigationItem(
             Identification.ILadderPath defaultElementPath,
-            Identification.ILadderPath mounted,
-            Identification.ILadderPath leadingItem = null,
-            Identification.ILadderPath parent = null,
-            Identification.ILadderPath followingItem = null,
-            Identification.ILadderPath enclosing = null
+            Identification.ILadderPath current,
+            Identification.ILadderPath nextLeft = null,
+            Identification.ILadderPath nextRight = null,
+            Identification.ILadderPath nextUp = null,
+            Identification.ILadderPath nextDown = null
             )
         {
             _defaultElementPath = defaultElementPath;
-            _current = mounted;
-            _nextLeft = leadingItem;
-            _nextRight = parent;
-            _nextUp = followingItem;
-            _nextDown = enclosing;
+            _current = current;
+            _nextLeft = nextLeft;
+            _nextRight = nextRight;
+            _nextUp = nextUp;
+            _nextDown = nextDown;
         }
 
         public Identification.ILadderPath DefaultElementPath { get { return _defaultElementPath; } }
