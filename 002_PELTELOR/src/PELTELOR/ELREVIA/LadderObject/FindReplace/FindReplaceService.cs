@@ -90,7 +90,7 @@ namespace PELTELOR.ELREVIA.LadderObject.FindReplace
                 ModificationService modifier = new ModificationService();
                 // A null promise means the change could not be applied; then the model is returned
                 // unchanged, as it is when the id does not convert.
-                ModificationPromise? promise = modifier.ChangeText((int)part, length, replacement, editorState);
+                ModificationPromise? promise = modifier.ChangeText(part, length, replacement, editorState);
                 if (promise != null)
                 {
                     // The replacement produces a new data model rather than mutating the one

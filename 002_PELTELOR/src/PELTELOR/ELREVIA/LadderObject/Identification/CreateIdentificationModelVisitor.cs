@@ -116,7 +116,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
 
         // Inputs are numbered from 1 and outputs follow them; for example, with 3 inputs they get
         // 1 to 3 and the outputs start at 4.
-        Descend((ushort)1, block.Inputs, input =>
+        Descend(1, block.Inputs, input =>
         {
             _lvs.AcceptVisitor(this, input);
         });
@@ -139,7 +139,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
         });
 
         // The single output takes index 1, after the input at 0.
-        Descend((ushort)1, new[] { structuredTextBlock.Output }, output =>
+        Descend(1, new[] { structuredTextBlock.Output }, output =>
         {
             _lvs.AcceptVisitor(this, output);
         });
@@ -215,7 +215,7 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
         
         return Descend(output.OutVariable, outVariable =>
         {
-            _lvs.AcceptVisitor(this, (ILadderElement)outVariable);
+            _lvs.AcceptVisitor(this, outVariable);
         });
     }
 
@@ -227,11 +227,11 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
     {
         for (int i = 0; i < children.Length; i++)
         {
-            var operand = children[i];
+            var child = children[i];
             // The sum is cast to ushort, so an index above 65535 wraps around.
             _elementPathStack.Push((ushort)(offset + i));
 
-            childAction(operand);            
+            childAction(child);            
 
             _elementPathStack.Pop();
         }
@@ -271,7 +271,6 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
     {
         // The stack enumerates from the top, so it is reversed to give the indices from the
         // outermost level to the innermost.
-        var path = new LadderPath(_currentNetwork!.Id, _elementPathStack.Reverse().ToArray(), LadderPathPart.None);
-        return path;
+        return new LadderPath(_currentNetwork!.Id, _elementPathStack.Reverse().ToArray(), LadderPathPart.None);
     }
 }

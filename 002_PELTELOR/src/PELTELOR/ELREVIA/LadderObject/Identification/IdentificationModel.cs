@@ -72,8 +72,8 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification
 			// The id always comes from the part-less path, so every sub-area of an element shares
 			// the same id.
 			long id = CalculatePositionId(path.WithoutPart());
-			Int16 internalOffset = LadderInternalPositionHelper.GetExternalOffset(this, path, offset);
-			return PositionHelper.CombinePosition(id, internalOffset);
+			Int16 externalOffset = LadderInternalPositionHelper.GetExternalOffset(this, path, offset);
+			return PositionHelper.CombinePosition(id, externalOffset);
 		}
 
 		public object GetObject(ILadderPath path)

@@ -301,7 +301,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		/// </summary>
 		static UInt16 ConvertInternalPositionAndPart(InVariable iv, LadderPathPart part) {
 			Debug.Assert(iv != null, "iv may not be null");
-			return (UInt16)0;
+			return (UInt16)InVariableMappedLDPart.None;
 		}
 
 		static LadderPathPart ConvertInternalPositionAndPart(InVariable iv, int shiftedPosOffset) {
@@ -545,7 +545,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Identification {
 		static UInt16 ConvertInternalPositionAndPart(LadderDataModel model, LadderPathPart part) {
 			Debug.Assert(model != null, "model may not be null");
 			if (part == LadderPathPart.Last) {
-				return (UInt16)(UInt16)LadderDataModelMappedLDPart.Last;
+				return (UInt16)LadderDataModelMappedLDPart.Last;
 			}
 			return (UInt16)LadderDataModelMappedLDPart.None;
 		}

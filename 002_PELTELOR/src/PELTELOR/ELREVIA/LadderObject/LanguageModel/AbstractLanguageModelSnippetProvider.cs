@@ -408,7 +408,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
             // A parallel made only of contacts, nested parallels of contacts included, can be
             // expressed as a pure boolean combination; anything else needs the hook methods that
             // manage intermediate values.
-            var pureContacts = PureContacts((ILadderElement)parallelClosed);
+            var pureContacts = PureContacts(parallelClosed);
             State state = StoreState();
             ClearState();
 

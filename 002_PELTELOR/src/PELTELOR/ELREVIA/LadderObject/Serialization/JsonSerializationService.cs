@@ -89,19 +89,19 @@ namespace PELTELOR.ELREVIA.LadderObject.Serialization
                 var itypeName = (jiType as JValue)?.Value as string;
                 var jstr = jElement.ToString();
 
-                ILadderElement ileje;
+                ILadderElement element;
                 // Blocks are read as Block explicitly; every other element relies on its "$type"
                 // and the binder, and yields null when that type is not an ILadderElement.
                 if (itypeName == "Block")
                 {
-                    ileje = JsonConvert.DeserializeObject<Block>(jstr, JsonSerializationService.GetSerializationSettings());
+                    element = JsonConvert.DeserializeObject<Block>(jstr, JsonSerializationService.GetSerializationSettings());
                 }
                 else
                 {
-                    ileje = JsonConvert.DeserializeObject(jstr, JsonSerializationService.GetSerializationSettings()) as ILadderElement;
+                    element = JsonConvert.DeserializeObject(jstr, JsonSerializationService.GetSerializationSettings()) as ILadderElement;
                 }
 
-                elements.Add(ileje);
+                elements.Add(element);
             }
 
             return new Sequence(elements.ToArray());
@@ -113,9 +113,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Serialization
             jObject.Add("$type", "Sequence");
 
             var jArray = new JArray();
-            foreach (var ileje in sequence.Elements)
+            foreach (var element in sequence.Elements)
             {
-                var jElement = JToken.FromObject(ileje, serializer);
+                var jElement = JToken.FromObject(element, serializer);
                 jArray.Add(jElement);
             }
 

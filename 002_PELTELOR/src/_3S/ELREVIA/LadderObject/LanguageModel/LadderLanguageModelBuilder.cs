@@ -281,8 +281,7 @@ namespace PELTELOR.ELREVIA.LadderObject.LanguageModel
 
             }
             IExpression exAssignment = _builder.CreateAssignmentExpression(CurrentPosition, lhs, rhs, op);
-            IStatement stat = _builder.CreateExpressionStatement(exAssignment);
-            return stat;
+            return _builder.CreateExpressionStatement(exAssignment);
         }
 
         #region LabelStatement

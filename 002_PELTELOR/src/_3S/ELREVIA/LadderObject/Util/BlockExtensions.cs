@@ -157,19 +157,17 @@ namespace PELTELOR.ELREVIA.LadderObject.Util
             }
 
             int firstEmptyIndex = int.MaxValue;
-            // For example, with inputs [complex, empty] lastBlockIndex is 0 and firstEmptyIndex is
+            // For example, with inputs [complex, empty] firstComplexIndex is 0 and firstEmptyIndex is
             // 1, so the result is true; with no complex input, MaxValue-1 against MaxValue also
             // gives true.
-            int lastBlockIndex = int.MaxValue - 1; // Set to MaxValue-1 instead of 0 so that it can be compared to firstEmptyIndex even if firstEmptyIndex == int.MaxValue.
+            int firstComplexIndex = int.MaxValue - 1; // Set to MaxValue-1 instead of 0 so that it can be compared to firstEmptyIndex even if firstEmptyIndex == int.MaxValue.
             for (int i = 0; i < block.Inputs.Length; ++i)
             {
                 Input input = block.Inputs[i];
 
                 if (input.IsComplex())
                 {
-                    // Despite its name, this keeps the first complex index, because Math.Min keeps
-                    // the lowest value.
-                    lastBlockIndex = Math.Min(lastBlockIndex, i);
+                    firstComplexIndex = Math.Min(firstComplexIndex, i);
                 }
 
                 if (input.IsEmpty())
@@ -179,7 +177,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Util
             }
 
             // The result is true when no empty input comes at or before the first complex input.
-            return firstEmptyIndex > lastBlockIndex;
+            return firstEmptyIndex > firstComplexIndex;
         }
     }
 }

@@ -406,13 +406,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
         internal static StaticTextElement CreateUnrestrictedText(string content, AxisAlignment axisAlignment, LayoutElementBase heightSyncElement, ILadderPath path)
         {
-            var result = new StaticTextElement(content,
+            return new StaticTextElement(content,
               maxAvgCharsPerLine: null, maxLineCount: null,
               canBreakLineAtPosition: null, axisAlignment: axisAlignment,
               sizeSyncInfo: SizeSyncInfo.ForHeight(heightSyncElement),
               path: path);
-
-            return result;
         }
 
         /// <summary>

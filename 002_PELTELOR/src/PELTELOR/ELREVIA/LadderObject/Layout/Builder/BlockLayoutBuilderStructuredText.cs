@@ -84,7 +84,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 
 
             var frame = new StackElement(new[] { new StretchShelfElement(new LayoutElementBase[] { leftTextsStack, codeContent, rightTextsStack }) }, path: path_CenterShelf);
-            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderEdges, (RenderingAttributes.BorderEdges)(RenderingAttributes.BorderEdges.Left | RenderingAttributes.BorderEdges.Right | RenderingAttributes.BorderEdges.Bottom | RenderingAttributes.BorderEdges.Top));
+            frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderEdges, RenderingAttributes.BorderEdges.Left | RenderingAttributes.BorderEdges.Right | RenderingAttributes.BorderEdges.Bottom | RenderingAttributes.BorderEdges.Top);
             frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBorderColor, "standarditemforeground");
             frame.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.ContainerBackgroundColor, "standarditembackground");
             // The Code attribute is added with a null value, so the attribute is present but
@@ -174,7 +174,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 var path_CenterShelf = _path.WithPart(LadderPathPart.None);
                 var path_Network = _path.WithPart(LadderPathPart.Network);
 
-                var path_CodeContent = _path.WithPart(LadderPathPart.Above);
+                var path_Up = _path.WithPart(LadderPathPart.Above);
                 var path_StructuredTextCode = _path.WithPart(LadderPathPart.BlockSTCode);
                 var path_PositionStack = _path.WithPart(LadderPathPart.Below);
                 // Every entry uses the center shelf as its first target.
@@ -190,13 +190,13 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
                 {
                     path_OutputConnector = _setup.Outputs.List[0].Path.WithPart(LadderPathPart.BlockOutput);
                 }
-                _registeredPathNavs.Add(path_CenterShelf, new PathNavigationItem(path_Input, path_CenterShelf, path_InputConnector, path_OutputConnector, path_CodeContent, null));
-                _registeredPathNavs.Add(path_Network, new PathNavigationItem(path_Input, path_Network, path_InputConnector, path_OutputConnector, path_CodeContent, null));
+                _registeredPathNavs.Add(path_CenterShelf, new PathNavigationItem(path_Input, path_CenterShelf, path_InputConnector, path_OutputConnector, path_Up, null));
+                _registeredPathNavs.Add(path_Network, new PathNavigationItem(path_Input, path_Network, path_InputConnector, path_OutputConnector, path_Up, null));
 
                 // The up slot, the code text and the down slot are chained in that order, and
                 // moving past the down slot returns to the center shelf.
-                _registeredPathNavs.Add(path_CodeContent, new PathNavigationItem(path_Input, path_CodeContent, path_CenterShelf, path_CenterShelf, null, path_StructuredTextCode));
-                _registeredPathNavs.Add(path_StructuredTextCode, new PathNavigationItem(path_Input, path_StructuredTextCode, path_CenterShelf, path_CenterShelf, path_CodeContent, path_PositionStack));
+                _registeredPathNavs.Add(path_Up, new PathNavigationItem(path_Input, path_Up, path_CenterShelf, path_CenterShelf, null, path_StructuredTextCode));
+                _registeredPathNavs.Add(path_StructuredTextCode, new PathNavigationItem(path_Input, path_StructuredTextCode, path_CenterShelf, path_CenterShelf, path_Up, path_PositionStack));
                 _registeredPathNavs.Add(path_PositionStack, new PathNavigationItem(path_Input, path_PositionStack, path_CenterShelf, path_CenterShelf, path_StructuredTextCode, path_CenterShelf));
             }
         }

@@ -268,29 +268,28 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
 			// into one dictionary fails here.
 			if (this._path != null && this._registeredPathNavs != null)
 			{
-				ILadderPath basePath = this._path.WithPart(LadderPathPart.Before);
-				ILadderPath beforePath = this._path.WithPart(LadderPathPart.MonitoringBreakpoint);
+				ILadderPath beforePath = this._path.WithPart(LadderPathPart.Before);
+				ILadderPath breakpointPath = this._path.WithPart(LadderPathPart.MonitoringBreakpoint);
 				ILadderPath bookmarkPath = this._path.WithPart(LadderPathPart.NetworkSymbolArea);
 				ILadderPath titlePath = this._path.WithPart(LadderPathPart.NetworkTitle);
 				ILadderPath networkCommentPath = this._path.WithPart(LadderPathPart.NetworkComment);
 				ILadderPath labelPath = this._path.WithPart(LadderPathPart.NetworkLabel);
 				ILadderPath localPath = this._path.WithPart(LadderPathPart.None);
-				ILadderPath global = localPath;
 				 
 				// The three symbol-area entries form a horizontal chain before, breakpoint,
 				// bookmark, while the text entries form a vertical chain title, comment, label,
 				// rungs. The breakpoint entry is registered even when DrawBreakpoints is off and
 				// no breakpoint element is built.
-				this._registeredPathNavs.Add(basePath, new PathNavigationItem(global, basePath, null, localPath, null, beforePath));
-				this._registeredPathNavs.Add(beforePath, new PathNavigationItem(global, beforePath, null, localPath, basePath, bookmarkPath));
-				this._registeredPathNavs.Add(bookmarkPath, new PathNavigationItem(global, bookmarkPath, null, localPath, beforePath, null));
+				this._registeredPathNavs.Add(beforePath, new PathNavigationItem(localPath, beforePath, null, localPath, null, breakpointPath));
+				this._registeredPathNavs.Add(breakpointPath, new PathNavigationItem(localPath, breakpointPath, null, localPath, beforePath, bookmarkPath));
+				this._registeredPathNavs.Add(bookmarkPath, new PathNavigationItem(localPath, bookmarkPath, null, localPath, breakpointPath, null));
 
 				// The text entries and the network entry all step back to the before marker and
 				// forward into the first rung, whose child path is two zero indices.
-				this._registeredPathNavs.Add(titlePath, new PathNavigationItem(global, titlePath, basePath, localPath.Descend(new ushort[2]), null, networkCommentPath));
-				this._registeredPathNavs.Add(networkCommentPath, new PathNavigationItem(global, networkCommentPath, basePath, localPath.Descend(new ushort[2]), titlePath, labelPath));
-				this._registeredPathNavs.Add(labelPath, new PathNavigationItem(global, labelPath, basePath, localPath.Descend(new ushort[2]), networkCommentPath, localPath.Descend(new ushort[2])));
-				this._registeredPathNavs.Add(localPath, new PathNavigationItem(global, localPath, basePath, localPath.Descend(new ushort[2]), labelPath, null));
+				this._registeredPathNavs.Add(titlePath, new PathNavigationItem(localPath, titlePath, beforePath, localPath.Descend(new ushort[2]), null, networkCommentPath));
+				this._registeredPathNavs.Add(networkCommentPath, new PathNavigationItem(localPath, networkCommentPath, beforePath, localPath.Descend(new ushort[2]), titlePath, labelPath));
+				this._registeredPathNavs.Add(labelPath, new PathNavigationItem(localPath, labelPath, beforePath, localPath.Descend(new ushort[2]), networkCommentPath, localPath.Descend(new ushort[2])));
+				this._registeredPathNavs.Add(localPath, new PathNavigationItem(localPath, localPath, beforePath, localPath.Descend(new ushort[2]), labelPath, null));
 			}
 		}
 

@@ -167,20 +167,17 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
         {
             if (_path != null && _registeredPathNavs != null)
             {
-                // The local names differ from the parts they hold: posPath uses the breakpoint
-                // part and breakPointPath uses the insert-stack part.
-                var posPath = _path.WithPart(LadderPathPart.MonitoringBreakpoint);
+                var breakPointPath = _path.WithPart(LadderPathPart.MonitoringBreakpoint);
                 var insPath = _path.WithPart(LadderPathPart.Above);
-                var breakPointPath = _path.WithPart(LadderPathPart.Before);
+                var posPath = _path.WithPart(LadderPathPart.Before);
                 var connPath = _path.WithPart(LadderPathPart.None);
-                var networkPosPath = breakPointPath;
 
                 // All four entries share the same first target and point to the path descended by
                 // 0, 0 from this path.
-                _registeredPathNavs.Add(posPath, new PathNavigationItem(networkPosPath, posPath, null, _path.Descend(new ushort[] { 0, 0 }), null, insPath));
-                _registeredPathNavs.Add(breakPointPath, new PathNavigationItem(networkPosPath, breakPointPath, null, _path.Descend(new ushort[] { 0, 0 }), insPath, null));
-                _registeredPathNavs.Add(insPath, new PathNavigationItem(networkPosPath, insPath, null, _path.Descend(new ushort[] { 0, 0 }), posPath, breakPointPath));
-                _registeredPathNavs.Add(connPath, new PathNavigationItem(networkPosPath, connPath, null, _path.Descend(new ushort[] { 0, 0 }), insPath, null));
+                _registeredPathNavs.Add(breakPointPath, new PathNavigationItem(posPath, breakPointPath, null, _path.Descend(new ushort[] { 0, 0 }), null, insPath));
+                _registeredPathNavs.Add(posPath, new PathNavigationItem(posPath, posPath, null, _path.Descend(new ushort[] { 0, 0 }), insPath, null));
+                _registeredPathNavs.Add(insPath, new PathNavigationItem(posPath, insPath, null, _path.Descend(new ushort[] { 0, 0 }), breakPointPath, posPath));
+                _registeredPathNavs.Add(connPath, new PathNavigationItem(posPath, connPath, null, _path.Descend(new ushort[] { 0, 0 }), insPath, null));
             }
         }
 

@@ -44,12 +44,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.Glyph, RenderingAttributes.Glyph.PowerRail);
             ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NetworkIsClosed, null);
 
-            var selRoot = new StretchShelfElement(new LayoutElementBase[] { ple }, new[] { 0 })
+            return new StretchShelfElement(new LayoutElementBase[] { ple }, new[] { 0 })
             {
                 Hint = "rail connection"
             };
-
-            return selRoot;
         }
 
         #endregion

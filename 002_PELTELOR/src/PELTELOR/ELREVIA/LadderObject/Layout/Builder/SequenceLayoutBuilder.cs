@@ -69,8 +69,7 @@ public sealed partial class SequenceLayoutBuilder :
         if (_path != null && _registeredPathNavs != null)
         {
             var finalPath = _path.WithPart(LadderPathPart.Last);
-            var navTreePath = finalPath;
-            _registeredPathNavs[finalPath] = new ModelNavigation.PathNavigationItem(navTreePath, finalPath);
+            _registeredPathNavs[finalPath] = new ModelNavigation.PathNavigationItem(finalPath, finalPath);
         }
     }
 

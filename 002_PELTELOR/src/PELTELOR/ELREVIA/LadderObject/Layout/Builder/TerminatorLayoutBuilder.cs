@@ -31,9 +31,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.Builder
             ple.RenderingAttributes.Add(RenderingAttributes.GraphicalElement.NetworkIsClosed, null);
 
             // Index 0 marks the only child as the one that stretches.
-            var selRoot = new StretchShelfElement(new LayoutElementBase[] { ple }, new[]{0});
-
-            return selRoot;
+            return new StretchShelfElement(new LayoutElementBase[] { ple }, new[]{0});
         }
     }
 }

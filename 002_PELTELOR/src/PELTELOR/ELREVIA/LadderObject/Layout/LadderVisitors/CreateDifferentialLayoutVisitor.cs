@@ -80,7 +80,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			return Traversal.Specific;
 		}
 
-		private void ReusePathNav(string nwIDtoClear, Dictionary<ILadderPath, PathNavigationItem> newPathNavDict)
+		private void ReusePathNav(string networkId, Dictionary<ILadderPath, PathNavigationItem> previousPathNavDict)
 		{
 			if (_pathNavDict == null)
 			{
@@ -88,11 +88,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.LadderVisitors
 			}
 
 			// Materialized with ToList before writing into _pathNavDict.
-			foreach (ILadderPath item in (from entry in newPathNavDict
-										  where entry.Key.NetworkId == nwIDtoClear
+			foreach (ILadderPath item in (from entry in previousPathNavDict
+										  where entry.Key.NetworkId == networkId
 										  select entry.Key).ToList())
 			{
-				_pathNavDict[item] = newPathNavDict[item];
+				_pathNavDict[item] = previousPathNavDict[item];
 			}
 		}
 	}

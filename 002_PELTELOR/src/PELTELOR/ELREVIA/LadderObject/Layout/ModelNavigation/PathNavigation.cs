@@ -702,10 +702,10 @@ namespace PELTELOR.ELREVIA.LadderObject.Layout.ModelNavigation
 
                 return model.GetPath(el);
             }
-            var element1 = element as ParallelOpen;
-            if (element1 != null)
+            var parallelOpen = element as ParallelOpen;
+            if (parallelOpen != null)
             {
-                var pSeq = element1.Branches[0];
+                var pSeq = parallelOpen.Branches[0];
                 if (pSeq.Elements.Any())
                 {
                     var el = pSeq.Elements.QuickLast();

@@ -136,11 +136,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             }
             else
             {
-                Int32 tmp;
+                Int32 indexInSequence;
                 // For elements and pins the enclosing sequence is searched; an index of -1 means
                 // no position within it could be found.
-                targetParentPath = GetParentSequenceForPath(_targetPath, _targetPart, out tmp);
-                if (tmp == -1)
+                targetParentPath = GetParentSequenceForPath(_targetPath, _targetPart, out indexInSequence);
+                if (indexInSequence == -1)
                 {
                     _bOperationImpossible = true;
                 }
@@ -163,9 +163,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             }
             else
             {
-                Int32 tmp;
-                sourceParentPath = GetParentSequenceForPath(_sourcePath, _sourcePart, out tmp);
-                if (tmp == -1)
+                Int32 indexInSequence;
+                sourceParentPath = GetParentSequenceForPath(_sourcePath, _sourcePart, out indexInSequence);
+                if (indexInSequence == -1)
                 {
                     _bOperationImpossible = true;
                 }
@@ -185,10 +185,9 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                 _bOperationImpossible = true;
                 return;
             }
-            Int32 tmp2;
             // When the common ancestor is an element such as a parallel, the sequence holding it
             // is used instead.
-            _commonPath = GetParentSequenceForPath(_commonPath, LadderPathPart.None, out tmp2);
+            _commonPath = GetParentSequenceForPath(_commonPath, LadderPathPart.None, out _);
             if (_commonPath == null)
             {
                 // An empty path stands for the root when no enclosing sequence exists.

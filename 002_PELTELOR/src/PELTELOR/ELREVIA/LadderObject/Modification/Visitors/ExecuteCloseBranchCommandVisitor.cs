@@ -147,7 +147,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
 
 
                 var commonObj = this._identificationModel.GetObject(common);
-                if (commonObj is Sequence sentence)
+                if (commonObj is Sequence)
                 {
                     var parallelOpenSourcePath = this._identificationModel.GetPath(existingParallelOpenSource);
                     var parallelOpenTargetPath = this._identificationModel.GetPath(existingParallelOpenTarget);

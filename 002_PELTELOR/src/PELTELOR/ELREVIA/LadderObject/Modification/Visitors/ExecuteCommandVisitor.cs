@@ -529,11 +529,11 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         {
             var newOutputs = new Output[existingOutputs.Length -1];
 
-            var ENOP = existingOutputs[0];
+            var enoOutput = existingOutputs[0];
             var secondOutput = existingOutputs.Length > 1 ? existingOutputs[1] : null;
             if (secondOutput != null)
             {
-                newOutputs[0] = new Output(new Pin(secondOutput.Pin.Name, secondOutput.Pin.Modifier), ENOP.OutVariable);
+                newOutputs[0] = new Output(new Pin(secondOutput.Pin.Name, secondOutput.Pin.Modifier), enoOutput.OutVariable);
             } 
             else
             {

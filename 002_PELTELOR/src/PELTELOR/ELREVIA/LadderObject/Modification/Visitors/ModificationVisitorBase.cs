@@ -1063,9 +1063,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
                     // original object below.
                     if (output.OutVariable != null)
                     {
-                        // The cast routes the call to the ILadderElement overload, so the
-                        // OutVariable ends up in the element list.
-                        _lvs.AcceptVisitor(this, (ILadderElement)output.OutVariable);
+                        _lvs.AcceptVisitor(this, output.OutVariable);
                     }
                 },
 

@@ -245,15 +245,13 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.DataModel
             var connectionPointsFromInOutVar = b.inOutVariables?.Select(iov => iov.connectionPointIn)
                                                ?? Enumerable.Empty<connectionPointIn>();
 
-            var allConnectionPointsIn = connectionPointsFromInVar.Concat(connectionPointsFromInOutVar);
-            return allConnectionPointsIn;
+            return connectionPointsFromInVar.Concat(connectionPointsFromInOutVar);
         }
 
         private static IEnumerable<connectionPointOut> GetConnectionPointsOut(bodyFBDBlock b)
         {
-            IEnumerable<connectionPointOut> allConnectionPointsOut = b.outputVariables?.Select(ov => ov.connectionPointOut)
-                                                                     ?? Enumerable.Empty<connectionPointOut>();
-            return allConnectionPointsOut;
+            return b.outputVariables?.Select(ov => ov.connectionPointOut)
+                   ?? Enumerable.Empty<connectionPointOut>();
         }
     }
 }

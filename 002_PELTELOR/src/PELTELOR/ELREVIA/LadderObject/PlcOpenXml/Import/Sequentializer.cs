@@ -23,10 +23,7 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import {
             // The generator is static and set only once, so whichever instance runs first installs
             // it for all later blocks.
             if(PoxBlock.SequenceGenerator == null)
-                PoxBlock.SequenceGenerator = sequenceItems => {
-                    PoxSequence sequence = new PoxSequence(sequenceItems);
-                    return sequence.CreateSequence();
-                };
+                PoxBlock.SequenceGenerator = sequenceItems => new PoxSequence(sequenceItems).CreateSequence();
 
             // Only parallel-branch vendor elements whose first reference resolves to the left
             // power rail count as top-level branches; the others are ordinary elements.
@@ -385,8 +382,8 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import {
 
             // This reads the item count of the first branch, not the number of branches; an empty
             // first branch leaves the tail open.
-            int branchCount = tail.Branches.FirstOrDefault()?.Items?.Count ?? 0;
-            if(branchCount <= 0)
+            int firstBranchItemCount = tail.Branches.FirstOrDefault()?.Items?.Count ?? 0;
+            if(firstBranchItemCount <= 0)
                 return;
 
             // A tail whose branches end in a terminal stays open.

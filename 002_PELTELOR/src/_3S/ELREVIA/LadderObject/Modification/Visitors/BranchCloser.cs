@@ -485,15 +485,15 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
         var elems = seq.Elements;
         // "A" marks reaching the source or target object. Once it is found, all further area
         // changes depend on it.
-        var bAircut = EndsHere(seq);
+        var bEndsHere = EndsHere(seq);
 
         // "A" detected?
-        if (bAircut)
+        if (bEndsHere)
         {
           _bFoundA = true;
         }
 
-        if (ImpossibleOperationDetected(seq, bAircut))
+        if (ImpossibleOperationDetected(seq, bEndsHere))
         {
           SetOperationImpossible();
 
@@ -528,7 +528,7 @@ namespace PELTELOR.ELREVIA.LadderObject.Modification.Visitors
             return Traversal.Stop;
           }
 
-          TweakArea(bAircut);
+          TweakArea(bEndsHere);
 
           bModified |= DispatchSequenceElement(elems[i], newLadderElements);
         }

@@ -370,12 +370,12 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Export
                 case ParallelOpen parallelOpen:
                     // Only the end of the first branch is used for an open parallel, because only
                     // that branch continues the rung.
-                    var lastBranchLastElement = parallelOpen.Branches.QuickFirst().Elements.LastOrDefault();
-                    if (lastBranchLastElement == null)
+                    var firstBranchLastElement = parallelOpen.Branches.QuickFirst().Elements.LastOrDefault();
+                    if (firstBranchLastElement == null)
                     {
                         return Array.Empty<Tuple<ulong, string?>>();
                     }
-                    return GetRefLocalIds(lastBranchLastElement);
+                    return GetRefLocalIds(firstBranchLastElement);
                 case Block block:
                     // A block is connected through its main output pin name. When there is no main
                     // output, formalParameter is left out.
