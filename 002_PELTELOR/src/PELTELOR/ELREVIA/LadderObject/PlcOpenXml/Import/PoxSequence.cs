@@ -563,15 +563,15 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
             }
 
             // [1\+-2\+-3\]
-            var v1 = new List<PoxSequence>();
+            var affectedBranches = new List<PoxSequence>();
             for (var n = 0; n < affectedItems.Count; n++)
             {
-                v1.Add(affectedItems[n].Item1);
+                affectedBranches.Add(affectedItems[n].Item1);
             }
 
             // The affected sequences become one closed parallel: they join before the open
             // parallel that follows.
-            var b = new PoxParallel(v1.ToArray(), closed: true, intermediateAssignment: false);
+            var closedParallel = new PoxParallel(affectedBranches.ToArray(), closed: true, intermediateAssignment: false);
 
             // create {4}
             // there is no predecessor sequence for {4} (which is an AND and not a PRE), but a sequence needs at least
@@ -582,16 +582,16 @@ namespace PELTELOR.ELREVIA.LadderObject.PlcOpenXml.Import
             var pAdd = openBranchMap.GetAndRemove(currentOpenBranchID);
             // The open branches for this id are consumed here, so they are not applied a second
             // time.
-            var c = new PoxParallel(pMin.Concat(pAdd).ToArray(), closed: false,
+            var openParallel = new PoxParallel(pMin.Concat(pAdd).ToArray(), closed: false,
                 intermediateAssignment: true);
 
             // [1\+-2\+-3\] {4}
-            var v2 = new PoxSequence(new PoxParallel[] { b, c });
-            affectedParallel.Branches.Insert(insertPosition, v2);
+            var mergedSequence = new PoxSequence(new PoxParallel[] { closedParallel, openParallel });
+            affectedParallel.Branches.Insert(insertPosition, mergedSequence);
 
             // Returned as lastSequence, so the next id starts from this merged sequence instead of
             // re-merging it.
-            return v2;
+            return mergedSequence;
         }
 
         #endregion
