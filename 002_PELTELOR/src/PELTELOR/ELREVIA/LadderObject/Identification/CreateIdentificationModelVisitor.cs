@@ -49,7 +49,8 @@ public sealed class CreateIdentificationModelVisitor : ILadderVisitor
 
     public Traversal Visit(Network network)
     {
-        // A skipped network returns Continue so that the networks after it are still visited.
+        // A skipped network returns Specific, so its children are not walked, and the networks
+        // after it are still visited.
         if (_networkWhitelist != null && !_networkWhitelist.Contains(network))
             return Traversal.Specific;
 
